@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+// Token: 0x020006F9 RID: 1785
+public class ItemPanel : UIComponent
+{
+	// Token: 0x17000C84 RID: 3204
+	// (get) Token: 0x06003A50 RID: 14928 RVA: 0x0012DC2E File Offset: 0x0012BE2E
+	// (set) Token: 0x06003A51 RID: 14929 RVA: 0x0012DC36 File Offset: 0x0012BE36
+	public bool blockDuringRepair { get; set; }
+
+	// Token: 0x06003A52 RID: 14930 RVA: 0x0012DC3F File Offset: 0x0012BE3F
+	private void Awake()
+	{
+		this.wasSignSet = false;
+	}
+
+	// Token: 0x06003A53 RID: 14931 RVA: 0x0012DC48 File Offset: 0x0012BE48
+	public void OnTweenFinished()
+	{
+		// Called when the show/hide tween ends. ItemSlot only runs its "+N" rise animation while
+		// this is true.
+		this.isFullyVisible = this.isVisible;
+	}
+
+	// Token: 0x06003A54 RID: 14932 RVA: 0x0012DC56 File Offset: 0x0012BE56
+	public bool IsFullyVisible()
+	{
+		return this.isFullyVisible;
+	}
+
+	// Token: 0x06003A55 RID: 14933 RVA: 0x0012DC60 File Offset: 0x0012BE60
+	private void Start()
+	{
+		base.Start();
+		// Must exist before SetPermaGadgets and before Update compares against it.
+		this.alPerma = new List<int>();
+		this.needsLoading = true;
+		this.repairCursor.cachedGameObject.SetActive(false);
+		foreach (ItemSlot itemSlot in this.itemSlots)
+		{
+			// Every slot needs the listener and parent before its first hover or Update. ItemSlot
+			// calls repairListener and _parent without null checks.
+			itemSlot.repairListener = new delOnShowRepair(this.OnShowRepair);
+			itemSlot.SetParent(this);
+		}
+		this.isVisible = false;
+		this.SetPermaGadgets();
+	}
+
+	// Token: 0x06003A56 RID: 14934 RVA: 0x0012DCEC File Offset: 0x0012BEEC
+	private void SetPermaGadgets()
+	{
+		// DestroyImmediate is required here. Destroy only takes effect at frame end, so childCount
+		// would never drop and the loop would not end.
+		while (this.gadgetGrid.transform.childCount > 0)
+		{
+			UnityEngine.Object.DestroyImmediate(this.gadgetGrid.transform.GetChild(0).gameObject);
+		}
+		if (this._interface != null && this._interface.equipped_items != null)
+		{
+			// alPerma mirrors exactly the gadgets placed in the grid: permanent, USES-type, with
+			// uses left.
+			this.alPerma.Clear();
+			int num = 0;
+			foreach (Item item in this._interface.equipped_items)
+			{
+				if (item.item_type.type == ItemType.Type.GADGET && Gadget.IsPermanent(item.item_type.gadget_type))
+				{
+					if (item.condition.type == Condition.Type.USES)
+					{
+						if (item.condition.uses_left > 0)
+						{
+							this.alPerma.Add(item.id);
+							GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.permaGadget);
+							// Names are numbered in equipped order: "0_pg", "1_pg", ...
+							gameObject.name = num++ + "_pg";
+							Transform transform = gameObject.transform;
+							PermaGadget component = gameObject.GetComponent<PermaGadget>();
+							// Reparenting through transform.parent keeps world scale, which
+							// changes localScale. Restoring it keeps the prefab's own scale under
+							// the grid.
+							Vector3 localScale = transform.localScale;
+							transform.parent = this.gadgetGrid.transform;
+							transform.localScale = localScale;
+							component.SetData(item, this);
+						}
+					}
+				}
+			}
+			this.gadgetGrid.Reposition();
+		}
+	}
+
+	// Token: 0x06003A57 RID: 14935 RVA: 0x0012DE7C File Offset: 0x0012C07C
+	private void Update()
+	{
+		// The sign is set once, on the first Update, not in Start.
+		if (!this.wasSignSet)
+		{
+			UIController.GetInstance().SetSign(null, SignController.State.AT_THE_SPOT, 0);
+			this.wasSignSet = true;
+		}
+		if (this._interface.equipped_items == null)
+		{
+			return;
+		}
+		if (this._interface.inventory == null)
+		{
+			// The bait inventory is requested at most once after Start, because needsLoading is
+			// never set back to true. isLoading blocks overlapping requests.
+			if (this.needsLoading)
+			{
+				this.needsLoading = false;
+				if (!this.isLoading)
+				{
+					this.isLoading = true;
+					this._interface.Inventory(this._config.CurrentSpot, ItemType.Type.BAIT, delegate(Item[] inv)
+					{
+						this.isLoading = false;
+					});
+				}
+			}
+			return;
+		}
+		int num = 0;
+		bool flag = true;
+		for (int i = 0; i < this._interface.equipped_items.Length; i++)
+		{
+			Item item = this._interface.equipped_items[i];
+			if (item.item_type.type == ItemType.Type.GADGET)
+			{
+				if (Gadget.IsPermanent(item.item_type.gadget_type))
+				{
+					// Counts permanent gadgets still in use. flag goes false as soon as one of
+					// them is missing from alPerma.
+					if (item.condition.type != Condition.Type.USES || item.condition.uses_left != 0)
+					{
+						num++;
+						flag = false;
+						for (int j = 0; j < this.alPerma.Count; j++)
+						{
+							if (this.alPerma[j] == item.id)
+							{
+								flag = true;
+								break;
+							}
+						}
+						if (!flag)
+						{
+							break;
+						}
+					}
+				}
+			}
+		}
+		bool flag2 = false;
+		foreach (Item item2 in this._interface.equipped_items)
+		{
+			// Catches a listed gadget whose uses have reached 0 so the grid drops it.
+			if (item2.item_type.type == ItemType.Type.GADGET && item2.condition.type == Condition.Type.USES && item2.condition.uses_left == 0 && this.alPerma.IndexOf(item2.id) != -1)
+			{
+				flag2 = true;
+				break;
+			}
+		}
+		// The grid is rebuilt on a run-out, a new gadget or a count mismatch; otherwise it is left
+		// alone.
+		if (flag2 || !flag || num != this.alPerma.Count)
+		{
+			this.SetPermaGadgets();
+		}
+		if (this.showRepair)
+		{
+			Vector3 vector = Input.mousePosition;
+			this.repairCursor.cachedTransform.localPosition = new Vector3(vector.x + 10f, vector.y + 20f, this.repairCursor.cachedTransform.localPosition.z);
+		}
+		else
+		{
+			this.repairCursor.cachedGameObject.SetActive(false);
+		}
+	}
+
+	// Token: 0x06003A58 RID: 14936 RVA: 0x0012E0EA File Offset: 0x0012C2EA
+	private void OnShowRepair(bool b, GameObject _gameObject)
+	{
+		this.repairCursor.cachedGameObject.SetActive(false);
+		this.showRepair = false;
+	}
+
+	// Token: 0x04003816 RID: 14358
+	private bool isFullyVisible = true;
+
+	// Token: 0x04003817 RID: 14359
+	public UISprite repairCursor;
+
+	// Token: 0x04003818 RID: 14360
+	private bool needsLoading;
+
+	// Token: 0x04003819 RID: 14361
+	private bool isLoading;
+
+	// Token: 0x0400381A RID: 14362
+	public GameObject permaGadget;
+
+	// Token: 0x0400381B RID: 14363
+	public UIGrid gadgetGrid;
+
+	// Token: 0x0400381C RID: 14364
+	private bool showRepair;
+
+	// Token: 0x0400381D RID: 14365
+	public ItemSlot[] itemSlots;
+
+	// Token: 0x0400381E RID: 14366
+	private List<int> alPerma;
+
+	// Token: 0x0400381F RID: 14367
+	private bool isVisible;
+
+	// Token: 0x04003820 RID: 14368
+	private bool wasSignSet;
+
+	// Token: 0x04003821 RID: 14369
+	private GameController.State lastState;
+}

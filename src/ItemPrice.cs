@@ -1,0 +1,129 @@
+using System;
+using UnityEngine;
+
+// Token: 0x020006FA RID: 1786
+public class ItemPrice : MonoBehaviour
+{
+	// Token: 0x06003A5C RID: 14940 RVA: 0x0012E123 File Offset: 0x0012C323
+	private void Awake()
+	{
+		if (this.discountNew != null)
+		{
+			// Base width for the discounted label. It is doubled when no old price is shown.
+			this.wi = this.discountNew.width;
+		}
+	}
+
+	// Token: 0x06003A5D RID: 14941 RVA: 0x0012E14C File Offset: 0x0012C34C
+	public void SetData(Offer offer)
+	{
+		bool flag = false;
+		ConfigController instance = MonoSingleton<ConfigController>.GetInstance();
+		// GOLD shows the cash icon and HARDCURRENCY the goldfish icon. Any other type is treated
+		// as a localized real-money string.
+		if (offer.pricing.prices[0].type == Amount.Type.GOLD)
+		{
+			this.iconGoldfish.gameObject.SetActive(false);
+			this.iconCash.gameObject.SetActive(true);
+		}
+		else if (offer.pricing.prices[0].type == Amount.Type.HARDCURRENCY)
+		{
+			this.iconGoldfish.gameObject.SetActive(true);
+			this.iconCash.gameObject.SetActive(false);
+		}
+		else
+		{
+			flag = true;
+		}
+		if (flag)
+		{
+			// With base_pricing present, the new price goes in discountNew and the old price in
+			// discountOld. The discount branch assumes those labels exist, unlike the branch
+			// below.
+			if (offer.base_pricing != null)
+			{
+				this.label.cachedGameObject.SetActive(false);
+				this.discountNew.text = offer.pricing.prices[0].localized;
+				this.discountNew.cachedGameObject.SetActive(true);
+				bool flag2 = this.CheckStrikeThroughCurrency(offer.pricing.prices[0]);
+				// IDR prices hide the old price and strike, and the new price takes 2 * wi. Other
+				// currencies keep 1 * wi beside the struck-out old price.
+				this.discountNew.width = ((!flag2) ? 2 : 1) * this.wi;
+				this.discountOld.text = offer.base_pricing.prices[0].localized;
+				this.discountOld.cachedGameObject.SetActive(flag2);
+				this.strike.cachedGameObject.SetActive(flag2);
+			}
+			else
+			{
+				this.label.text = offer.pricing.prices[0].localized;
+				this.label.cachedGameObject.SetActive(true);
+				// These labels are optional on some price widgets, hence the checks.
+				if (this.discountNew != null)
+				{
+					this.discountNew.cachedGameObject.SetActive(false);
+				}
+				if (this.discountOld != null)
+				{
+					this.discountOld.cachedGameObject.SetActive(false);
+				}
+				if (this.strike != null)
+				{
+					this.strike.cachedGameObject.SetActive(false);
+				}
+			}
+		}
+		else
+		{
+			// Grouped by the config culture, e.g. 12500 reads "12,500" in an English culture.
+			this.label.text = offer.pricing.prices[0].quantity.ToString("N0", instance.cultureInfo);
+		}
+	}
+
+	// Token: 0x06003A5E RID: 14942 RVA: 0x0012E3D8 File Offset: 0x0012C5D8
+	private bool CheckStrikeThroughCurrency(Amount a)
+	{
+		return !(a.currency == "IDR");
+	}
+
+	// Token: 0x06003A5F RID: 14943 RVA: 0x0012E3F0 File Offset: 0x0012C5F0
+	private string GetOldText(Offer o)
+	{
+		float num = float.Parse(o.pricing.marker.Substring(o.pricing.marker.IndexOf("|") + 1));
+		string localized = o.pricing.prices[0].localized;
+		string text = localized.Replace(".", string.Empty).Replace(",", string.Empty).Replace("0", string.Empty).Replace("1", string.Empty).Replace("2", string.Empty)
+			.Replace("3", string.Empty)
+			.Replace("4", string.Empty);
+		string text2 = text.Replace("5", string.Empty).Replace("6", string.Empty).Replace("7", string.Empty).Replace("8", string.Empty).Replace("9", string.Empty);
+		string text3 = localized.Replace(".", string.Empty).Replace(",", string.Empty).Replace(text2, string.Empty).Replace(" ", string.Empty)
+			.Trim();
+		float num2 = 0f;
+		float.TryParse(text3, out num2);
+		float num3 = Mathf.Ceil(num2 / num) / 100f;
+		if (localized.IndexOf(text2) != 0)
+		{
+			return num3.ToString("F2", MonoSingleton<ConfigController>.GetInstance().cultureInfo) + text2;
+		}
+		return text2 + num3.ToString("F2", MonoSingleton<ConfigController>.GetInstance().cultureInfo);
+	}
+
+	// Token: 0x04003822 RID: 14370
+	public UISprite iconCash;
+
+	// Token: 0x04003823 RID: 14371
+	public UISprite iconGoldfish;
+
+	// Token: 0x04003824 RID: 14372
+	public UILabel label;
+
+	// Token: 0x04003825 RID: 14373
+	public UILabel discountNew;
+
+	// Token: 0x04003826 RID: 14374
+	public UILabel discountOld;
+
+	// Token: 0x04003827 RID: 14375
+	public UISprite strike;
+
+	// Token: 0x04003828 RID: 14376
+	private int wi;
+}

@@ -1,0 +1,755 @@
+using System;
+using TheFishingClub.Analytics;
+using UnityEngine;
+
+// Token: 0x020006FB RID: 1787
+public class ItemSlot : UIComponent
+{
+	// Token: 0x17000C85 RID: 3205
+	// (get) Token: 0x06003A61 RID: 14945 RVA: 0x0012E77C File Offset: 0x0012C97C
+	// (set) Token: 0x06003A62 RID: 14946 RVA: 0x0012E784 File Offset: 0x0012C984
+	public delOnShowRepair repairListener { get; set; }
+
+	// Token: 0x06003A63 RID: 14947 RVA: 0x0012E7A9 File Offset: 0x0012C9A9
+	public void SetParent(ItemPanel _p)
+	{
+		// Required before Update runs the "+N" animation, which calls _parent.IsFullyVisible.
+		// Without a parent the slot is never clickable.
+		this._parent = _p;
+	}
+
+	// Token: 0x06003A64 RID: 14948 RVA: 0x0012E7B2 File Offset: 0x0012C9B2
+	private void Awake()
+	{
+		this.ui = UIController.GetInstance();
+		if (this.delta != null)
+		{
+			// The "+N" label starts hidden. Its starting position is the base the rise animation
+			// is measured from.
+			this.delta.alpha = 0f;
+			this.deltaPos = this.delta.transform.localPosition;
+		}
+	}
+
+	// Token: 0x06003A65 RID: 14949 RVA: 0x0012E7F0 File Offset: 0x0012C9F0
+	private void Start()
+	{
+		base.Start();
+		this.click = base.GetComponent<ButtonClick>();
+		this.conditionBar.SetVisible(false);
+		this.pieces.SetActive(false);
+		this.itemName = null;
+		this.item.mainTexture = null;
+		this.SetWatermark(true);
+		this.spinner.Hide();
+		this._collider = base.GetComponent<Collider>();
+		this.widget = base.GetComponent<UIWidget>();
+	}
+
+	// Token: 0x06003A66 RID: 14950 RVA: 0x0012E864 File Offset: 0x0012CA64
+	private void SetWatermark(bool activate)
+	{
+		// Every watermark is hidden first, so at most the one for itemType is shown. clickHere
+		// follows activate.
+		this.watermark_rod.cachedGameObject.SetActive(false);
+		this.watermark_line.cachedGameObject.SetActive(false);
+		this.watermark_hook.cachedGameObject.SetActive(false);
+		this.watermark_bait.cachedGameObject.SetActive(false);
+		this.watermark_gadget.cachedGameObject.SetActive(false);
+		if (activate)
+		{
+			switch (this.itemType)
+			{
+			case ItemType.Type.LINE:
+				this.watermark_line.cachedGameObject.SetActive(true);
+				break;
+			case ItemType.Type.GADGET:
+				this.watermark_gadget.cachedGameObject.SetActive(true);
+				break;
+			case ItemType.Type.BAIT:
+				this.watermark_bait.cachedGameObject.SetActive(true);
+				break;
+			case ItemType.Type.ROD:
+				this.watermark_rod.cachedGameObject.SetActive(true);
+				break;
+			case ItemType.Type.HOOK:
+				this.watermark_hook.cachedGameObject.SetActive(true);
+				break;
+			}
+		}
+		this.clickHere.cachedGameObject.SetActive(activate);
+	}
+
+	// Token: 0x06003A67 RID: 14951 RVA: 0x0012E94F File Offset: 0x0012CB4F
+	private void OnEnable()
+	{
+		// -1 means an empty slot. currentItemId starts at -2, so enabling before the first Update
+		// shows no watermark.
+		this.SetWatermark(this.currentItemId == -1);
+		this.spinner.Hide();
+	}
+
+	// Token: 0x06003A68 RID: 14952 RVA: 0x0012E970 File Offset: 0x0012CB70
+	private void Update()
+	{
+		if (this.item.mainTexture != null && this.tFlash > 0f && !UIController.GetInstance().IsModalViewVisible())
+		{
+			this.tFlash = Mathf.Max(0f, this.tFlash - Time.deltaTime);
+			// 10.471975 is 10*pi/3, a 0.6 s period. Over FLASH_TIME (3 s) the item blinks 5 times
+			// and ends at alpha 1 (cos 10*pi = 1). The flash pauses while a modal view is open.
+			this.item.alpha = (Mathf.Cos(10.471975f * this.tFlash) + 1f) * 0.5f;
+		}
+		else if (this.tFlash == 0f)
+		{
+			this.item.alpha = 1f;
+		}
+		GameController instance = GameController.GetInstance();
+		this.tBlink += Time.deltaTime;
+		if (this.currentItem == null)
+		{
+			// The second gadget slot (itemIndex 1) is hidden while empty and no non-permanent
+			// gadget is equipped. equippedGadgets is from the previous frame's count.
+			this.widget.alpha = ((this.itemType != ItemType.Type.GADGET || this.itemIndex != 1 || this.currentItem != null || this.equippedGadgets != 0) ? 1f : 0f);
+			if (this.itemType != ItemType.Type.GADGET)
+			{
+				// sin over each second yields 0..1, so alpha pulses between 0.5 and 1 once per
+				// second.
+				this.clickHere.alpha = (Mathf.Sin(Mathf.Repeat(this.tBlink, 1f) * 3.1415927f) + 1f) / 2f;
+				this.clickHere.cachedGameObject.SetActive(true);
+			}
+			else
+			{
+				// Empty gadget slots only show in Targeting or EquipmentMissing. clickHere shows
+				// only when the slot is fully opaque.
+				this.widget.alpha = ((instance.state == GameController.State.Targeting || instance.state == GameController.State.EquipmentMissing) ? this.widget.alpha : 0f);
+				this.clickHere.cachedGameObject.SetActive(this.widget.alpha == 1f);
+			}
+		}
+		else if (this.currentItem != null && this.itemType == ItemType.Type.GADGET)
+		{
+			this.widget.alpha = 1f;
+		}
+		// Clicks are blocked under a modal view and on the hidden second gadget slot.
+		this._collider.enabled = !UIController.GetInstance().IsModalViewVisible() && (!(this.itemType == ItemType.Type.GADGET) || this.itemIndex != 1 || this.currentItem != null || this.equippedGadgets != 0);
+		if (this.tDelta > 0f && !this.ui.IsModalViewVisible() && this._parent.IsFullyVisible())
+		{
+			this.tDelta = Mathf.Max(0f, this.tDelta - Time.deltaTime);
+			// Over 2 s the label rises 40 px. It stays opaque for the first second, then fades. At
+			// tDelta 0.5: +30 px, alpha 0.5.
+			this.delta.cachedTransform.localPosition = new Vector3(this.deltaPos.x, this.deltaPos.y + 40f * (1f - this.tDelta / 2f), 0f);
+			if (this.tDelta < 1f)
+			{
+				this.delta.alpha = this.tDelta / 1f;
+			}
+			else
+			{
+				this.delta.alpha = 1f;
+			}
+		}
+		if (this._interface.equipped_items != null)
+		{
+			int num = -1;
+			int num2 = 0;
+			string text = null;
+			Item item = null;
+			bool flag = false;
+			for (int i = 0; i < this._interface.equipped_items.Length; i++)
+			{
+				Item item2 = this._interface.equipped_items[i];
+				// The slot shows the itemIndex-th equipped item of its type. Permanent gadgets are
+				// skipped because ItemPanel lists them in its grid.
+				if (item2.item_type.type == this.itemType && (item2.item_type.type != ItemType.Type.GADGET || !Gadget.IsPermanent(item2.item_type.gadget_type)))
+				{
+					if (num2 == this.itemIndex)
+					{
+						if ((this.currentItem != null && this.currentItem.id != item2.id) || this.currentItem == null)
+						{
+							flag = true;
+						}
+						item = item2;
+						num = item2.id;
+						text = item2.item_type.name;
+						break;
+					}
+					num2++;
+				}
+			}
+			// Only non-permanent gadgets count. The count decides whether the second gadget slot
+			// appears.
+			this.equippedGadgets = 0;
+			for (int j = 0; j < this._interface.equipped_items.Length; j++)
+			{
+				Item item3 = this._interface.equipped_items[j];
+				if (item3.item_type.type == ItemType.Type.GADGET && !Gadget.IsPermanent(item3.item_type.gadget_type))
+				{
+					this.equippedGadgets++;
+				}
+			}
+			if (num == -1 && this.currentItem != null)
+			{
+				this.spinner.Hide();
+				this.currentItem = null;
+				this.itemName = null;
+				this.item.mainTexture = null;
+				this.pieces.SetActive(false);
+				this.conditionBar.SetVisible(false);
+			}
+			else if (num != -1)
+			{
+				// Everything below compares against currentItem, which still holds the previous
+				// frame's item until the end of this block.
+				if (this.currentItem != item)
+				{
+					if (item != null)
+					{
+						this.LoadImage(item.item_type.image_url);
+					}
+					else
+					{
+						this.item.mainTexture = null;
+					}
+				}
+				this.itemName = text;
+				if (item.condition.type == Condition.Type.DURABILITY)
+				{
+					this.pieces.SetActive(false);
+					this.conditionBar.SetVisible(true);
+					if (this.currentItem != item)
+					{
+						// Resetting on a new item keeps the previous item's durability from
+						// triggering an extra SetCondition.
+						this.lastDurability = item.condition.durability_left;
+					}
+					if (item != this.currentItem || (this.currentItem != null && this.lastDurability != this.currentItem.condition.durability_left))
+					{
+						this.SetCondition(item);
+						this.lastDurability = item.condition.durability_left;
+					}
+				}
+				else
+				{
+					this.conditionBar.SetVisible(false);
+					if (item.condition.type != Condition.Type.INVALID)
+					{
+						this.pieces.SetActive(true);
+						if (item.condition.type == Condition.Type.USES)
+						{
+							if (item != this.currentItem || (this.currentItem != null && this.currentItem.condition.uses_left != item.condition.uses_left))
+							{
+								this.pieces.SetText(item.condition.uses_left.ToString("N0", MonoSingleton<ConfigController>.GetInstance().cultureInfo));
+							}
+						}
+						else if (item.condition.type == Condition.Type.DURATION)
+						{
+							this.secondsLeft = item.condition.duration_left.totalTimeSeconds;
+							if (this.secondsLeft > 60f)
+							{
+								// Above a minute, hours and minutes are shown: 5400 s gives 90
+								// min, read "01:30".
+								int num3 = Mathf.FloorToInt(this.secondsLeft / 60f);
+								int num4 = Mathf.FloorToInt((float)num3 / 60f);
+								this.pieces.SetText(num4.ToString("D2") + ":" + (num3 % 60).ToString("D2") + Localization.Get("abbrHour"));
+							}
+							else
+							{
+								this.pieces.SetText(((int)this.secondsLeft).ToString("N0") + Localization.Get("abbrSecond"));
+								if (this.secondsLeft < 10f)
+								{
+									// Under 10 s the label blinks every half second: 9.7 s gives
+									// 19, shown; 9.3 s gives 18, hidden.
+									if (Mathf.FloorToInt(this.secondsLeft / 0.5f) % 2 == 0)
+									{
+										this.pieces.SetActive(false);
+									}
+								}
+							}
+						}
+					}
+					else
+					{
+						this.pieces.SetActive(false);
+					}
+				}
+			}
+			// A rise in uses_left on the same item type shows "+N" for 2 s. Example: 5 to 8 shows
+			// "+3". A slot that was empty has lastUses -1 and shows nothing.
+			if (this.currentItem != null && this.lastItemId == this.currentItem.item_type_id && this.currentItem.condition.type == Condition.Type.USES && this.currentItem.condition.uses_left > this.lastUses && this.delta != null)
+			{
+				this.tDelta = 2f;
+				int num5 = this.currentItem.condition.uses_left - this.lastUses;
+				this.delta.text = "+" + num5.ToString("N0", MonoSingleton<ConfigController>.GetInstance().cultureInfo);
+				this.delta.alpha = 0f;
+			}
+			if (this.currentItem != null)
+			{
+				this.lastUses = this.currentItem.condition.uses_left;
+				this.lastItemId = this.currentItem.item_type_id;
+			}
+			else
+			{
+				// -1 here keeps the next item's first frame from counting as a uses increase.
+				this.lastUses = -1;
+				this.lastItemId = -1;
+			}
+			this.currentItemId = num;
+			if (this.currentItemId != this.lastItemId)
+			{
+				this.SetWatermark(this.currentItemId == -1);
+				if (this.currentItemId != -1)
+				{
+					// Any change to a filled slot restarts the 3 s flash (FLASH_TIME).
+					this.tFlash = 3f;
+				}
+			}
+			if (item != null && item != this.currentItem)
+			{
+				if (item.condition.type == Condition.Type.DURABILITY)
+				{
+					this.SetCondition(item);
+				}
+				else if (item.condition.type == Condition.Type.USES)
+				{
+					this.pieces.SetText(item.condition.uses_left.ToString("N0", MonoSingleton<ConfigController>.GetInstance().cultureInfo));
+				}
+			}
+			// currentItem must only change after all the comparisons above.
+			this.currentItem = item;
+			this.UpdateColor(item);
+			this.SetClickable();
+		}
+	}
+
+	// Token: 0x06003A69 RID: 14953 RVA: 0x0012F417 File Offset: 0x0012D617
+	private void LoadImage(string url)
+	{
+		// The old texture is cleared and the spinner runs until OnImageLoaded.
+		this.item.mainTexture = null;
+		this.spinner.Show();
+		ImageProxy.GetImage(url, new delOnImageLoaded(this.OnImageLoaded));
+	}
+
+	// Token: 0x06003A6A RID: 14954 RVA: 0x0012F444 File Offset: 0x0012D644
+	private void OnImageLoaded(Texture t, string url)
+	{
+		t.filterMode = FilterMode.Trilinear;
+		this.item.mainTexture = t;
+		this.spinner.Hide();
+	}
+
+	// Token: 0x06003A6B RID: 14955 RVA: 0x0012F464 File Offset: 0x0012D664
+	public void SetCondition(Item item)
+	{
+		this._condition = item.condition.durability_left;
+		this.conditionBar.SetValue(this._condition);
+	}
+
+	// Token: 0x06003A6C RID: 14956 RVA: 0x0012F488 File Offset: 0x0012D688
+	private void UpdateColor(Item _item)
+	{
+		// Outside an active view the slot is drawn plain white at the shared 0.33 alpha.
+		if (!this.ui.isViewActive)
+		{
+			this.background.color = Color.white;
+			this.background.alpha = this.alpha;
+			return;
+		}
+		if (_item != null)
+		{
+			Color color = this.equippedColor;
+			// Only lines and rods are tinted by wear. A worn clickable item gets repairColor if
+			// CanUse allows, otherwise clickHereColor.
+			if (_item.item_type.type == ItemType.Type.LINE || _item.item_type.type == ItemType.Type.ROD)
+			{
+				if (!this.isHover)
+				{
+					if (_item.condition.durability_left < 1f && this.isClickable)
+					{
+						if (_item.condition.CanUse())
+						{
+							color = this.repairColor;
+						}
+						else
+						{
+							color = this.clickHereColor;
+						}
+					}
+					else
+					{
+						color = this.equippedColor;
+					}
+				}
+				else
+				{
+					// On hover, only worn items take hoverColor.
+					color = ((_item.condition.durability_left >= 1f) ? this.equippedColor : this.hoverColor);
+				}
+			}
+			this.background.color = color;
+		}
+		else if (this.itemType == ItemType.Type.GADGET)
+		{
+			this.background.color = Color.white;
+		}
+		else
+		{
+			this.background.color = this.clickHereColor;
+		}
+		if (this.isClickable)
+		{
+			// A clickable gadget takes activateColor and shows its key, overriding the tint above.
+			if (_item != null && _item.item_type.type == ItemType.Type.GADGET)
+			{
+				this.background.color = this.activateColor;
+				if (this.key != null)
+				{
+					this.key.cachedGameObject.SetActive(true);
+				}
+			}
+			else if (this.key != null)
+			{
+				this.key.cachedGameObject.SetActive(false);
+			}
+		}
+		else if (this.key != null)
+		{
+			this.key.cachedGameObject.SetActive(false);
+		}
+		this.background.alpha = this.alpha;
+	}
+
+	// Token: 0x06003A6D RID: 14957 RVA: 0x0012F660 File Offset: 0x0012D860
+	private void OpenShopInventory()
+	{
+		int num = 0;
+		if (this.itemType == ItemType.Type.LINE)
+		{
+			num = 1;
+		}
+		else if (this.itemType == ItemType.Type.HOOK)
+		{
+			num = 2;
+		}
+		else if (this.itemType == ItemType.Type.BAIT)
+		{
+			num = 3;
+		}
+		else if (this.itemType == ItemType.Type.GADGET)
+		{
+			num = 4;
+		}
+		UIController.GetInstance().ShowModal("SHOP_INVENTORY", new int[] { 0, num });
+	}
+
+	// Token: 0x06003A6E RID: 14958 RVA: 0x0012F6B8 File Offset: 0x0012D8B8
+	private void OnClick()
+	{
+		if (this._interface == null)
+		{
+			this._interface = FishingClubInterface.GetInstance();
+		}
+		// A filled slot that is not clickable ignores clicks. Empty slots still open the shop.
+		if (!this.isClickable && this.currentItem != null)
+		{
+			return;
+		}
+		if (this.currentItem == null)
+		{
+			if (this.itemType != ItemType.Type.GADGET)
+			{
+				this.OpenShopInventory();
+			}
+			else if (ItemSlot.CanOpenShop())
+			{
+				this.OpenShopInventory();
+			}
+		}
+		else if (this.currentItem.item_type.type == ItemType.Type.GADGET)
+		{
+			this.currentItem.Use();
+			// The event name carries the item type id, e.g. "Use:Gadget:12".
+			Analytics.CustomEvent(string.Format("Use:Gadget:{0:d}", this.currentItem.item_type_id), null);
+		}
+		else
+		{
+			this.OpenShopInventory();
+		}
+	}
+
+	// Token: 0x06003A6F RID: 14959 RVA: 0x0012F76C File Offset: 0x0012D96C
+	private bool CheckEquipped(Item it)
+	{
+		foreach (Item item in this._interface.equipped_items)
+		{
+			if (item.id == it.id)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	// Token: 0x06003A70 RID: 14960 RVA: 0x0012F7B0 File Offset: 0x0012D9B0
+	private void SwitchInventory()
+	{
+		int num = -1;
+		int num2 = -1;
+		for (int i = 0; i < this._interface.inventory.Length; i++)
+		{
+			if (this._interface.inventory[i].id == this.currentItem.id)
+			{
+				num = i;
+				break;
+			}
+		}
+		if (num != -1)
+		{
+			for (int j = 0; j < this._interface.equipped_items.Length; j++)
+			{
+				if (this._interface.equipped_items[j].id == this.currentItem.id)
+				{
+					num2 = j;
+					break;
+				}
+			}
+			for (int k = 0; k < this._interface.inventory.Length - 1; k++)
+			{
+				num++;
+				Item item = this._interface.inventory[num % this._interface.inventory.Length];
+				if (item.id != this.currentItem.id && item.item_type.type == this.currentItem.item_type.type && item.can_equip && !this.CheckEquipped(item))
+				{
+					ArrayList arrayList = new ArrayList();
+					foreach (Item item2 in this._interface.equipped_items)
+					{
+						arrayList.Add(item2);
+					}
+					Item item3 = (Item)arrayList[num2];
+					arrayList[num2] = item;
+					this._interface.Equip(MonoSingleton<ConfigController>.GetInstance().CurrentSpot, arrayList, delegate(Item[] items)
+					{
+						base.StartCoroutine(GameController.GetInstance().EquipItem(item));
+					});
+					break;
+				}
+			}
+		}
+	}
+
+	// Token: 0x06003A71 RID: 14961 RVA: 0x0012F970 File Offset: 0x0012DB70
+	private void OnHover(bool b)
+	{
+		// Non-clickable slots keep isHover false, which SetClickable also enforces.
+		if (!this.isClickable)
+		{
+			return;
+		}
+		this.isHover = b;
+		if (this.CheckRepair(this.currentItem))
+		{
+			// repairListener is set by ItemPanel.Start and is only called for items CheckRepair
+			// accepts.
+			this.repairListener(b, base.gameObject);
+		}
+	}
+
+	// Token: 0x06003A72 RID: 14962 RVA: 0x0012F99C File Offset: 0x0012DB9C
+	private bool CheckRepair(Item item)
+	{
+		// Repair needs a durability item below 1 whose type is repairable and that has a repair
+		// price.
+		return item != null && item.condition.type == Condition.Type.DURABILITY && item.condition.durability_left < 1f && item.item_type.repairable && item.repair_price != null;
+	}
+
+	// Token: 0x06003A73 RID: 14963 RVA: 0x0012F9F8 File Offset: 0x0012DBF8
+	protected override string GetTooltipText()
+	{
+		// Priority: repair price, then name and description, then the buy hint. Otherwise the
+		// tooltip is empty.
+		string text = string.Empty;
+		if (this.CheckRepair(this.currentItem) && this.isClickable)
+		{
+			// Only the first repair price is shown, as a grouped number.
+			text = Localization.Get("clickToRepair_colon") + this.currentItem.repair_price.prices[0].quantity.ToString("N0", MonoSingleton<ConfigController>.GetInstance().cultureInfo) + " " + Localization.Get("cash");
+		}
+		else if (this.currentItem != null)
+		{
+			text = this.itemName + " - " + this.currentItem.item_type.description;
+		}
+		else if (ItemSlot.CanOpenShop())
+		{
+			text = Localization.Get("clickToEquipOrBuy");
+		}
+		// A literal backslash-n in the text becomes a real line break.
+		return MonoSingleton<ConfigController>.GetInstance().FormatDescription(text.Replace("\\n", "\n"));
+	}
+
+	// Token: 0x06003A74 RID: 14964 RVA: 0x0012FB08 File Offset: 0x0012DD08
+	public static bool CanOpenShop()
+	{
+		GameController.State state = GameController.GetInstance().state;
+		return state == GameController.State.EquipmentMissing || state == GameController.State.Targeting || state == GameController.State.BoatTargeting;
+	}
+
+	// Token: 0x06003A75 RID: 14965 RVA: 0x0012FB3C File Offset: 0x0012DD3C
+	private void SetClickable()
+	{
+		bool flag = false;
+		if (GameController.GetInstance() == null)
+		{
+			return;
+		}
+		// Non-gadget slots are clickable only when the shop may open. Gadget slots need a usable
+		// type whose item CanUse.
+		if (this.itemType != ItemType.Type.GADGET)
+		{
+			if (ItemSlot.CanOpenShop())
+			{
+				flag = true;
+			}
+		}
+		else
+		{
+			flag = this.currentItem != null && Gadget.IsUsable(this.currentItem.item_type.gadget_type) && this.currentItem.CanUse();
+		}
+		if (!flag)
+		{
+			// Losing clickability drops any hover state so the tint resets.
+			this.isHover = false;
+		}
+		// The parent's blockDuringRepair and an inactive view override everything above.
+		this.isClickable = flag && this._parent != null && !this._parent.blockDuringRepair && this.ui.isViewActive;
+		this.click.isEnabled = this.isClickable;
+	}
+
+	// Token: 0x04003835 RID: 14389
+	private const float FLASH_TIME = 3f;
+
+	// Token: 0x04003836 RID: 14390
+	public ItemType.Type itemType;
+
+	// Token: 0x04003837 RID: 14391
+	public int itemIndex;
+
+	// Token: 0x04003838 RID: 14392
+	public ConditionBar conditionBar;
+
+	// Token: 0x04003839 RID: 14393
+	public BackgroundLabel pieces;
+
+	// Token: 0x0400383A RID: 14394
+	private float tDelta;
+
+	// Token: 0x0400383B RID: 14395
+	[SerializeField]
+	private UILabel delta;
+
+	// Token: 0x0400383C RID: 14396
+	private Vector3 deltaPos;
+
+	// Token: 0x0400383D RID: 14397
+	private string itemName;
+
+	// Token: 0x0400383E RID: 14398
+	private Item currentItem;
+
+	// Token: 0x0400383F RID: 14399
+	private float secondsLeft;
+
+	// Token: 0x04003840 RID: 14400
+	public UISprite background;
+
+	// Token: 0x04003841 RID: 14401
+	public UITexture item;
+
+	// Token: 0x04003842 RID: 14402
+	public Spinner spinner;
+
+	// Token: 0x04003843 RID: 14403
+	public UISprite watermark_rod;
+
+	// Token: 0x04003844 RID: 14404
+	public UISprite watermark_line;
+
+	// Token: 0x04003845 RID: 14405
+	public UISprite watermark_hook;
+
+	// Token: 0x04003846 RID: 14406
+	public UISprite watermark_bait;
+
+	// Token: 0x04003847 RID: 14407
+	public UISprite watermark_gadget;
+
+	// Token: 0x04003848 RID: 14408
+	public UISprite key;
+
+	// Token: 0x04003849 RID: 14409
+	public UILabel clickHere;
+
+	// Token: 0x0400384A RID: 14410
+	private bool isClickable;
+
+	// Token: 0x0400384B RID: 14411
+	private UIWidget widget;
+
+	// Token: 0x0400384C RID: 14412
+	private Color lastColor;
+
+	// Token: 0x0400384D RID: 14413
+	private float alpha = 0.33f;
+
+	// Token: 0x0400384E RID: 14414
+	private bool isHover;
+
+	// Token: 0x0400384F RID: 14415
+	private Collider _collider;
+
+	// Token: 0x04003850 RID: 14416
+	private ButtonClick click;
+
+	// Token: 0x04003851 RID: 14417
+	private float tBlink;
+
+	// Token: 0x04003852 RID: 14418
+	private float tFlash;
+
+	// Token: 0x04003853 RID: 14419
+	private ItemPanel _parent;
+
+	// Token: 0x04003854 RID: 14420
+	private UIController ui;
+
+	// Token: 0x04003855 RID: 14421
+	private Color hoverColor = Color.white;
+
+	// Token: 0x04003856 RID: 14422
+	private Color equippedColor = Color.white;
+
+	// Token: 0x04003857 RID: 14423
+	private Color repairColor = Color.white;
+
+	// Token: 0x04003858 RID: 14424
+	private Color activateColor = new Color(0.70980394f, 0.9607843f, 0.28235295f);
+
+	// Token: 0x04003859 RID: 14425
+	private Color clickHereColor = Color.white;
+
+	// Token: 0x0400385A RID: 14426
+	private int equippedGadgets;
+
+	// Token: 0x0400385B RID: 14427
+	private float _condition = 1f;
+
+	// Token: 0x0400385C RID: 14428
+	private int currentItemId = -2;
+
+	// Token: 0x0400385D RID: 14429
+	private int lastItemId = -1;
+
+	// Token: 0x0400385E RID: 14430
+	private int lastUses = -1;
+
+	// Token: 0x0400385F RID: 14431
+	private float lastDurability = -1f;
+
+	// Token: 0x04003860 RID: 14432
+	private float lastSecondsLeft = -1f;
+}

@@ -1,0 +1,8 @@
+using Common.Helpers;
+using Constants;
+using Systems;
+using UnityEngine;
+/// <summary>
+/// Passing the url back lets a handler match the texture to the load that produced it.
+/// </summary>
+public delegate void delOnImageLoaded(Texture tex, string url);

@@ -1,0 +1,6 @@
+using UnityEngine;
+using Service.Api;
+/// <summary>
+/// Because it is internal, this delegate is usable only within its own assembly.
+/// </summary>
+internal delegate void delSnapshotComplete(Texture2D tex);
