@@ -1,6 +1,3 @@
-using Constants;
-using Service;
-using Service.ModalWindows;
 public delegate void delOnMessageItemProcessed(MessageItem mi, ClubMembership cm, bool accepted);
 /// <summary>
 /// Handlers receive the whole GameError object rather than just a message string.

@@ -1,4 +1,3 @@
-using Loading;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
-using TheFishingClub;
 using UnityEngine;
 
 /// <summary>
@@ -176,8 +175,8 @@ public class FishCaughtController : MonoBehaviour, IModalWindow
                 bycatchDescription.text = Localization.Get("yourReward_colon") + " " + b.amount.quantity.ToString("N0", ConfigController.GetInstance().cultureInfo);
 
 
-                bycatchCurrency.SetType(b.amount.type == Amount.Type.HARDCURRENCY ? CurrencyIndicator.Type.GOLDFISH : CurrencyIndicator.Type.CASH);
-                if (b.amount.type == Amount.Type.HARDCURRENCY || b.amount.type == Amount.Type.CASH)
+                bycatchCurrency.SetType(b.amount.type == Amount.Type.HARDCURRENCY ? CurrencyIndicator.Type.HARD : CurrencyIndicator.Type.SOFT);
+                if (b.amount.type == Amount.Type.HARDCURRENCY || b.amount.type == Amount.Type.SOFTCURRENCY)
                 {
                     TheFishingClub.Analytics.Analytics.ResourceEvent(TheFishingClub.Analytics.ResourceFlowType.Source, b.amount.type == Amount.Type.HARDCURRENCY ? "GOLDFISH" : "CASH", b.amount.quantity, "bycatch", ConfigController.GetInstance().CurrentSpot.id.ToString());
                 }
@@ -641,7 +640,7 @@ public class FishCaughtController : MonoBehaviour, IModalWindow
         if (res == AdController.Result.FINISHED)
         {
             TheFishingClub.Analytics.Analytics.CustomEvent("VideAdWatched", null);
-            if (_interface.video_ad_reward.rewards[0].type == Amount.Type.HARDCURRENCY || _interface.video_ad_reward.rewards[0].type == Amount.Type.CASH)
+            if (_interface.video_ad_reward.rewards[0].type == Amount.Type.HARDCURRENCY || _interface.video_ad_reward.rewards[0].type == Amount.Type.SOFTCURRENCY)
             {
                 TheFishingClub.Analytics.Analytics.ResourceEvent(TheFishingClub.Analytics.ResourceFlowType.Source, _interface.video_ad_reward.rewards[0].type == Amount.Type.HARDCURRENCY ? "GOLDFISH" : "CASH", _interface.video_ad_reward.rewards[0].quantity, "videoad_reward", "");
             }

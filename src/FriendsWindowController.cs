@@ -1,8 +1,3 @@
-using Common;
-using Constants;
-using Velvelor.WidgetHelpers;
-using Service;
-using TFCSocial;
 using UnityEngine;
 /// <summary>
 /// This callback returns a bool; with several subscribers, the caller sees only the last handler's

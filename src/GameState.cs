@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using Constants;
 using Debug = UnityEngine.Debug;
 /// <summary>
 /// There is one delegate per unlock level: spot, location and continent.

@@ -59,7 +59,7 @@ public class GearBrokenController : MonoBehaviour, IModalWindow {
 			// Price and currency come from the first price only. Any type other than hard currency
 			// is shown as SC.
 			priceTag.SetText(offer.pricing.prices[0].quantity.ToString("N0", ConfigController.GetInstance().cultureInfo));
-			currency.SetType(offer.pricing.prices[0].type != Amount.Type.HARDCURRENCY ? CurrencyIndicator.Type.SC : CurrencyIndicator.Type.HC);
+			currency.SetType(offer.pricing.prices[0].type != Amount.Type.HARDCURRENCY ? CurrencyIndicator.Type.SOFT : CurrencyIndicator.Type.HARD);
 			
 			ImageProxy.GetImage(offer.image_url, OnOfferImageLoaded);
 		}

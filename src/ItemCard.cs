@@ -220,7 +220,7 @@ public class ItemCard : UIComponent, IModalSubController
 					if (_offer.id == 3 && 
 					    tc.IsEventActive(TutorialEvent.TEvent.MT_ROD_CATEGORY)
 					    && tc.IsEventActive(TutorialEvent.TEvent.MT_BUY_ROD)
-					    && tut.GetCurrentEvent() == TutorialEvent.TEvent.None
+					    && tut.GetCurrentEvent() == TutorialEvent.TEvent.NONE
 					    && UIController.GetInstance().GetCurrentModalView().name.StartsWith("SHOP_INVENTORY(")
 						&& !UIController.GetInstance().IsMessageBoxVisible()
 						&& tc.IsShopTutActive()
@@ -235,7 +235,7 @@ public class ItemCard : UIComponent, IModalSubController
 					if (_offer.id == 12 && 
 					    tc.IsEventActive(TutorialEvent.TEvent.MT_ROD_CATEGORY)
 					    && tc.IsEventActive(TutorialEvent.TEvent.MT_BUY_LINE)
-					    && tut.GetCurrentEvent() == TutorialEvent.TEvent.None
+					    && tut.GetCurrentEvent() == TutorialEvent.TEvent.NONE
 					    && UIController.GetInstance().GetCurrentModalView().name.StartsWith("SHOP_INVENTORY(")
 						&& !UIController.GetInstance().IsMessageBoxVisible()
 						&& tc.IsShopTutActive()
@@ -255,7 +255,7 @@ public class ItemCard : UIComponent, IModalSubController
             if (_item.item_type.type == ItemType.Type.BAIT && _item.item_type_id == 26 && mode == Mode.INVENTORY)
             {
                 // show the worm tut
-                if (tc.IsEventActive(TutorialEvent.TEvent.MT_BAIT_CATEGORY) && tc.IsEventActive(TutorialEvent.TEvent.MT_EQUIP_WORMS) && tut.GetCurrentEvent() == TutorialEvent.TEvent.None && UIController.GetInstance().GetCurrentModalView().name.StartsWith("SHOP_INVENTORY(") && !equippedBadge.activeSelf)
+                if (tc.IsEventActive(TutorialEvent.TEvent.MT_BAIT_CATEGORY) && tc.IsEventActive(TutorialEvent.TEvent.MT_EQUIP_WORMS) && tut.GetCurrentEvent() == TutorialEvent.TEvent.NONE && UIController.GetInstance().GetCurrentModalView().name.StartsWith("SHOP_INVENTORY(") && !equippedBadge.activeSelf)
                 {
                     tc.ShowEvent(TutorialEvent.TEvent.MT_EQUIP_WORMS);
                     tut.SetFinger(TutorialHand.State.TAP, btnAction.transform.position, 0f, transform);
@@ -616,7 +616,7 @@ public class ItemCard : UIComponent, IModalSubController
         if (it.type != ItemType.Type.BAIT && it.type != ItemType.Type.GADGET && showWeight != false)
         {
 
-            string min_kg = ConfigController.GetInstance().GetLocalWeightKg((float)it.min_fish_weight / 1000f);
+            string min_kg = ConfigController.GetInstance().GetLocalWeightKg((float)it.min_fish_weight / 1000f, 0, true);
             string max_kg = ConfigController.GetInstance().GetLocalWeightKg((float)it.max_fish_weight / 1000f, 0, true);
             if (it.min_fish_weight > 0)
             {

@@ -19,9 +19,9 @@ public class ItemPrice : MonoBehaviour
 	{
 		bool flag = false;
 		ConfigController instance = MonoSingleton<ConfigController>.GetInstance();
-		// GOLD shows the cash icon and HARDCURRENCY the goldfish icon. Any other type is treated
+		// SOFTCURRENCY shows the cash icon and HARDCURRENCY the goldfish icon. Any other type is treated
 		// as a localized real-money string.
-		if (offer.pricing.prices[0].type == Amount.Type.GOLD)
+		if (offer.pricing.prices[0].type == Amount.Type.SOFTCURRENCY)
 		{
 			this.iconGoldfish.gameObject.SetActive(false);
 			this.iconCash.gameObject.SetActive(true);

@@ -1,6 +1,3 @@
-using Common.Helpers;
-using Constants;
-using Systems;
 using UnityEngine;
 /// <summary>
 /// Passing the url back lets a handler match the texture to the load that produced it.

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
 
-public delegate void delOnLocationUnlock(Location location);
-public delegate void delOnSpotUnlock(Spot spot);
-public delegate void delOnContinentUnlock(bool[] location_unlocks, int continent_id);
 
 /// <summary>
 /// Panel showing a location's or spot's name, description, first requirement and progress, with

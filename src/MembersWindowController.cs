@@ -1,8 +1,3 @@
-using Common;
-using Common.Helpers;
-using Velvelor.WidgetHelpers;
-using Service;
-using TFCSocial;
 using UnityEngine;
 /// <summary>
 /// It takes no arguments, so handlers must get member data themselves.

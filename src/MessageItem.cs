@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using TheFishingClub;
-using TheFishingClub.TornevoUtils;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TheFishingClub;
 
 /// <summary>
 /// Lists club membership messages in a scrolling grid inside a modal. Refresh schedules the load

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using TheFishingClub;
-using TheFishingClub.TornevoUtils;
 
 /// <summary>
 /// Modal window. It locks its own buttons and colliders while loading, fades and scales in, and

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TheFishingClub;
 
 /// <summary>
 /// Chat field that opens the native touch keyboard. The field is hidden and unclickable while the

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TheFishingClub;
 
 public class NauticalMapArrow : MonoBehaviour
 {

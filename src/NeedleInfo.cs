@@ -1,5 +1,4 @@
 using System;
-using TheFishingClub;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TheFishingClub;
 
 /// <summary>
 /// Per-needle settings: the side its info card opens on, the map type, and the location id.

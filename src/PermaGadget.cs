@@ -139,7 +139,7 @@ public class PermaGadget : UIComponent
 		{
 			gc = GameController.GetInstance();
 		}
-		if (gadgetType != ItemType.GadgetType.NONE && _interface != null && gc != null)
+		if (gadgetType != ItemType.GadgetType.UNKNOWN && _interface != null && gc != null)
 		{
 			// The item is searched on entering Casting, and again every ReelIn frame while none is
 			// found.

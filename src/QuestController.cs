@@ -518,7 +518,7 @@ public class QuestController : UnityEngine.MonoBehaviour, IModalWindow
                         {
                             TheFishingClub.Analytics.Analytics.ResourceEvent(TheFishingClub.Analytics.ResourceFlowType.Source, "GOLDFISH", quests[index].rewards[i].quantity, "quest_reward", quests[index].quest_id.ToString());
                         }
-                        else if (quests[index].rewards[i].type == Amount.Type.COINS)
+                        else if (quests[index].rewards[i].type == Amount.Type.SOFTCURRENCY)
                         {
                             TheFishingClub.Analytics.Analytics.ResourceEvent(TheFishingClub.Analytics.ResourceFlowType.Source, "CASH", quests[index].rewards[i].quantity, "quest_reward", quests[index].quest_id.ToString());
                         }

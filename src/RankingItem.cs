@@ -1,8 +1,11 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using XPTools;
-using com.tweak.planetofhope;
+
+/// <summary>
+/// The type is passed along with the id so one handler can serve every RankingItem.Type.
+/// </summary>
+public delegate void delOnClickRankItem(RankingItem.Type type, int id);
 
 /// <summary>
 /// One row of a ranking list, filled by either SetData overload: a club row, or a person row that

@@ -1,7 +1,4 @@
-using Constants;
-using Service.ModalWindows;
 using UnityEngine;
-using Util = BestHTTP.JSON.Util;
 public delegate void delOnClickPresident(PlayerInRanking player);
 /// <summary>
 /// Handlers should cover every AdController.Result value, including ones that are not a success.

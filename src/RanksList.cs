@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using XPTools;
-using com.tweak.planetofhope;
 
 /// <summary>
 /// Paged ranking list: ranks currentMinPos+1 to currentMaxPos are loaded, at most 60 rows stay

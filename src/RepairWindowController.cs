@@ -1,5 +1,4 @@
 using UnityEngine;
-using Service.Api;
 /// <summary>
 /// Because it is internal, this delegate is usable only within its own assembly.
 /// </summary>

@@ -487,12 +487,12 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 		//tut events
 		if(mode == Mode.SHOP && tc.IsShopTutActive()) {
 			//first shop
-			if(currentPage == Page.ROD && tc.isRodMissing==false && tc.isLineMissing && tut.GetCurrentEvent() == TutorialEvent.TEvent.NULL && tc.IsEventActive(TutorialEvent.TEvent.MT_CATEGORY_BACK)) {
+			if(currentPage == Page.ROD && tc.isRodMissing==false && tc.isLineMissing && tut.GetCurrentEvent() == TutorialEvent.TEvent.NONE && tc.IsEventActive(TutorialEvent.TEvent.MT_CATEGORY_BACK)) {
 				tc.ShowEvent(TutorialEvent.TEvent.MT_CATEGORY_BACK);
 				tut.SetFinger(TutorialHand.State.TAP, btnBack.transform.position, 45);
 			}
 
-			if(tc.isRodMissing==false && tc.isLineMissing==false && tut.GetCurrentEvent() == TutorialEvent.TEvent.NULL && tc.IsEventActive(TutorialEvent.TEvent.MT_CLOSE_SHOP)) {
+			if(tc.isRodMissing==false && tc.isLineMissing==false && tut.GetCurrentEvent() == TutorialEvent.TEvent.NONE && tc.IsEventActive(TutorialEvent.TEvent.MT_CLOSE_SHOP)) {
 				tc.ShowEvent(TutorialEvent.TEvent.MT_CLOSE_SHOP);
 				tut.SetFinger(TutorialHand.State.TAP, btnClose.transform.position, 315);
 			}
@@ -505,7 +505,7 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 				}
 			}
 			if(baitEquipped) {
-				if(tc.IsEventActive(TutorialEvent.TEvent.MT_CLOSE_INVENTORY) && tut.GetCurrentEvent() == TutorialEvent.TEvent.NULL) {
+				if(tc.IsEventActive(TutorialEvent.TEvent.MT_CLOSE_INVENTORY) && tut.GetCurrentEvent() == TutorialEvent.TEvent.NONE) {
 					tc.ShowEvent(TutorialEvent.TEvent.MT_CLOSE_INVENTORY);
 					tut.SetFinger(TutorialHand.State.TAP, btnClose.transform.position, 315);
 				}

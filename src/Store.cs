@@ -1,7 +1,6 @@
 using UnityEngine.Purchasing;
 using System;
 using System.Collections;
-using Stores;
 using System.Text;
 using System.Security.Cryptography;
 using UnityEngine;

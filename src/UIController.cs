@@ -788,7 +788,7 @@ public class UIController : MonoBehaviour
 		_isViewActive = b;
 	}
 	
-	public IModalWindow ShowModal( string id, int[] param )
+	public IModalWindow ShowModal( string id, params int[] param )
 	{
 		IModalWindow win = null;
 		
@@ -894,7 +894,7 @@ public class UIController : MonoBehaviour
 	/// <summary>
 	/// The pair is pushed only when the controller accepts the new state.
 	/// </summary>
-	public void SetSign( ModalController mc, SignController.State state, int param )
+	public void SetSign( ModalController mc, SignController.State state, int param = 0 )
 	{
 		if(signController.SetState( mc, state, param ))
 		{
@@ -948,7 +948,7 @@ public class UIController : MonoBehaviour
 	}
 
 	//Message Box
-	public void ShowMessageBox(MessageBoxController.Type type, string text, int[] btnIds, MessageBoxController.ButtonType[] buttonTypes, string[] buttonCaptions, GameObject _listener, NGUIText.Alignment ta = NGUIText.Alignment.Left){
+	public void ShowMessageBox(MessageBoxController.Type type, string text, int[] btnIds, MessageBoxController.ButtonType[] buttonTypes, string[] buttonCaptions, GameObject _listener = null, NGUIText.Alignment ta = NGUIText.Alignment.Left){
 		MessageBoxController mc = (MessageBoxController)ShowModal("MESSAGEBOX", new int[1]);
 		mc.Show(type, text, btnIds, buttonTypes, buttonCaptions, _listener, ta);
 		isMessageBoxVisible = true;
