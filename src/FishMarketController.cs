@@ -117,8 +117,8 @@ public class FishMarketController : MonoBehaviour, IModalWindow {
 		if ( !isLoading && !loadContent ) {
 			if ( Input.touchCount > 0 && _mc != null && _mc.isActive ) {
 				if ( !_waitForTouchRelease ) {
-					Touch t = Input.GetTouch(0);
-					touchDistance += t.deltaPosition;
+					Touch touch = Input.GetTouch(0);
+					touchDistance += touch.deltaPosition;
 					// Horizontal drag accumulates across frames and pages once it passes 50.
 					// Deltas of 20, 20 and 15 trigger on the third frame. A leftward drag
 					// (negative x) moves to the next deal.

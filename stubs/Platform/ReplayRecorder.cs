@@ -1,0 +1,35 @@
+// Stand-in for the gameplay-recording plug-in: records no pictures, but keeps whether a recording runs, how long the kept one is, and how often it was shared.
+using System;
+using UnityEngine;
+
+public static class ReplayRecorder
+{
+    static float startedAt;
+
+    public static bool isSupported { get { return true; } }
+    public static bool isRecording { get; private set; }
+    /// Length in seconds of the last recording kept; 0 when none is kept.
+    public static float recordedLength { get; private set; }
+    public static int timesShared { get; private set; }
+
+    public static void StartRecording()
+    {
+        isRecording = true;
+        recordedLength = 0f;
+        startedAt = Time.time;
+    }
+
+    public static void StopRecording(bool keep)
+    {
+        if (!isRecording) return;
+        isRecording = false;
+        recordedLength = keep ? Time.time - startedAt : 0f;
+    }
+
+    /// The share sheet: the kept recording is shared and the sheet closes.
+    public static void ShowSharing(Action onClosed)
+    {
+        if (recordedLength > 0f) timesShared++;
+        onClosed();
+    }
+}
