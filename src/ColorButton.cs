@@ -5,6 +5,7 @@ using System.Reflection;
 /// Coloured caption button beside a UIButton. Its click is reported as OnColorButtonClick(this)
 /// to the nearest window above it that handles it.
 /// </summary>
+[RequireComponent(typeof(UIButton), typeof(BoxCollider))]
 public class ColorButton : MonoBehaviour
 {
 	public enum ColorType

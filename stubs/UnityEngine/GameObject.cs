@@ -107,10 +107,18 @@ namespace UnityEngine
                 foreach (GameObject g in child.gameObject.Tree(includeInactive)) yield return g;
         }
 
+        /// The object itself, whether active or not, then its active children (the search of GetComponent(s)InChildren).
+        IEnumerable<GameObject> SelfAndChildren(bool includeInactive)
+        {
+            yield return this;
+            foreach (Transform child in transform.children.ToArray())
+                foreach (GameObject g in child.gameObject.Tree(includeInactive)) yield return g;
+        }
+
         public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            foreach (GameObject g in Tree(includeInactive))
+            foreach (GameObject g in SelfAndChildren(includeInactive))
             {
                 Component c = g.GetComponent(type);
                 if (c != null) return c;
@@ -120,8 +128,8 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T), false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return Tree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray(); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return Tree(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return SelfAndChildren(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray(); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return SelfAndChildren(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray(); }
 
         public Component GetComponentInParent(Type type)
         {

@@ -54,18 +54,24 @@ namespace UnityEngine
                 else if (ext == ".mat") asset = new Material((Shader)null);
                 else asset = new TextAsset(File.ReadAllText(file));
             }
-            else if (placeholders)
-            {
-                if (typeof(Texture).IsAssignableFrom(type)) asset = new Texture2D(4, 4);
-                else if (type == typeof(AudioClip)) asset = new AudioClip(1f);
-                else if (type == typeof(Material)) asset = new Material((Shader)null);
-                else if (type == typeof(GameObject) || type == typeof(Object)) asset = Scene.BuildAsset(() => new GameObject(Path.GetFileNameWithoutExtension(path)));
-            }
+            else if (placeholders) asset = Placeholder(type, path);
             if (asset != null)
             {
                 if (asset.name == "") asset.name = Path.GetFileNameWithoutExtension(path);
                 loaded[key] = asset;
             }
+            return asset;
+        }
+
+        /// Blank art: a texture, a silent clip with a length, a plain material, an empty object.
+        internal static Object Placeholder(Type type, string path)
+        {
+            Object asset = null;
+            if (typeof(Texture).IsAssignableFrom(type)) asset = new Texture2D(4, 4);
+            else if (type == typeof(AudioClip)) asset = new AudioClip(1f);
+            else if (type == typeof(Material)) asset = new Material((Shader)null);
+            else if (type == typeof(GameObject) || type == typeof(Object)) asset = Scene.BuildAsset(() => new GameObject(Path.GetFileNameWithoutExtension(path)));
+            if (asset != null) asset.name = Path.GetFileNameWithoutExtension(path);
             return asset;
         }
 

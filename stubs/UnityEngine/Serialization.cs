@@ -126,7 +126,8 @@ namespace UnityEngine
         /// Builds an object tree, as a prefab asset, from a JSON definition:
         /// { "name", "active", "layer", "tag", "position", "rotation", "scale",
         ///   "components": { "TypeName": { "field": value } }, "children": [ ... ] }.
-        /// A reference field takes a path below the root ("" for the root) or "res:Name" for another definition.
+        /// A reference field takes a path below the root ("" for the root) or "res:Name" for another definition;
+        /// a material, texture or sound field takes a name and gets a blank one.
         public static GameObject BuildDefinition(string json)
         {
             using (JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
@@ -226,6 +227,8 @@ namespace UnityEngine
         static Object Reference(string path, Type type, GameObject root)
         {
             Object found;
+            if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && !path.StartsWith("res:"))
+                return Resources.Placeholder(type, path); // art: a blank asset of that name
             if (path.StartsWith("res:")) found = Resources.Load(path.Substring(4));
             else
             {

@@ -1,0 +1,88 @@
+// What the game's scene files hold for the code, built in code: the loading scene and each location scene.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Scenes
+{
+    public const string Loading = "Loading";
+
+    /// Registers the loading scene and a scene for each location of the game's world.
+    public static void Register()
+    {
+        SceneManager.RegisterBuilder(Loading, BuildLoading);
+        foreach (int id in World.LocationIds())
+        {
+            int locationId = id;
+            SceneManager.RegisterBuilder("Location_" + id, () => BuildLocation(locationId));
+        }
+    }
+
+    /// Instantiates a definition as a scene object under its own name.
+    static GameObject Spawn(string json)
+    {
+        GameObject prefab = Serialization.BuildDefinition(json.Replace('\'', '"'));
+        GameObject go = (GameObject)Object.Instantiate(prefab);
+        go.name = prefab.name;
+        return go;
+    }
+
+    /// The Loader with its progress bar, error label and message box.
+    public static void BuildLoading()
+    {
+        GameObject loader = Spawn("{'name': 'Loader', 'components': {'Loader': {'msgBox': null}}, 'children': [{'name': 'errorMessage', 'components': {'UILabel': {}}}]}");
+        GameObject box = (GameObject)Object.Instantiate(Resources.Load("Windows/MESSAGEBOX"), loader.transform);
+        box.name = "MESSAGEBOX";
+        box.SetActive(false);
+        loader.GetComponent<Loader>().msgBox = box.GetComponent<MessageBoxController>();
+        loader.GetComponent<Loader>().errorMessage = loader.transform.Find("errorMessage").GetComponent<UILabel>();
+    }
+
+    /// The GameController with its camera and line, a Spot_<id> with its SpotController for each spot
+    /// of the location, the terrain, the tension meter, the line distance, the water and the UILauncher.
+    public static void BuildLocation(int locationId)
+    {
+        Spawn("{'name': 'Terrain', 'components': {'Terrain': {}}, 'position': [0, -5, 0]}");
+        Spawn("{'name': 'Water', 'components': {'UnityStandardAssets.Water.WaterTile': {}, 'ROAM': {}}}");
+        Spawn("{'name': 'GameController', 'components': {'GameController': {'locationId': " + locationId + ", 'playerCamera': 'PlayerCamera', 'demoMovement': 'PlayerCamera', 'lineController': 'Line'}}, 'children': ["
+            + "{'name': 'PlayerCamera', 'tag': 'MainCamera', 'position': [0, 3, -10], 'components': {'Camera': {}, 'CameraController': {}, 'MoveThroughWaypoints': {}, 'GerstnerBob': {}}},"
+            + "{'name': 'Line', 'components': {'LineController': {'stepSize': 0.1}}}]}");
+        foreach (var spot in World.Spots(locationId))
+            Spawn("{'name': 'Spot_" + spot.id + "', 'position': [" + spot.x + ", 0, " + spot.z + "], 'components': {'SpotController': {'isOnBoat': " + (spot.boat ? "true" : "false") + "}}}");
+        Spawn("{'name': 'TensionMeter', 'components': {'TensionMeter': {}}}");
+        Spawn("{'name': 'LineDistance', 'components': {'LineDistance': {}}}");
+        Spawn("{'name': 'UILauncher', 'components': {'UILauncher': {}}}");
+
+    }
+}
+
+/// The world as the scene files lay it out: the locations and the places of their spots, the same
+/// world that the game server's data describes.
+public static class World
+{
+    public struct SpotPlace { public int id; public float x, z; public bool boat; }
+
+    static System.Text.Json.JsonElement Seed()
+    {
+        using (var seed = typeof(GameService.GameServer).Assembly.GetManifestResourceStream("GameServer.seed.json"))
+            return System.Text.Json.JsonDocument.Parse(seed).RootElement.Clone();
+    }
+
+    public static int[] LocationIds()
+    {
+        return Seed().GetProperty("locations").EnumerateArray().Select(l => l.GetProperty("id").GetInt32()).ToArray();
+    }
+
+    public static SpotPlace[] Spots(int locationId)
+    {
+        return Seed().GetProperty("spots").EnumerateArray()
+            .Where(s => s.GetProperty("location_id").GetInt32() == locationId)
+            .Select(s => new SpotPlace
+            {
+                id = s.GetProperty("id").GetInt32(),
+                x = s.TryGetProperty("x", out var x) ? x.GetSingle() : 0f,
+                z = s.TryGetProperty("z", out var z) ? z.GetSingle() : 0f,
+                boat = s.TryGetProperty("hidden", out var h) && h.GetBoolean(),
+            }).ToArray();
+    }
+}
