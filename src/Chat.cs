@@ -13,7 +13,8 @@ public class Chat : MonoBehaviour
 {
 	private static Chat _instance;
 
-	public static bool IsInitialized { get; private set; }
+	/// True once the chat has opened its connection for the signed-in player.
+	public static bool IsInitialized { get { return _instance != null && _instance.connection != null; } }
 
 	public event EventHandler Connected;
 	public event EventHandler Error;
@@ -82,7 +83,6 @@ public class Chat : MonoBehaviour
 		connection = ChatServer.GetInstance().Connect(player.id, name, player.social_id, MonoSingleton<ConfigController>.GetInstance().language);
 		IgnoredPlayers = new List<ChatMessage>();
 		onlineStatus.Clear();
-		IsInitialized = true;
 	}
 
 	private void Dispatch(ChatMessage msg)

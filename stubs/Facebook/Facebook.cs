@@ -41,11 +41,9 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        /// The local user that signs in: this machine's user, with an id derived from the name.
-        public static string LocalUserId
-        {
-            get { return (1000000000L + (Math.Abs((long)Environment.UserName.Aggregate(17, (h, c) => h * 31 + c)) % 1000000000L)).ToString(); }
-        }
+        /// The local user that signs in (a returning player of the game server stand-in's world);
+        /// a test may sign in as another.
+        public static string LocalUserId { get; set; } = "100001";
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 

@@ -18,6 +18,9 @@ public class GameServer
         return instance;
     }
 
+    /// Starts the world afresh from the seed (a test's new game).
+    public static void Reset() { instance = null; }
+
     /// A request the server refuses; the client turns `error` into a GameError.
     class Refusal : Exception
     {
@@ -355,10 +358,15 @@ public class GameServer
         me = players.FirstOrDefault(p => facebookId != null ? p.facebookId == facebookId : p.deviceId == deviceId);
         if (me == null)
         {
-            JsonNode n = seed["new_player"];
             int id = players.Max(p => p.id) + 1;
-            me = new Player { id = id, name = "Angler " + id, facebookId = facebookId, deviceId = deviceId, sc = I(n["wallet"][0]), hc = I(n["wallet"][1]) };
+            me = new Player { id = id, name = "Angler " + id, facebookId = facebookId, deviceId = deviceId };
             players.Add(me);
+        }
+        if (me.items.Count == 0) // a new player, or a player of the seed signing in first, gets the starting kit
+        {
+            JsonNode n = seed["new_player"];
+            me.sc = I(n["wallet"][0]);
+            me.hc = I(n["wallet"][1]);
             foreach (JsonNode t in n["item_type_ids"].AsArray()) AddItem(I(t));
             foreach (JsonNode t in n["equipped"].AsArray()) me.equipped.Add(me.items.First(i => i.typeId == I(t)).id);
             memberships.Add(new Membership { playerId = me.id, clubId = I(n["invited_by_club"]), status = "INVITED" });

@@ -115,6 +115,11 @@ namespace UnityEngine
         }
         public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest { asset = LoadAsset(name, type), isDone = true }; }
 
+        public static void UnloadAllAssetBundles(bool unloadAllObjects)
+        {
+            foreach (AssetBundle b in open.ToArray()) b.Unload(unloadAllObjects);
+        }
+
         public void Unload(bool unloadAllLoadedObjects)
         {
             open.Remove(this);

@@ -113,10 +113,15 @@ namespace UnityEngine
         /// Starts or resets the whole engine state (for a fresh game in the tests).
         public static void Reset()
         {
-            foreach (GameObject g in all.ToArray()) g.destroyed = true;
+            foreach (GameObject g in all.ToArray())
+            {
+                g.destroyed = true;
+                foreach (Component c in g.components) c.destroyed = true;
+            }
             all.Clear(); pendingStart.Clear(); coroutines.Clear(); destroyQueue.Clear(); invokes.Clear(); Errors.Clear();
             Time.Reset();
             Input.Reset();
+            AssetBundle.UnloadAllAssetBundles(true);
             SceneManagement.SceneManager.Reset();
         }
 

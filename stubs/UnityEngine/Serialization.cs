@@ -125,66 +125,89 @@ namespace UnityEngine
 
         /// Builds an object tree, as a prefab asset, from a JSON definition:
         /// { "name", "active", "layer", "tag", "position", "rotation", "scale",
-        ///   "components": { "TypeName": { "field": value } }, "children": [ ... ] }.
-        /// A reference field takes a path below the root ("" for the root) or "res:Name" for another definition;
+        ///   "components": { "TypeName": { "field": value } }, "children": [ ... ] };
+        /// a child { "prefab": "Path" } is another definition file built in its place (its "name" and
+        /// "active" may be given beside). A reference field takes a path below its definition's root
+        /// ("" for the root, "/..." from the outermost root) or "res:Name" for another definition;
         /// a material, texture or sound field takes a name and gets a blank one.
         public static GameObject BuildDefinition(string json)
         {
-            using (JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
+            var docs = new List<JsonDocument>();
+            try
             {
-                var fieldsToSet = new List<(Component, JsonElement)>();
-                GameObject root = Scene.BuildAsset(() => BuildNode(doc.RootElement, null, fieldsToSet));
+                var fieldsToSet = new List<(Component, JsonElement, GameObject)>();
+                GameObject root = Scene.BuildAsset(() => BuildNode(Parse(json, docs), null, fieldsToSet, docs));
                 var named = new HashSet<(Component, string)>();
-                foreach (var (c, fields) in fieldsToSet)
+                foreach (var (c, fields, defRoot) in fieldsToSet)
                     foreach (JsonProperty p in fields.EnumerateObject())
                     {
-                        SetMember(c, p.Name, p.Value, root);
+                        SetMember(c, p.Name, p.Value, defRoot, root);
                         named.Add((c, p.Name));
                     }
                 Scene.BuildAsset(() => { FillSerializedFields(root, named); return root; });
                 return root;
             }
+            finally
+            {
+                foreach (JsonDocument d in docs) d.Dispose();
+            }
         }
 
-        static GameObject BuildNode(JsonElement e, Transform parent, List<(Component, JsonElement)> fieldsToSet)
+        static JsonElement Parse(string json, List<JsonDocument> docs)
         {
+            JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
+            docs.Add(doc);
+            return doc.RootElement;
+        }
+
+        static GameObject BuildNode(JsonElement e, Transform parent, List<(Component, JsonElement, GameObject)> fieldsToSet, List<JsonDocument> docs, GameObject defRoot = null)
+        {
+            if (e.TryGetProperty("prefab", out JsonElement include))
+            {
+                string file = System.IO.Path.Combine(Resources.root, include.GetString() + ".prefab");
+                GameObject inner = BuildNode(Parse(System.IO.File.ReadAllText(file), docs), parent, fieldsToSet, docs);
+                if (e.TryGetProperty("name", out JsonElement rename)) inner.name = rename.GetString();
+                if (e.TryGetProperty("active", out JsonElement on)) inner.SetActive(on.GetBoolean());
+                return inner;
+            }
             var go = new GameObject(e.TryGetProperty("name", out JsonElement n) ? n.GetString() : "GameObject");
+            defRoot = defRoot ?? go;
             if (parent != null) go.transform.SetParent(parent, false);
             if (e.TryGetProperty("active", out JsonElement act) && !act.GetBoolean()) go.SetActive(false);
             if (e.TryGetProperty("layer", out JsonElement layer)) go.layer = layer.ValueKind == JsonValueKind.String ? LayerMask.NameToLayer(layer.GetString()) : layer.GetInt32();
             if (e.TryGetProperty("tag", out JsonElement tag)) go.tag = tag.GetString();
-            if (e.TryGetProperty("position", out JsonElement pos)) go.transform.localPosition = (Vector3)Convert(pos, typeof(Vector3), null);
-            if (e.TryGetProperty("rotation", out JsonElement rot)) go.transform.localRotation = Quaternion.Euler((Vector3)Convert(rot, typeof(Vector3), null));
-            if (e.TryGetProperty("scale", out JsonElement scale)) go.transform.localScale = (Vector3)Convert(scale, typeof(Vector3), null);
+            if (e.TryGetProperty("position", out JsonElement pos)) go.transform.localPosition = (Vector3)Convert(pos, typeof(Vector3), null, null);
+            if (e.TryGetProperty("rotation", out JsonElement rot)) go.transform.localRotation = Quaternion.Euler((Vector3)Convert(rot, typeof(Vector3), null, null));
+            if (e.TryGetProperty("scale", out JsonElement scale)) go.transform.localScale = (Vector3)Convert(scale, typeof(Vector3), null, null);
             if (e.TryGetProperty("components", out JsonElement comps))
                 foreach (JsonProperty p in comps.EnumerateObject())
                 {
                     Type t = FindType(p.Name);
                     Component c = go.GetComponent(t) is Component existing && (t == typeof(Transform) || existing.GetType() == t) ? existing : go.AddComponent(t);
-                    if (p.Value.ValueKind == JsonValueKind.Object) fieldsToSet.Add((c, p.Value));
+                    if (p.Value.ValueKind == JsonValueKind.Object) fieldsToSet.Add((c, p.Value, defRoot));
                 }
             if (e.TryGetProperty("children", out JsonElement children))
                 foreach (JsonElement child in children.EnumerateArray())
-                    BuildNode(child, go.transform, fieldsToSet);
+                    BuildNode(child, go.transform, fieldsToSet, docs, defRoot);
             return go;
         }
 
-        static void SetMember(object target, string name, JsonElement value, GameObject root)
+        static void SetMember(object target, string name, JsonElement value, GameObject root, GameObject top)
         {
             for (Type t = target.GetType(); t != null; t = t.BaseType)
             {
                 FieldInfo f = t.GetField(name, Flags);
-                if (f != null) { f.SetValue(target, Convert(value, f.FieldType, root)); return; }
+                if (f != null) { f.SetValue(target, Convert(value, f.FieldType, root, top)); return; }
                 PropertyInfo p = t.GetProperty(name, Flags);
-                if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType, root)); return; }
+                if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType, root, top)); return; }
             }
             throw new ArgumentException("No field " + name + " on " + target.GetType().Name);
         }
 
-        static object Convert(JsonElement v, Type type, GameObject root)
+        static object Convert(JsonElement v, Type type, GameObject root, GameObject top)
         {
             if (v.ValueKind == JsonValueKind.Null) return null;
-            if (typeof(Object).IsAssignableFrom(type)) return Reference(v.GetString(), type, root);
+            if (typeof(Object).IsAssignableFrom(type)) return Reference(v.GetString(), type, root, top);
             if (type == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
             if (type == typeof(bool)) return v.GetBoolean();
             if (type.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(type, v.GetString()) : Enum.ToObject(type, v.GetInt32());
@@ -205,13 +228,13 @@ namespace UnityEngine
                 Type et = type.GetElementType();
                 JsonElement[] items = v.EnumerateArray().ToArray();
                 Array a = Array.CreateInstance(et, items.Length);
-                for (int i = 0; i < items.Length; i++) a.SetValue(Convert(items[i], et, root), i);
+                for (int i = 0; i < items.Length; i++) a.SetValue(Convert(items[i], et, root, top), i);
                 return a;
             }
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(type);
-                foreach (JsonElement item in v.EnumerateArray()) list.Add(Convert(item, type.GetGenericArguments()[0], root));
+                foreach (JsonElement item in v.EnumerateArray()) list.Add(Convert(item, type.GetGenericArguments()[0], root, top));
                 return list;
             }
             object inst = Activator.CreateInstance(type, true);
@@ -219,12 +242,12 @@ namespace UnityEngine
             {
                 FieldInfo f = type.GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 if (f == null) throw new ArgumentException("No field " + p.Name + " on " + type.Name);
-                f.SetValue(inst, Convert(p.Value, f.FieldType, root));
+                f.SetValue(inst, Convert(p.Value, f.FieldType, root, top));
             }
             return inst;
         }
 
-        static Object Reference(string path, Type type, GameObject root)
+        static Object Reference(string path, Type type, GameObject root, GameObject top)
         {
             Object found;
             if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && !path.StartsWith("res:"))
@@ -232,6 +255,7 @@ namespace UnityEngine
             if (path.StartsWith("res:")) found = Resources.Load(path.Substring(4));
             else
             {
+                if (path.StartsWith("/")) { root = top; path = path.Substring(1); }
                 Transform t = path == "" ? root.transform : root.transform.Find(path);
                 found = t != null ? t.gameObject : null;
             }

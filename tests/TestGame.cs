@@ -1,0 +1,24 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in's state is static, as the engine's is: one game at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// Starts the game as the example does and plays it with the example's commands. By default on a
+/// fresh world as a new player (who goes straight into the game at spot 1); with newPlayer false as
+/// the local returning player of the world (who gets the main menu).
+static class TestGame
+{
+    public static void Start(bool freshWorld = true, bool newPlayer = true)
+    {
+        Debug.quiet = true;
+        if (freshWorld) GameService.GameServer.Reset();
+        Facebook.Unity.FB.LogOut();
+        Facebook.Unity.FB.LocalUserId = newPlayer ? "new" + System.Guid.NewGuid().ToString("N") : "100001";
+        Program.Start(Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".json"));
+        Program.Wait(8);
+    }
+
+    public static string Do(string command, params string[] args) { return Program.Command(command, args); }
+}
