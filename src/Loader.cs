@@ -15,7 +15,7 @@ public class Loader : MonoBehaviour
 		isError = false;
 		// -1 requests the platform's default frame rate.
 		Application.targetFrameRate = -1;
-		// -1 matches no case in Update, so the bar shows 0.
+		// -1 matches no case in Update, so the bar shows 0 until LoadLocation starts step 0.
 		loadStep = -1;
 
         string locale = Authentication.GetLocale();
@@ -133,6 +133,7 @@ public class Loader : MonoBehaviour
         AudioController.GetInstance().CacheSound("CommonSoundBundle/" + "button_hover.wav");
 
 		// Last location comes from PlayerPrefs and defaults to 1.
+		loadStep = 0;
 		AssetBundleController.GetInstance().LoadLocation( PlayerPrefs.GetInt("LASTLOCATION", 1) );
 	}
 	

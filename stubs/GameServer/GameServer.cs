@@ -21,6 +21,9 @@ public class GameServer
     /// Starts the world afresh from the seed (a test's new game).
     public static void Reset() { instance = null; }
 
+    /// While true the server is down (a test's own call): every request fails.
+    public static bool Down;
+
     /// A request the server refuses; the client turns `error` into a GameError.
     class Refusal : Exception
     {
@@ -98,6 +101,7 @@ public class GameServer
     /// Answers one request: {"action": ..., "api_token": ..., parameters} in, the reply or {"error": ...} out.
     public string Handle(string request)
     {
+        if (Down) return "{\"error\":{\"type\":\"INTERNAL\",\"message\":\"the server is down\"}}";
         JsonObject q = JsonNode.Parse(request).AsObject();
         string action = (string)q["action"];
         JsonObject r = new JsonObject();

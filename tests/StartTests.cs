@@ -1,0 +1,105 @@
+using System.Collections;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// The start, the main menu, the settings kept on the server and the server's events (jobs 1, 2, 3, 22).
+public class StartTests
+{
+    static string Open() { ModalController top = UIController.GetInstance().GetCurrentModalView(); return top == null ? null : top.name; }
+
+    [Fact]
+    public void ANewPlayerGoesStraightIntoTheGame()
+    {
+        TestGame.Start();
+        Assert.Equal(UILauncher.State.GAME, UIController.GetInstance().GetState());
+        Assert.Equal(GameController.State.Targeting, GameController.GetInstance().state);
+        Assert.Equal("Spot_1", GameController.GetInstance().CurrentSpotTransform.name);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void AServerErrorDuringTheStartShowsTheErrorBoxWhoseOkStartsOver()
+    {
+        GameService.GameServer.Down = true;
+        try { TestGame.Start(); }
+        finally { GameService.GameServer.Down = false; }
+        Assert.Contains("the server is down", GameObject.Find("Loader/errorMessage").GetComponent<UILabel>().text);
+        Assert.StartsWith("clicked", TestGame.Do("click", "Loader/MESSAGEBOX/buttonGrid/Button_0"));
+        Program.Wait(8);
+        Assert.Equal(GameController.State.Targeting, GameController.GetInstance().state);
+    }
+
+    [Fact]
+    public void TheMainMenuOpensThePrizeThenTheNewsAndLeadsToItsWindowsAndTheGame()
+    {
+        TestGame.Start(newPlayer: false);
+        Assert.Equal(UILauncher.State.MAIN_MENU, UIController.GetInstance().GetState());
+        Assert.Equal("DAILY_PRIZE(Clone)", Open());
+        int cash = FishingClubInterface.GetInstance().player.wallet.soft_currency;
+        TestGame.Do("click", "btnClaim");
+        Program.Wait(1);
+        Assert.True(FishingClubInterface.GetInstance().player.wallet.soft_currency > cash);
+        Assert.Equal("NEWS(Clone)", Open());
+        TestGame.Do("click", "NEWS(Clone)/btnClose");
+        Program.Wait(1);
+        Assert.Null(Open());
+
+        TestGame.Do("click", "btnRankings");
+        Program.Wait(1);
+        Assert.Equal("RANKING(Clone)", Open());
+        TestGame.Do("click", "RANKING(Clone)/btnClose");
+        Program.Wait(1);
+        TestGame.Do("click", "btnHelp");
+        Assert.NotNull(Application.lastOpenedURL);
+        TestGame.Do("click", "btnStart");
+        Program.Wait(8);
+        Assert.Equal(UILauncher.State.GAME, UIController.GetInstance().GetState());
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void SettingsReachTheServerAtMostEveryFiveSecondsAndComeBackAtTheNextStart()
+    {
+        TestGame.Start(newPlayer: false);
+        ConfigController.GetInstance().SaveInt("first", 1);
+        Program.Wait(1);
+        ConfigController.GetInstance().SaveInt("second", 2);
+        Program.Wait(1);
+        TestGame.Start(freshWorld: false, newPlayer: false);
+        Assert.Equal(1, ConfigController.GetInstance().LoadInt("first", -1));
+        Assert.Equal(-1, ConfigController.GetInstance().LoadInt("second", -1));
+        ConfigController.GetInstance().SaveInt("second", 2);
+        Program.Wait(6);
+        TestGame.Start(freshWorld: false, newPlayer: false);
+        Assert.Equal(2, ConfigController.GetInstance().LoadInt("second", -1));
+    }
+
+    [Fact]
+    public void EventsFromTheServerOpenTheirWindowsOneAfterTheOther()
+    {
+        TestGame.Start();
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        Spot spot = ConfigController.GetInstance().CurrentSpot;
+        var opened = new System.Collections.Generic.List<string>();
+        for (int i = 0; i < 10 && !opened.Contains("LEVEL_UP(Clone)"); i++)
+        {
+            Fish[] fish = null;
+            while (fish == null || !fish.Any(f => f.spawned))
+            {
+                api.Fish(0, new ArrayList(api.fishAreaInfos.Select(a => (object)a.id).ToList()), (t, f) => fish = f);
+                Program.Wait(1);
+            }
+            api.CaughtFish(spot, fish.First(f => f.spawned), 10f, new ArrayList(), 0, (f, p) => { });
+            Program.Wait(1);
+            for (string open = Open(); open != null; open = Open())
+            {
+                opened.Add(open);
+                TestGame.Do("click", open + "/btnClose");
+                Program.Wait(1);
+            }
+        }
+        Assert.Equal(new[] { "TROPHY(Clone)", "LEVEL_UP(Clone)" }, opened.Where(o => o == "TROPHY(Clone)" || o == "LEVEL_UP(Clone)"));
+        Assert.Equal(2, api.player.experience.level);
+    }
+}
