@@ -7,7 +7,7 @@ using ChatService;
 /// <summary>
 /// The signed-in player's connection to the chat server. Requests go out at once; the server's
 /// answers are read in Update and raised as events, so handlers run on the main thread. Chat opens
-/// its first connection as soon as the game server client has a player.
+/// its first connection once the game server client has a player and the player's settings are loaded.
 /// </summary>
 public class Chat : MonoBehaviour
 {
@@ -59,7 +59,7 @@ public class Chat : MonoBehaviour
 
 	void Update()
 	{
-		// Until a player is signed in (or after Reconnect without one) there is nothing to open.
+		// Until a player is signed in with the settings loaded (or after Reconnect without one) there is nothing to open.
 		if (connection == null)
 		{
 			Open();
@@ -76,7 +76,7 @@ public class Chat : MonoBehaviour
 	private void Open()
 	{
 		Player player = FishingClubInterface.GetInstance().player;
-		if (player == null)
+		if (player == null || !MonoSingleton<ConfigController>.GetInstance().isConfigLoaded)
 			return;
 
 		string name = string.IsNullOrEmpty(player.nick_name) ? player.name : player.nick_name;

@@ -187,8 +187,8 @@ public class FriendSelector : MonoBehaviour {
 			
 		}
 		// Offset of the last row: 20 matches and 8 slots give 10 - 4 = 6, which shows friends 12
-		// to 19.
-		maxPos = Mathf.RoundToInt(Mathf.Max(0f, (float)alFriends.Count / 2 - (float)friendItems.Length / 2));
+		// to 19; 21 matches give 6.5, rounded up so the last friend shows.
+		maxPos = Mathf.CeilToInt(Mathf.Max(0f, (float)alFriends.Count / 2 - (float)friendItems.Length / 2));
 		OnScrollbarChange();
 
 		RefreshSelectionCount();

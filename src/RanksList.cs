@@ -223,10 +223,10 @@ public class RanksList : MonoBehaviour
 						tscope,
 						delegate(PlayerRank[] _ranks) {
 							// Clear all items
-							totalCount = currentMaxPos = _ranks.Length;
+							SetPlayerRanks(_ranks, true);
 							// Friends come in one unpaged list, so totalCount equals currentMaxPos
 							// and no further page is requested.
-							SetPlayerRanks(_ranks, true);
+							totalCount = currentMaxPos = _ranks.Length;
 							isLoading = needsLoading = false;
 							SetScrollbarEnabled(true);
 							HideLoading();

@@ -171,6 +171,19 @@ namespace ChatService
             foreach (ChatConnection member in room.members)
                 if (!member.member.ignored.ContainsKey(m.id))
                     member.Push(msg);
+
+            // A catch sent to the catches room is passed on to the language rooms, as a line of each.
+            if (room.name == "catches")
+                foreach (Room lang in rooms.Values.Where(r => r.name.StartsWith("global_")).ToList())
+                {
+                    Dictionary<string, object> copy = new Dictionary<string, object>(msg);
+                    copy["room_id"] = lang.id;
+                    lang.history.Add(copy);
+                    if (lang.history.Count > HISTORY_SIZE) lang.history.RemoveAt(0);
+                    foreach (ChatConnection member in lang.members)
+                        if (!member.member.ignored.ContainsKey(m.id))
+                            member.Push(copy);
+                }
         }
 
         internal void SetIgnored(ChatConnection conn, int playerId, string name, string socialId, bool ignored)

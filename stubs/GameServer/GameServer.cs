@@ -892,6 +892,7 @@ public class GameServer
                 ["min_delay"] = 2, ["max_delay"] = 6, ["min_speed"] = 0.3, ["max_speed"] = 1.2, ["min_distance"] = 2, ["max_distance"] = I(a["radius"])
             }).ToArray());
             break;
+            me.events.Add(KotsState(spotId));
         case "Equip":
             List<Item> items = Ids(q["item_ids"]).Select(Owned).ToList();
             if (items.GroupBy(i => Kind(i) + (string)ItemType(i.typeId)["gadget_type"]).Any(g => g.Count() > 1)) throw Illegal("item_ids");
@@ -977,6 +978,7 @@ public class GameServer
         bool biggest = !first && me.catches.Where(c => c.typeId == f.typeId).Max(c => c.weight) < f.weight;
         CatchRec rec = new CatchRec { id = ++nextId, fishId = f.id, typeId = f.typeId, areaId = f.areaId, locationId = LocationOf(spotId), weight = f.weight, at = DateTime.UtcNow };
         me.catches.Add(rec);
+        me.events.Add(KotsState(spotId));
 
         int xp = I(kind["xp"]) + f.weight / 100;
         Item booster = Booster("XPBOOSTER", new int[0]);
@@ -1247,6 +1249,21 @@ public class GameServer
             me.events.Add(new JsonObject { ["type"] = "HOURLYTOURNAMENTRESULT", ["hourly_tournament_rank"] = rank, ["current_tournaments"] = Tournaments(), ["rewards"] = rewards, ["wallet"] = WalletJson() });
         }
         me.events.Add(new JsonObject { ["type"] = "HOURLYTOURNAMENTSTART", ["tournament"] = Tournament(I(Arr("locations")[0]["id"]), hour), ["remaining_time"] = Tournaments()["remaining_time"].DeepClone() });
+    }
+
+    // ---- king of the spot ----
+
+    /// The clubs at a spot by this week's catch weight of their members there; the first is the king.
+    JsonObject KotsState(int spotId)
+    {
+        DateTime week = WeekStart();
+        List<KeyValuePair<Club, long>> order = clubs.Select(c => new KeyValuePair<Club, long>(c, c.members.Select(FindPlayer).SelectMany(p => p.catches)
+            .Where(x => x.areaId != 0 && I(Area(x.areaId)["spot_id"]) == spotId && x.at >= week).Sum(x => (long)x.weight))).Where(kv => kv.Value > 0).OrderByDescending(kv => kv.Value).ToList();
+        return new JsonObject
+        {
+            ["type"] = "KOTS_STATE", ["canStartChallenge"] = false,
+            ["spotRanks"] = new JsonObject { ["spot_id"] = spotId, ["ranks"] = new JsonArray(order.Select((kv, i) => (JsonNode)new JsonObject { ["rank"] = i + 1, ["score"] = kv.Value, ["club"] = ClubJson(kv.Key) }).ToArray()) }
+        };
     }
 
     // ---- clubs ----
