@@ -1,0 +1,177 @@
+using System.Collections;
+using System.Linq;
+using System.Text.RegularExpressions;
+using ChatService;
+using UnityEngine;
+using Xunit;
+
+/// Chat, rankings, clubs and messages, friends, the rewarded video, profile and album, king of the
+/// spot and player storage (jobs 23 to 30), played in the game as the example starts it.
+public class SocialTests
+{
+    static string Open() { ModalController top = UIController.GetInstance().GetCurrentModalView(); return top == null ? null : top.name; }
+
+    static string Label(string path) { GameObject go = Program.Find(path); return go == null ? null : go.GetComponent<UILabel>().text; }
+
+    static string[] ChatLines() { return Object.FindObjectsOfType<ChatMessageItem>().Select(i => i.Message.playerName + ": " + i.Message.message).ToArray(); }
+
+    /// Another player on the chat server, in the room named; answers the room's id.
+    static int Join(ChatConnection c, string room)
+    {
+        c.Join(room);
+        string json; int id = 0;
+        while (c.Receive(out json))
+            if (json.Contains("\"JOINED\"") && json.Contains("\"" + room + "\"")) id = int.Parse(Regex.Match(json, "room_id\":(\\d+)").Groups[1].Value);
+        return id;
+    }
+
+    static void Land()
+    {
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        Fish[] fish = null;
+        while (fish == null || !fish.Any(f => f.spawned))
+        {
+            api.Fish(0, new ArrayList(api.fishAreaInfos.Select(a => (object)a.id).ToList()), (t, f) => fish = f);
+            Program.Wait(1);
+        }
+        api.CaughtFish(ConfigController.GetInstance().CurrentSpot, fish.First(f => f.spawned), 10f, new ArrayList(), 0, (f, p) => { });
+        Program.Wait(1);
+    }
+
+    static void MainMenu()
+    {
+        TestGame.Start(newPlayer: false);
+        TestGame.Do("click", "btnClaim");
+        Program.Wait(2);
+        TestGame.Do("click", "NEWS(Clone)/btnClose");
+        Program.Wait(1);
+    }
+
+    [Fact]
+    public void ChatConnectsJoinsReceivesSendsAndIgnoresThroughTheContextMenu()
+    {
+        TestGame.Start();
+        Chat chat = Chat.GetInstance();
+        Assert.True(chat.IsConnected);
+        ChatConnection anna = ChatServer.GetInstance().Connect(2, "Anna", "100002", "en");
+        int global = Join(anna, "global_en"), catches = Join(anna, "catches");
+
+        anna.Send(global, "hello there", null, 0, 0);
+        Program.Wait(1);
+        Assert.Contains("Anna: hello there", ChatLines());
+        Assert.Equal("Anna: hello there", Label("CHAT/ticker/label"));
+
+        // catches come into the language tab from rarity 1 on; the catches tab itself shows none but counts them
+        anna.Send(catches, null, "roach", 300, 0);
+        anna.Send(catches, null, "pike", 3200, 1);
+        Program.Wait(1);
+        Assert.Equal(2, ChatLines().Length);
+        Assert.StartsWith("Anna: ", ChatLines()[1]);
+
+        // own text goes out through the queue
+        ChatController.GetInstance().EnqueueMessage(0, "tight lines");
+        Program.Wait(1);
+        string json; bool got = false;
+        while (anna.Receive(out json)) got |= json.Contains("tight lines");
+        Assert.True(got);
+
+        // the context menu of Anna's line ignores her
+        ChatMessageItem line = Object.FindObjectsOfType<ChatMessageItem>().First(i => i.Message.playerId == 2);
+        UICamera.Click(line.gameObject); // the lines share one path
+        Program.Wait(0.2f);
+        Assert.Equal("CHAT_CONTEXT_MENU(Clone)", Open());
+        TestGame.Do("click", "CHAT_CONTEXT_MENU(Clone)/IgnoreSelectedPlayer");
+        Program.Wait(0.5f);
+        Assert.True(chat.IsIgnored(2));
+        TestGame.Do("click", "MESSAGEBOX(Clone)/buttonGrid/Button_0");
+        Program.Wait(0.5f);
+        anna.Send(global, "can you hear me", null, 0, 0);
+        Program.Wait(1);
+        Assert.DoesNotContain("Anna: can you hear me", ChatLines());
+        ChatController.GetInstance().UnignorePlayer(2);
+        Assert.False(chat.IsIgnored(2));
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void ChatReportsAPlayerAfterTheConfirmationAndReconnectsAfterBeingDropped()
+    {
+        TestGame.Start();
+        Player me = FishingClubInterface.GetInstance().player;
+        ChatConnection anna = ChatServer.GetInstance().Connect(2, "Anna", "100002", "en");
+        int global = Join(anna, "global_en");
+        anna.Send(global, "buy gold cheap", null, 0, 0);
+        Program.Wait(1);
+        ChatMessageItem line = Object.FindObjectsOfType<ChatMessageItem>().First(i => i.Message.playerId == 2);
+        UICamera.Click(line.gameObject); // the lines share one path
+        Program.Wait(0.2f);
+        TestGame.Do("click", "CHAT_CONTEXT_MENU(Clone)/ReportSelectedPlayer");
+        Program.Wait(0.5f);
+        TestGame.Do("click", "MESSAGEBOX(Clone)/buttonGrid/Button_0");
+        Program.Wait(0.5f);
+        // two more players' reports mute her
+        for (int id = 3; id <= 4; id++) { ChatConnection c = ChatServer.GetInstance().Connect(id, "P" + id, null, "en"); Join(c, "global_en"); c.Report(2, "buy gold cheap"); c.Close(); }
+        anna.Send(global, "still here", null, 0, 0);
+        string json; bool muted = false;
+        while (anna.Receive(out json)) muted |= json.Contains("MUTED");
+        Assert.True(muted);
+
+        // a second session of the player drops the game's one; it connects again and joins again
+        ChatServer.GetInstance().Connect(me.id, me.name, null, "en").Close();
+        Program.Wait(1);
+        Assert.False(Chat.GetInstance().IsConnected);
+        Program.Wait(6);
+        Assert.True(Chat.GetInstance().IsConnected);
+        ChatConnection ben = ChatServer.GetInstance().Connect(3, "Ben", null, "en");
+        ben.Send(Join(ben, "global_en"), "welcome back", null, 0, 0);
+        Program.Wait(1);
+        Assert.Contains("Ben: welcome back", ChatLines());
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void RankingsShowEachListAndScopeAndARowOpensTheProfileOrTheClub()
+    {
+        MainMenu();
+        TestGame.Do("click", "btnRankings");
+        Program.Wait(1);
+        Assert.Equal("Anna", Label("rankingGrid/0000000001/_name"));
+        TestGame.Do("click", "tabPlayers");
+        Program.Wait(1);
+        Assert.Equal(6, Object.FindObjectsOfType<RankingItem>().Length);
+        TestGame.Do("click", "tabAllTime");
+        Program.Wait(1);
+        Assert.Equal("Anna", Label("rankingGrid/0000000001/_name"));
+        TestGame.Do("click", "tabHourlyContest");
+        Program.Wait(1);
+        TestGame.Do("click", "tabClubs");
+        Program.Wait(1);
+        Assert.Equal("Pike Masters", Label("rankingGrid/0000000001/_name"));
+        TestGame.Do("click", "rankingGrid/0000000002/btnInfoSmall");
+        Program.Wait(1);
+        Assert.Equal("CLUB(Clone)", Open());
+        Assert.Equal("Lake Hunters", Label("CLUB(Clone)/lblName"));
+        TestGame.Do("click", "CLUB(Clone)/btnClose");
+        Program.Wait(1);
+        TestGame.Do("click", "tabFriends");
+        Program.Wait(1);
+        TestGame.Do("click", "rankingGrid/0000000002/btnProfile");
+        Program.Wait(1);
+        Assert.Equal("PROFILE(Clone)", Open());
+        Assert.Equal("Carla", Label("PROFILE(Clone)/profile/lblName"));
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void TheFriendsListDoesNotLoadItselfAgainWhenScrolledToTheEnd()
+    {
+        MainMenu();
+        TestGame.Do("click", "btnRankings");
+        Program.Wait(1);
+        int rows = Object.FindObjectsOfType<RankingItem>().Length;
+        UIScrollBar bar = Program.Find("RANKING(Clone)/ranksList/scrollBar").GetComponent<UIScrollBar>();
+        foreach (float v in new[] { 0.3f, 0.6f, 0.9f, 1f }) { bar.value = v; Program.Wait(0.1f); }
+        Program.Wait(1);
+        Assert.Equal(rows, Object.FindObjectsOfType<RankingItem>().Length);
+    }
+}
