@@ -174,4 +174,112 @@ public class SocialTests
         Program.Wait(1);
         Assert.Equal(rows, Object.FindObjectsOfType<RankingItem>().Length);
     }
+
+    [Fact]
+    public void AnInvitationAcceptedInTheMessageCenterMakesAMemberAndOneRefusedDoesNot()
+    {
+        MainMenu();
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        TestGame.Do("click", "btnMessages");
+        Program.Wait(1);
+        Assert.Equal("youveBeenInvited", Label("MessageItem(Clone)/message"));
+        TestGame.Do("click", "MessageItem(Clone)/btnAccept");
+        Program.Wait(1);
+        Assert.Equal("Pike Masters", api.player.club.name);
+        TestGame.Do("click", "MESSAGECENTER(Clone)/btnClose");
+        Program.Wait(1);
+        TestGame.Do("click", "btnFishingClub");
+        Program.Wait(1);
+        Assert.Equal("CLUB(Clone)", Open());
+        Assert.Equal("3/20", Label("CLUB(Clone)/lblMembers"));
+
+        TestGame.Start();
+        api = FishingClubInterface.GetInstance();
+        api.RefuseClubInvitation(1, m => { });
+        Program.Wait(1);
+        Assert.False(api.player.club_member);
+        // a refused invitation cannot be accepted any more
+        api.AcceptClubInvitation(1, m => { });
+        Program.Wait(1);
+        Assert.False(api.player.club_member);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void ThePickerScrollsToTheLastOfAnOddNumberOfFriends()
+    {
+        MainMenu();
+        TestGame.Do("click", "btnFishingClub");
+        Program.Wait(1);
+        FriendSelector selector = Object.FindObjectOfType<FriendSelector>();
+        FacebookFriend[] friends = Enumerable.Range(1, 7).Select(i => JsonHelper.FromJson<FacebookFriend>(new Hashtable { { "identifier", "f" + i }, { "name", "Friend " + i } })).ToArray();
+        selector.SetFriends(friends);
+        selector.OnPress(true);
+        for (int i = 0; i < 5; i++) selector.OnDrag(new Vector2(0, 21));
+        Assert.Contains("Friend 7", selector.friendItems.Where(f => f.gameObject.activeSelf).Select(f => f._name.text));
+    }
+
+    [Fact]
+    public void TheRewardedVideoAfterACatchIsRedeemedOnTheServer()
+    {
+        TestGame.Start();
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        Land();
+        for (string open = Open(); open != null; open = Open()) { TestGame.Do("click", open + "/btnClose"); Program.Wait(1); }
+        int cash = api.player.wallet.soft_currency;
+        UIController.GetInstance().ShowModal("FISH_CAUGHT", new int[0]);
+        Program.Wait(4);
+        Assert.StartsWith("clicked", TestGame.Do("click", "btnPlayAd"));
+        Program.Wait(1);
+        Assert.Equal(cash + 50, api.player.wallet.soft_currency);
+        Assert.True(Program.Find("FISH_CAUGHT(Clone)/panelGotIt") != null);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void TheProfileAndTheAlbumOfAPlayerShow()
+    {
+        MainMenu();
+        TestGame.Do("click", "btnProfile");
+        Program.Wait(1);
+        Assert.Equal("Local Angler", Label("PROFILE(Clone)/profile/lblName"));
+        Assert.Equal("2", Label("PROFILE(Clone)/profile/lblCatches"));
+        TestGame.Do("click", "PROFILE(Clone)/btnClose");
+        Program.Wait(1);
+        UIController.GetInstance().ShowModal("ALBUM", new int[] { 1, 1 });
+        Program.Wait(1);
+        Assert.NotNull(Object.FindObjectOfType<AlbumFishEpic>());
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void ACatchOfAClubMemberRaisesTheClubsFlagOverTheSpot()
+    {
+        TestGame.Start();
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        Assert.Equal("kots_no_king", Label("SpeedFishingKotSController/lblKots"));
+        api.AcceptClubInvitation(1, m => { });
+        Program.Wait(1);
+        Land();
+        Program.Wait(2);
+        Assert.Equal(1, Object.FindObjectOfType<FlagPole>().currentKingClubId);
+        Assert.Equal("Pike Masters", Label("FlagPole(Clone)_UI/ClubName"));
+        Assert.Equal("kots_king", Label("SpeedFishingKotSController/lblKots"));
+        Assert.NotNull(Label("ContestTimer/minutes"));
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void StoredValuesAreKeptUnderThePlayersPrefix()
+    {
+        TestGame.Start();
+        int id = FishingClubInterface.GetInstance().player.id;
+        SaveController save = SaveController.GetInstance();
+        save.WriteInt("tip", 3);
+        save.WriteString("name", "pike");
+        Assert.Equal(3, PlayerPrefs.GetInt("TFC_" + id + "_tip"));
+        Assert.Equal("pike", save.ReadString("name"));
+        Assert.Equal(-1, save.ReadInt("missing"));
+        Assert.Null(save.ReadString("missing"));
+    }
 }
