@@ -14,6 +14,7 @@ public class MapTable : MonoBehaviour
 	private static MapTable _instance;
 
 	private Map current;
+	private bool moving;
 
 	public static MapTable GetInstance()
 	{
@@ -33,6 +34,27 @@ public class MapTable : MonoBehaviour
 			m.SetListener(OnChangeMap);
 		}
 		UIEventListener.Get(btnBack.gameObject).onClick = OnClickBack;
+	}
+
+	/// Each map keeps its controls locked while it moves; they unlock when it has moved in.
+	void Update()
+	{
+		if (current == null)
+		{
+			return;
+		}
+		if (current.IsMoving())
+		{
+			moving = true;
+		}
+		else if (moving)
+		{
+			moving = false;
+			if (!UIController.GetInstance().IsModalViewVisible())
+			{
+				EnableEverything();
+			}
+		}
 	}
 
 	/// <summary>
@@ -105,8 +127,8 @@ public class MapTable : MonoBehaviour
 		else
 		{
 			// Another location's spot: its scene is loaded and the game resumes there at that spot.
-			PlayerPrefs.SetInt("LASTLOCATION", current.locationId);
-			PlayerPrefs.SetInt("LASTSPOT", spot.id);
+			cc.CurrentLocation = api.GetLocation(current.locationId);
+			cc.CurrentSpot = spot;
 			UIController.GetInstance().SetState(UILauncher.State.LOADING);
 			MonoSingleton<AssetBundleController>.GetInstance().LoadLocation(current.locationId);
 		}
