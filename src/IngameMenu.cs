@@ -10,6 +10,7 @@ public class IngameMenu : MonoBehaviour
 	public UIButton btnMarket;
 	public UIButton btnShop;
 	public UIButton btnMap;
+	public UIButton btnQuests;
 	public BackgroundLabel shopUnlockCount;
 	public BackgroundLabel mapUnlockCount;
 
@@ -38,6 +39,7 @@ public class IngameMenu : MonoBehaviour
 		UIEventListener.Get(btnMarket.gameObject).onClick = OnClickButton;
 		UIEventListener.Get(btnShop.gameObject).onClick = OnClickButton;
 		UIEventListener.Get(btnMap.gameObject).onClick = OnClickButton;
+		UIEventListener.Get(btnQuests.gameObject).onClick = OnClickButton;
 		SetShopUnlockCount(shopUnlocks);
 		SetMapUnlockCount(mapUnlocks);
 	}
@@ -92,6 +94,10 @@ public class IngameMenu : MonoBehaviour
 		{
 			HideHint();
 			ui.SetState(UILauncher.State.MAP, MonoSingleton<ConfigController>.GetInstance().CurrentLocation);
+		}
+		else if (go == btnQuests.gameObject)
+		{
+			ui.ShowModal("QUESTS", new int[0]);
 		}
 	}
 
