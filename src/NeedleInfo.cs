@@ -158,7 +158,7 @@ public class NeedleInfo : MonoBehaviour
                     {
                         TheFishingClub.Analytics.Analytics.ResourceEvent(
                             TheFishingClub.Analytics.ResourceFlowType.Sink,
-                            ((_spot.unlock.unlock_price.prices[0].type == Amount.Type.HARDCURRENCY) ? "CASH" : "GOLDFISH"),
+                            ((_spot.unlock.unlock_price.prices[0].type == Amount.Type.HARDCURRENCY) ? "GOLDFISH" : "CASH"),
                             _spot.unlock.unlock_price.prices[0].quantity, "purchase_unlock", "spot_" + _spot.id);
 
                         // Looks up the same spot id in the returned map, then redraws needle and

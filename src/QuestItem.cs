@@ -46,7 +46,7 @@ public class QuestItem : MonoBehaviour
 
     public void Show(QuestController.ViewType viewType)
     {
-        check.enabled = requirement.completed || viewType == QuestController.ViewType.COMPLETED;
+        check.enabled = (requirement != null && requirement.completed) || viewType == QuestController.ViewType.COMPLETED;
         if (viewType == QuestController.ViewType.DEFAULT)
         {
             tFade = 0f;
