@@ -75,6 +75,7 @@ public class GameServer
     readonly Dictionary<string, int> payRequests = new Dictionary<string, int>();
     int nextId = 1000;
     Player me;
+    int spotOfRequest; // the spot_id of the request being answered, 0 when it names none
 
     GameServer()
     {
@@ -108,6 +109,7 @@ public class GameServer
         try
         {
             me = null;
+            spotOfRequest = I(q["spot_id"]);
             if (!action.EndsWith("Auth") && action != "GetAssetBundleList") // the bundles load before sign-in
             {
                 int id;
@@ -460,9 +462,12 @@ public class GameServer
         int id = I(t["id"]);
         o["description"] = (string)t["name"];
         o["image_url"] = "items/" + id + ".png";
-        o["can_use"] = true;
+        o["can_use"] = Met(t) || me.unlocked.Contains(3000 + id);
         o["requirements"] = Requirements(I(t["level"]));
         o["unlockable"] = t["unlock_price"] != null;
+        // Usable at the request's spot unless the item type's offer is sold only at other spots.
+        o["usable_at_spot"] = spotOfRequest == 0 || !Arr("offers").Any(x => x["spot_ids"] != null && x["positions"].AsArray().Count == 1
+            && I(x["positions"][0]["item_type_id"]) == id && !x["spot_ids"].AsArray().Any(s => I(s) == spotOfRequest));
         if (t["unlock_price"] != null) o["unlock"] = Lock(3000 + id, t["unlock_price"].AsArray());
         return o;
     }
@@ -715,7 +720,7 @@ public class GameServer
         if (o == null) throw Invalid("offer_id", offerId);
         JsonObject offer = OfferJson(o, spotId);
         if (o["product"] != null || !(bool)offer["available_at_spot"] || (o["promo"] != null && me.promoBought)) throw Illegal("offer_id");
-        if (!(bool)offer["requirements_met"]) throw new Refusal("UNMETREQUIREMENTS", new JsonObject { ["requirement"] = offer["requirements"][0].DeepClone() });
+        // A locked offer can be bought; its items can be equipped once the level is reached or the item type unlocked.
         Pay(o["prices"].AsArray());
         if (o["promo"] != null) me.promoBought = true;
         List<Item> added = Grant(o["positions"].AsArray());
@@ -918,6 +923,7 @@ public class GameServer
             Use(q["usage"]);
             break;
         }
+        if (action == "Inventory") r["item_types"] = new JsonArray(Arr("item_types").Select(ItemTypeJson).ToArray());
         Equipment(r);
     }
 
