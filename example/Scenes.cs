@@ -48,7 +48,7 @@ public static class Scenes
             + "{'name': 'PlayerCamera', 'tag': 'MainCamera', 'position': [0, 3, -10], 'components': {'Camera': {}, 'CameraController': {}, 'MoveThroughWaypoints': {}, 'GerstnerBob': {}}},"
             + "{'name': 'Line', 'components': {'LineController': {'stepSize': 0.1}}}]}");
         foreach (var spot in World.Spots(locationId))
-            Spawn("{'name': 'Spot_" + spot.id + "', 'position': [" + spot.x + ", 0, " + spot.z + "], 'components': {'SpotController': {'isOnBoat': " + (spot.boat ? "true" : "false") + "}}}");
+            Spawn("{'name': 'Spot_" + spot.id + "', 'position': [" + spot.x + ", 0, " + spot.z + "], 'rotation': [0, " + spot.yaw + ", 0], 'components': {'SpotController': {'isOnBoat': " + (spot.boat ? "true" : "false") + "}}}");
         Spawn("{'name': 'TensionMeter', 'components': {'TensionMeter': {}}}");
         Spawn("{'name': 'LineDistance', 'components': {'LineDistance': {}}}");
         Spawn("{'name': 'UILauncher', 'components': {'UILauncher': {}}}");
@@ -60,7 +60,7 @@ public static class Scenes
 /// world that the game server's data describes.
 public static class World
 {
-    public struct SpotPlace { public int id; public float x, z; public bool boat; }
+    public struct SpotPlace { public int id; public float x, z, yaw; public bool boat; }
 
     static System.Text.Json.JsonElement Seed()
     {
@@ -82,6 +82,7 @@ public static class World
                 id = s.GetProperty("id").GetInt32(),
                 x = s.TryGetProperty("x", out var x) ? x.GetSingle() : 0f,
                 z = s.TryGetProperty("z", out var z) ? z.GetSingle() : 0f,
+                yaw = s.TryGetProperty("yaw", out var yaw) ? yaw.GetSingle() : 0f,
                 boat = s.TryGetProperty("hidden", out var h) && h.GetBoolean(),
             }).ToArray();
     }
