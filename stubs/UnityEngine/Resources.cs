@@ -63,12 +63,12 @@ namespace UnityEngine
             return asset;
         }
 
-        /// Blank art: a texture, a silent clip with a length, a plain material, an empty object.
+        /// Blank art: a texture, a silent clip with a length (4 s, as long as a jingle), a plain material, an empty object.
         internal static Object Placeholder(Type type, string path)
         {
             Object asset = null;
             if (typeof(Texture).IsAssignableFrom(type)) asset = new Texture2D(4, 4);
-            else if (type == typeof(AudioClip)) asset = new AudioClip(1f);
+            else if (type == typeof(AudioClip)) asset = new AudioClip(4f);
             else if (type == typeof(Material)) asset = new Material((Shader)null);
             else if (type == typeof(GameObject) || type == typeof(Object)) asset = Scene.BuildAsset(() => new GameObject(Path.GetFileNameWithoutExtension(path)));
             if (asset != null) asset.name = Path.GetFileNameWithoutExtension(path);
