@@ -1,0 +1,86 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// Fishing in the location scene: enter a spot, cast, bite and strike, fight, land or lose the fish,
+/// gear in danger (jobs 4 to 9), played with the HUD action button as the example does.
+public class FishingTests
+{
+    const string Action = "UIController(Clone)/ActionButton";
+    static GameController Game { get { return GameController.GetInstance(); } }
+    static string Open() { ModalController top = UIController.GetInstance().GetCurrentModalView(); return top == null ? null : top.name; }
+
+    /// Runs frames until the condition holds or the time is up; answers whether it held.
+    static bool WaitFor(Func<bool> done, float seconds)
+    {
+        for (float t = 0; t < seconds; t += 0.1f) { if (done()) return true; Program.Wait(0.1f); }
+        return done();
+    }
+
+    static void StartAndCast(int seed)
+    {
+        TestGame.Start();
+        UnityEngine.Random.InitState(seed);
+        Assert.StartsWith("clicked", TestGame.Do("click", Action));
+        Assert.Equal(GameController.State.Casting, Game.state);
+        Assert.True(WaitFor(() => Game.state == GameController.State.Attracting, 10));
+    }
+
+    /// Holds the button while the tension is below the line, releases it above.
+    static void Fight(float holdBelow, float seconds)
+    {
+        bool held = false;
+        WaitFor(() =>
+        {
+            if (Game.state != GameController.State.ReelIn || Open() != null) return true;
+            bool want = Game.tension < holdBelow;
+            if (want != held) { held = want; TestGame.Do(held ? "press" : "release", Action); }
+            return false;
+        }, seconds);
+        if (held) TestGame.Do("release", Action);
+    }
+
+    static void StrikeWhenPrompted()
+    {
+        Assert.True(WaitFor(() => Game.CanStrike(), 120));
+        TestGame.Do("click", Action);
+    }
+
+    [Fact]
+    public void TheSpotIsEnteredWithItsGearAndFishAndACastLandsInAttracting()
+    {
+        StartAndCast(1);
+        Assert.Equal("Spot_1", Game.CurrentSpotTransform.name);
+        foreach (ItemType.Type t in new[] { ItemType.Type.ROD, ItemType.Type.LINE, ItemType.Type.HOOK, ItemType.Type.BAIT })
+            Assert.Contains(FishingClubInterface.GetInstance().equipped_items, i => i.item_type.type == t);
+        Assert.Equal(7, UnityEngine.Object.FindObjectsOfType<FishController>().Length);
+        Assert.Equal("20", GameObject.Find("UIController(Clone)/ItemPanel/Slot3/pieces/text").GetComponent<UILabel>().text);
+        // The hook lies out at the cursor's distance and the line follows it.
+        Assert.InRange(Game.lineController.currentLength, 30f, 41f);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void AStruckFishIsReeledInLandedReportedAndShownThenContinueStartsTheNextRound()
+    {
+        StartAndCast(1);
+        var api = FishingClubInterface.GetInstance();
+        StrikeWhenPrompted();
+        Assert.Equal(GameController.State.ReelIn, Game.state);
+        float rod = Game.currentRod.condition.durability_left, line = Game.currentLine.condition.durability_left;
+        Fight(0.75f, 90);
+        Assert.True(Game.currentRod.condition.durability_left < rod && Game.currentLine.condition.durability_left < line);
+        Assert.True(WaitFor(() => Open() == "FISH_CAUGHT(Clone)", 15));
+        Program.Wait(2);
+        string shown = Program.Show();
+        Assert.Contains("FISH_CAUGHT(Clone)/fish: " + api.lastCatch.fish.fish_type.name, shown);
+        Assert.Contains("FISH_CAUGHT(Clone)/xp: +" + api.lastCatchResult.xp.boosted_value + "XP", shown);
+        Assert.Equal("19", GameObject.Find("UIController(Clone)/ItemPanel/Slot3/pieces/text").GetComponent<UILabel>().text);
+        TestGame.Do("click", "FISH_CAUGHT(Clone)/btnContinue");
+        Program.Wait(1);
+        while (Open() != null) { UIController.GetInstance().HideModal(); Program.Wait(1); }
+        Assert.True(WaitFor(() => Game.state == GameController.State.Targeting, 10));
+        Assert.Empty(Scene.Errors);
+    }
+}
