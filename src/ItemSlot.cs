@@ -168,7 +168,7 @@ public class ItemSlot : UIComponent
 							flag = true;
 						}
 						item = item2;
-						num = item2.id;
+						num = item2.item_type_id;
 						text = item2.item_type.name;
 						break;
 					}

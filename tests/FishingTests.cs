@@ -58,6 +58,8 @@ public class FishingTests
         Assert.Equal("20", GameObject.Find("UIController(Clone)/ItemPanel/Slot3/pieces/text").GetComponent<UILabel>().text);
         // The hook lies out at the cursor's distance and the line follows it.
         Assert.InRange(Game.lineController.currentLength, 30f, 41f);
+        // A slot flashes for 3 s when its item changes, not for ever.
+        Assert.Equal(1f, GameObject.Find("UIController(Clone)/ItemPanel/Slot0").GetComponent<ItemSlot>().item.alpha);
         Assert.Empty(Scene.Errors);
     }
 
