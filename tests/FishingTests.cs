@@ -85,4 +85,49 @@ public class FishingTests
         Assert.True(WaitFor(() => Game.state == GameController.State.Targeting, 10));
         Assert.Empty(Scene.Errors);
     }
+
+    static string Notification() { return GameObject.Find("UIController(Clone)/TextNotification/label").GetComponent<UILabel>().text; }
+    static string Bait() { return GameObject.Find("UIController(Clone)/ItemPanel/Slot3/pieces/text").GetComponent<UILabel>().text; }
+
+    [Fact]
+    public void AFishNotStruckEscapesAndTheBaitUseReachesTheServerWhileAnEmptyHookReeledBackCostsNothing()
+    {
+        StartAndCast(1);
+        Assert.True(WaitFor(() => Game.CanStrike(), 120));
+        Assert.Equal("notification_pull", Notification());
+        Assert.True(WaitFor(() => Game.state == GameController.State.Escape, 30));
+        Assert.Equal("notification_fishGotAway", Notification());
+        Assert.True(WaitFor(() => Game.state == GameController.State.Targeting, 10));
+        Assert.Equal("19", Bait());
+        Assert.Equal(19, FishingClubInterface.GetInstance().equipped_items.First(i => i.item_type.type == ItemType.Type.BAIT).condition.uses_left);
+
+        TestGame.Do("click", Action);
+        Assert.True(WaitFor(() => Game.state == GameController.State.Attracting, 10));
+        TestGame.Do("press", Action);
+        Assert.True(WaitFor(() => Game.state == GameController.State.NoCatch, 60));
+        TestGame.Do("release", Action);
+        Assert.True(WaitFor(() => Game.state == GameController.State.Targeting, 10));
+        Assert.Null(Open());
+        Assert.Equal("19", Bait());
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void AWornLineOpensDangerAndWithoutARepairItSnapsTheFishIsLostAndTheGearIsMissing()
+    {
+        StartAndCast(1);
+        Game.currentLine.Wear(0.93f);
+        StrikeWhenPrompted();
+        Fight(2f, 60);
+        Assert.Equal("DANGER(Clone)", Open());
+        Assert.True(Game.paused);
+        string shown = Program.Show();
+        Assert.Contains("DANGER(Clone)/breakMessage: aboutToBreakLine", shown);
+        TestGame.Do("click", "DANGER(Clone)/cbNoThanks");
+        Assert.True(WaitFor(() => Game.state == GameController.State.ItemsBroke, 3));
+        Assert.True(WaitFor(() => Game.state == GameController.State.Escape, 5));
+        Assert.True(WaitFor(() => Game.state == GameController.State.EquipmentMissing, 15));
+        Assert.Equal("equipMissing_line", Notification());
+        Assert.Empty(Scene.Errors);
+    }
 }
