@@ -282,4 +282,37 @@ public class SocialTests
         Assert.Equal(-1, save.ReadInt("missing"));
         Assert.Null(save.ReadString("missing"));
     }
+
+    [Fact]
+    public void ConnectingAFacebookLoginOfAnotherPlayerLetsThePlayerChooseAndConfirmTheAccount()
+    {
+        MainMenu();
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        Facebook.Unity.FB.LogOut();
+        Facebook.Unity.FB.LocalUserId = "100004"; // Carla's login
+        Program.Wait(0.5f);
+        TestGame.Do("click", "btnFacebookConnect");
+        Program.Wait(0.5f);
+        TestGame.Do("click", "btnConnect");
+        Program.Wait(1);
+        Assert.Equal("chooseGameAccount", Label("CONNECT_PROFILE(Clone)/panelAccount/label"));
+        Assert.Equal("Local Angler", Label("CONNECT_PROFILE(Clone)/panelAccount/grid/profile0/lblName"));
+        Assert.Equal("Carla", Label("CONNECT_PROFILE(Clone)/panelAccount/grid/profile1/lblName"));
+        TestGame.Do("click", "profile1/btnSelect");
+        Program.Wait(0.5f);
+        Assert.Equal("profileSelectionConfirmation", Label("CONNECT_PROFILE(Clone)/panelAccount/label"));
+        TestGame.Do("click", "btnNo");
+        Program.Wait(0.5f);
+        TestGame.Do("click", "profile0/btnSelect");
+        Program.Wait(0.5f);
+        TestGame.Do("click", "btnYes");
+        Program.Wait(1);
+        Assert.Equal("successProfileSelect", Label("CONNECT_PROFILE(Clone)/panelAccount/label"));
+        Assert.Equal("Local Angler", api.player.name);
+        TestGame.Do("click", "CONNECT_PROFILE(Clone)/btnClose");
+        Program.Wait(1);
+        Assert.Null(Open());
+        Assert.Null(Program.Find("btnFacebookConnect"));
+        Assert.Empty(Scene.Errors);
+    }
 }
