@@ -315,4 +315,55 @@ public class SocialTests
         Assert.Null(Program.Find("btnFacebookConnect"));
         Assert.Empty(Scene.Errors);
     }
+
+    [Fact]
+    public void FriendsAreFoundBySearchPickedAndInvitedFromTheMainMenu()
+    {
+        MainMenu();
+        TestGame.Do("click", "btnFishingClub");
+        Program.Wait(1);
+        FriendSelector selector = Object.FindObjectOfType<FriendSelector>();
+        Assert.Equal(new[] { "Anna", "Carla" }, selector.friendItems.Where(f => f.gameObject.activeSelf).Select(f => f._name.text));
+        TestGame.Do("click", "friend0/checkBox");
+        Assert.Equal(1, selector.GetSelectedCount());
+        // a search that hides the picked friend drops the pick
+        selector.search.value = "ca";
+        Assert.Equal(new[] { "Carla" }, selector.friendItems.Where(f => f.gameObject.activeSelf).Select(f => f._name.text));
+        Assert.Equal(0, selector.GetSelectedCount());
+        TestGame.Do("click", "friend0/checkBox");
+        Assert.Equal(new[] { "100004" }, selector.GetFacebookFriends());
+        Program.Wait(0.2f);
+        Assert.True(Program.Find("invitationsView/btnInvite").GetComponent<UIButton>().isEnabled);
+        TestGame.Do("click", "SOCIAL(Clone)/btnClose");
+        Program.Wait(1);
+        TestGame.Do("click", "btnInviteFriends");
+        Program.Wait(1);
+        Assert.Equal("MESSAGEBOX(Clone)", Open());
+        Assert.Equal("friendsInvitedSuccess", Label("MESSAGEBOX(Clone)/text"));
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void ACatchIsPostedWhenSharingIsOnAndASnapshotOfItIsSharedWithAMessage()
+    {
+        TestGame.Start();
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        Land();
+        for (string open = Open(); open != null; open = Open()) { TestGame.Do("click", open + "/btnClose"); Program.Wait(1); }
+        UIController.GetInstance().ShowModal("FISH_CAUGHT", new int[0]);
+        Program.Wait(4);
+        if (!Program.Find("FISH_CAUGHT(Clone)/cbShare").GetComponent<UIToggle>().value) TestGame.Do("click", "cbShare");
+        TestGame.Do("click", "btnSharePhoto");
+        Program.Wait(1);
+        Assert.Equal("SNAPSHOT(Clone)", Open());
+        Program.Find("SNAPSHOT(Clone)/message").GetComponent<UIInput>().value = "look at this";
+        TestGame.Do("click", "btnShare");
+        Program.Wait(1);
+        Assert.Equal("FISH_CAUGHT(Clone)", Open());
+        TestGame.Do("click", "btnContinue");
+        Program.Wait(1);
+        string me = Facebook.Unity.FB.LocalUserId;
+        Assert.Equal(new[] { me + ": ShareImage look at this", me + ": PostCatch " + api.lastCatch.fish.id }, GameService.GameServer.GetInstance().Posts);
+        Assert.Empty(Scene.Errors);
+    }
 }

@@ -23,6 +23,8 @@ public class GameServer
 
     /// While true the server is down (a test's own call): every request fails.
     public static bool Down;
+    /// What players posted to their Facebook feeds through the server: "facebook id: action fish, quest or message".
+    public readonly List<string> Posts = new List<string>();
 
     /// A request the server refuses; the client turns `error` into a GameError.
     class Refusal : Exception
@@ -324,6 +326,7 @@ public class GameServer
             if (action == "PostQuest" && !me.questsDone.Contains(I(q["quest_id"]))) throw Invalid("quest_id", I(q["quest_id"]));
             r["success"] = me.facebookId != null;
             r["needs_permission"] = me.facebookId == null;
+            if (me.facebookId != null) Posts.Add(me.facebookId + ": " + action + " " + (q["fish_id"] ?? q["quest_id"] ?? q["message"]));
             break;
         case "RedeemVideoAd":
             if (!me.adReward) throw Illegal("video_ad");
