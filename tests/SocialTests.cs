@@ -366,4 +366,99 @@ public class SocialTests
         Assert.Equal(new[] { me + ": ShareImage look at this", me + ": PostCatch " + api.lastCatch.fish.id }, GameService.GameServer.GetInstance().Posts);
         Assert.Empty(Scene.Errors);
     }
+
+    [Fact]
+    public void APlayerWithoutAClubFoundsOneFromTheSocialWindow()
+    {
+        MainMenu();
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        TestGame.Do("click", "btnFishingClub");
+        Program.Wait(1);
+        Assert.Equal("SOCIAL(Clone)", Open());
+        TestGame.Do("click", "noMemberView/createClub");
+        Program.Wait(1);
+        Assert.Equal("CLUB(Clone)", Open());
+        Program.Find("CLUB(Clone)/panelFound/inputName").GetComponent<UIInput>().value = "Lake Hunters";
+        Program.Find("CLUB(Clone)/panelFound/inputDescription").GetComponent<UIInput>().value = "Early birds";
+        TestGame.Do("click", "panelFound/btnFound");
+        Program.Wait(1);
+        // the name is taken: the server refuses and the form can be sent again
+        Assert.False(api.player.club_member);
+        Program.Find("CLUB(Clone)/panelFound/inputName").GetComponent<UIInput>().value = "Early Birds";
+        TestGame.Do("click", "panelFound/btnFound");
+        Program.Wait(1);
+        Assert.Equal("Early Birds", Label("CLUB(Clone)/lblName"));
+        Assert.Equal("1/20", Label("CLUB(Clone)/lblMembers"));
+        Assert.True(api.player.club_member);
+        Assert.False(api.can_found_club);
+        Assert.Empty(Scene.Errors);
+    }
+
+    /// Another player, signed in with the Facebook login named, sends one request; answers the player's id.
+    static int As(string facebookId, string action, string args)
+    {
+        string me = Facebook.Unity.FB.LocalUserId;
+        Facebook.Unity.FB.LocalUserId = facebookId;
+        Facebook.Unity.FB.LogInWithReadPermissions(null, r => { });
+        GameService.GameServer server = GameService.GameServer.GetInstance();
+        string auth = server.Handle("{\"action\":\"FacebookAuth\",\"access_token\":\"" + Facebook.Unity.AccessToken.CurrentAccessToken.TokenString + "\"}");
+        server.Handle("{\"action\":\"" + action + "\",\"api_token\":\"" + Regex.Match(auth, "api_token\":\"(\\w+)").Groups[1].Value + "\"," + args + "}");
+        Facebook.Unity.FB.LocalUserId = me;
+        Facebook.Unity.FB.LogInWithReadPermissions(null, r => { });
+        return int.Parse(Regex.Match(auth, "\"player\":\\{\"id\":(\\d+)").Groups[1].Value);
+    }
+
+    [Fact]
+    public void AClubsPresidentAcceptsAndRefusesRequestsInvitesBansEditsAndLeavesWithASuccessor()
+    {
+        MainMenu();
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        Club club = null;
+        api.FoundClub("Early Birds", "emblem_1", "", false, c => club = c);
+        Program.Wait(1);
+        int eva = As("200001", "RequestClubMembership", "\"club_id\":" + club.id);
+        TestGame.Do("click", "btnMessages");
+        Program.Wait(1);
+        TestGame.Do("click", "MessageItem(Clone)/btnAccept");
+        Program.Wait(1);
+        int finn = As("200002", "RequestClubMembership", "\"club_id\":" + club.id);
+        TestGame.Do("click", "MESSAGECENTER(Clone)/btnClose");
+        Program.Wait(1);
+        TestGame.Do("click", "btnMessages");
+        Program.Wait(1);
+        Assert.Single(Object.FindObjectsOfType<MessageItem>());
+        TestGame.Do("click", "MessageItem(Clone)/btnRefuse");
+        Program.Wait(1);
+        int members = 0;
+        api.ShowClub(club.id, (c, m, max, ranks) => members = m);
+        Program.Wait(1);
+        Assert.Equal(2, members);
+        // a refused request cannot be accepted any more
+        api.AcceptRequestToJoinClub(finn, 1, (m, p) => { });
+        Program.Wait(1);
+        Assert.Equal("MESSAGEBOX(Clone)", Open());
+        TestGame.Do("click", "MESSAGEBOX(Clone)/buttonGrid/Button_0");
+
+        ClubMembership[] invited = null;
+        api.InvitePlayerToClub(finn, 1, (m, p) => invited = m);
+        api.BanPlayerFromClub(eva, 1, (m, p) => { });
+        api.EditClub(club.id, "Dawn Anglers", "emblem_2", "Up at five", false, c => club = c);
+        Program.Wait(1);
+        api.ShowClub(club.id, (c, m, max, ranks) => members = m);
+        Program.Wait(1);
+        Assert.NotNull(invited);
+        Assert.Equal(1, members);
+        Assert.Equal("Dawn Anglers", club.name);
+
+        // the president may leave a club with members only by naming one of them
+        As("200002", "AcceptClubInvitation", "\"club_id\":" + club.id);
+        api.LeaveClub(0, m => { });
+        Program.Wait(1);
+        Assert.True(api.player.club_member);
+        TestGame.Do("click", "MESSAGEBOX(Clone)/buttonGrid/Button_0");
+        api.LeaveClub(finn, m => { });
+        Program.Wait(1);
+        Assert.False(api.player.club_member);
+        Assert.True(api.can_found_club);
+    }
 }
