@@ -264,7 +264,8 @@ public class SocialTests
         Program.Wait(2);
         Assert.Equal(1, Object.FindObjectOfType<FlagPole>().currentKingClubId);
         Assert.Equal("Pike Masters", Label("FlagPole(Clone)_UI/ClubName"));
-        Assert.Equal("kots_king", Label("SpeedFishingKotSController/lblKots"));
+        // the new king opens a challenge at the spot
+        Assert.StartsWith("kots_challenge_running 9:5", Label("SpeedFishingKotSController/lblKots"));
         Assert.NotNull(Label("ContestTimer/minutes"));
         Assert.Empty(Scene.Errors);
     }
@@ -460,5 +461,25 @@ public class SocialTests
         Program.Wait(1);
         Assert.False(api.player.club_member);
         Assert.True(api.can_found_club);
+    }
+
+    [Fact]
+    public void WhenTheChallengeAndTheHourEndTheWinnersGetTheirRewardsAndTheResults()
+    {
+        TestGame.Start();
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        api.AcceptClubInvitation(1, m => { });
+        Program.Wait(1);
+        Land();
+        Program.Wait(2);
+        for (string open = Open(); open != null; open = Open()) { TestGame.Do("click", open + "/btnClose"); Program.Wait(1); }
+        int cash = api.player.wallet.soft_currency;
+        GameService.GameServer.GetInstance().Later = System.TimeSpan.FromMinutes(61);
+        api.UpdateWalletAfterClaim();
+        Program.Wait(2);
+        Assert.Equal("kots_challenge_won", Label("SpeedFishingKotSController/lblKots"));
+        Assert.Equal("KOTS_REWARD(Clone)", Open());
+        Assert.True(api.player.wallet.soft_currency >= cash + 250);
+        Assert.Empty(Scene.Errors);
     }
 }

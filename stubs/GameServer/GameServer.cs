@@ -25,6 +25,12 @@ public class GameServer
     public static bool Down;
     /// What players posted to their Facebook feeds through the server: "facebook id: action fish, quest or message".
     public readonly List<string> Posts = new List<string>();
+    /// How far a test's own call has moved the server's clock on for the hours and the challenges.
+    public TimeSpan Later;
+    DateTime Now { get { return DateTime.UtcNow + Later; } }
+    /// A king-of-the-spot challenge: started at a spot when a catch gives it a new leading club.
+    class Challenge { public int spotId; public DateTime ends; }
+    readonly List<Challenge> challenges = new List<Challenge>();
 
     /// A request the server refuses; the client turns `error` into a GameError.
     class Refusal : Exception
@@ -119,6 +125,7 @@ public class GameServer
                 me = players.First(p => p.id == id);
                 CheckHour();
                 Expire();
+                EndChallenges();
             }
             int level = me != null ? Level(me.xp) : 0;
             Answer(action, q, r);
@@ -980,8 +987,12 @@ public class GameServer
         bool first = !me.catches.Any(c => c.typeId == f.typeId);
         bool biggest = !first && me.catches.Where(c => c.typeId == f.typeId).Max(c => c.weight) < f.weight;
         CatchRec rec = new CatchRec { id = ++nextId, fishId = f.id, typeId = f.typeId, areaId = f.areaId, locationId = LocationOf(spotId), weight = f.weight, at = DateTime.UtcNow };
+        int king = King(spotId);
         me.catches.Add(rec);
+        bool challenge = King(spotId) != king && King(spotId) != 0 && !challenges.Any(c => c.spotId == spotId);
+        if (challenge) challenges.Add(new Challenge { spotId = spotId, ends = Now.AddSeconds(I(seed["kots_challenge"]["seconds"])) });
         me.events.Add(KotsState(spotId));
+        if (challenge) players.ForEach(p => p.events.Add(new JsonObject { ["type"] = "KOTS_CHALLENGE_STARTED", ["spotRanks"] = KotsState(spotId)["spotRanks"].DeepClone() }));
 
         int xp = I(kind["xp"]) + f.weight / 100;
         Item booster = Booster("XPBOOSTER", new int[0]);
@@ -1196,7 +1207,7 @@ public class GameServer
 
     // ---- hourly tournaments ----
 
-    static long HourKey() { return DateTime.UtcNow.Ticks / TimeSpan.TicksPerHour; }
+    long HourKey() { return Now.Ticks / TimeSpan.TicksPerHour; }
 
     JsonObject Tournament(int locationId, long hourKey)
     {
@@ -1226,7 +1237,7 @@ public class GameServer
         return new JsonObject
         {
             ["hourly_tournament_ranks"] = new JsonArray(Arr("locations").Select(l => (JsonNode)TournamentRank(I(l["id"]), hour)).ToArray()),
-            ["remaining_time"] = Dhms(new DateTime((hour + 1) * TimeSpan.TicksPerHour) - DateTime.UtcNow), ["can_participate"] = Level(me.xp) >= level, ["required_xp_level"] = level
+            ["remaining_time"] = Dhms(new DateTime((hour + 1) * TimeSpan.TicksPerHour) - Now), ["can_participate"] = Level(me.xp) >= level, ["required_xp_level"] = level
         };
     }
 
@@ -1262,11 +1273,43 @@ public class GameServer
         DateTime week = WeekStart();
         List<KeyValuePair<Club, long>> order = clubs.Select(c => new KeyValuePair<Club, long>(c, c.members.Select(FindPlayer).SelectMany(p => p.catches)
             .Where(x => x.areaId != 0 && I(Area(x.areaId)["spot_id"]) == spotId && x.at >= week).Sum(x => (long)x.weight))).Where(kv => kv.Value > 0).OrderByDescending(kv => kv.Value).ToList();
-        return new JsonObject
+        JsonObject state = new JsonObject
         {
             ["type"] = "KOTS_STATE", ["canStartChallenge"] = false,
             ["spotRanks"] = new JsonObject { ["spot_id"] = spotId, ["ranks"] = new JsonArray(order.Select((kv, i) => (JsonNode)new JsonObject { ["rank"] = i + 1, ["score"] = kv.Value, ["club"] = ClubJson(kv.Key) }).ToArray()) }
         };
+        Challenge running = challenges.FirstOrDefault(c => c.spotId == spotId);
+        if (running != null)
+            state["challenge"] = new JsonObject { ["state"] = "ACTIVE", ["rewards"] = Amounts(seed["kots_challenge"]["rewards"].AsArray()), ["timeLeft"] = (int)Math.Ceiling((running.ends - Now).TotalSeconds) };
+        return state;
+    }
+
+    /// The spot's leading club, 0 when none.
+    int King(int spotId)
+    {
+        JsonArray ranks = KotsState(spotId)["spotRanks"]["ranks"].AsArray();
+        return ranks.Count > 0 ? I(ranks[0]["club"]["id"]) : 0;
+    }
+
+    /// Challenges whose time is up: every player learns the winner, the leading club; its members get the rewards.
+    void EndChallenges()
+    {
+        foreach (Challenge c in challenges.Where(c => Now >= c.ends).ToList())
+        {
+            challenges.Remove(c);
+            JsonNode ranks = KotsState(c.spotId)["spotRanks"];
+            Club winner = clubs.FirstOrDefault(x => x.id == King(c.spotId));
+            Player was = me;
+            foreach (Player p in players)
+            {
+                p.events.Add(new JsonObject { ["type"] = "KOTS_CHALLENGE_ENDED", ["spotRanks"] = ranks.DeepClone(), ["winning_club"] = winner != null ? ClubJson(winner) : null });
+                if (winner == null || !winner.members.Contains(p.id)) continue;
+                me = p;
+                Grant(seed["kots_challenge"]["rewards"].AsArray());
+                p.events.Add(new JsonObject { ["type"] = "KOTS_CHALLENGE_REWARDS", ["spotRanks"] = ranks.DeepClone(), ["rewards"] = Amounts(seed["kots_challenge"]["rewards"].AsArray()), ["wallet"] = WalletJson() });
+            }
+            me = was;
+        }
     }
 
     // ---- clubs ----
