@@ -264,7 +264,8 @@ public class SocialTests
         Program.Wait(2);
         Assert.Equal(1, Object.FindObjectOfType<FlagPole>().currentKingClubId);
         Assert.Equal("Pike Masters", Label("FlagPole(Clone)_UI/ClubName"));
-        Assert.Equal("kots_king", Label("SpeedFishingKotSController/lblKots"));
+        // the new king opens a challenge at the spot
+        Assert.StartsWith("kots_challenge_running 9:5", Label("SpeedFishingKotSController/lblKots"));
         Assert.NotNull(Label("ContestTimer/minutes"));
         Assert.Empty(Scene.Errors);
     }
@@ -281,5 +282,189 @@ public class SocialTests
         Assert.Equal("pike", save.ReadString("name"));
         Assert.Equal(-1, save.ReadInt("missing"));
         Assert.Null(save.ReadString("missing"));
+    }
+
+    [Fact]
+    public void ConnectingAnotherPlayersFacebookLoginLetsThePlayerChooseTheAccount()
+    {
+        MainMenu();
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        Facebook.Unity.FB.LogOut();
+        Facebook.Unity.FB.LocalUserId = "100004"; // Carla's login
+        Program.Wait(0.5f);
+        TestGame.Do("click", "btnFacebookConnect");
+        Program.Wait(0.5f);
+        TestGame.Do("click", "btnConnect");
+        Program.Wait(1);
+        Assert.Equal("chooseGameAccount", Label("CONNECT_PROFILE(Clone)/panelAccount/label"));
+        Assert.Equal("Local Angler", Label("CONNECT_PROFILE(Clone)/panelAccount/grid/profile0/lblName"));
+        Assert.Equal("Carla", Label("CONNECT_PROFILE(Clone)/panelAccount/grid/profile1/lblName"));
+        TestGame.Do("click", "profile1/btnSelect");
+        Program.Wait(0.5f);
+        TestGame.Do("click", "btnNo");
+        TestGame.Do("click", "profile0/btnSelect");
+        TestGame.Do("click", "btnYes");
+        Program.Wait(1);
+        Assert.Equal("successProfileSelect", Label("CONNECT_PROFILE(Clone)/panelAccount/label"));
+        Assert.Equal("Local Angler", api.player.name);
+        TestGame.Do("click", "CONNECT_PROFILE(Clone)/btnClose");
+        Program.Wait(1);
+        Assert.Null(Open());
+        Assert.Null(Program.Find("btnFacebookConnect"));
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void FriendsAreFoundBySearchPickedAndInvitedFromTheMainMenu()
+    {
+        MainMenu();
+        TestGame.Do("click", "btnFishingClub");
+        Program.Wait(1);
+        FriendSelector selector = Object.FindObjectOfType<FriendSelector>();
+        Assert.Equal(new[] { "Anna", "Carla" }, selector.friendItems.Where(f => f.gameObject.activeSelf).Select(f => f._name.text));
+        TestGame.Do("click", "friend0/checkBox");
+        Assert.Equal(1, selector.GetSelectedCount());
+        // a search that hides the picked friend drops the pick
+        selector.search.value = "ca";
+        Assert.Equal(new[] { "Carla" }, selector.friendItems.Where(f => f.gameObject.activeSelf).Select(f => f._name.text));
+        Assert.Equal(0, selector.GetSelectedCount());
+        TestGame.Do("click", "friend0/checkBox");
+        Assert.Equal(new[] { "100004" }, selector.GetFacebookFriends());
+        Program.Wait(0.2f);
+        Assert.True(Program.Find("invitationsView/btnInvite").GetComponent<UIButton>().isEnabled);
+        TestGame.Do("click", "SOCIAL(Clone)/btnClose");
+        Program.Wait(1);
+        TestGame.Do("click", "btnInviteFriends");
+        Program.Wait(1);
+        Assert.Equal("MESSAGEBOX(Clone)", Open());
+        Assert.Equal("friendsInvitedSuccess", Label("MESSAGEBOX(Clone)/text"));
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void ACatchIsPostedWhenSharingIsOnAndASnapshotOfItIsSharedWithAMessage()
+    {
+        TestGame.Start();
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        Land();
+        for (string open = Open(); open != null; open = Open()) { TestGame.Do("click", open + "/btnClose"); Program.Wait(1); }
+        UIController.GetInstance().ShowModal("FISH_CAUGHT", new int[0]);
+        Program.Wait(4);
+        if (!Program.Find("FISH_CAUGHT(Clone)/cbShare").GetComponent<UIToggle>().value) TestGame.Do("click", "cbShare");
+        TestGame.Do("click", "btnSharePhoto");
+        Program.Wait(1);
+        Assert.Equal("SNAPSHOT(Clone)", Open());
+        Program.Find("SNAPSHOT(Clone)/message").GetComponent<UIInput>().value = "look at this";
+        TestGame.Do("click", "btnShare");
+        Program.Wait(1);
+        Assert.Equal("FISH_CAUGHT(Clone)", Open());
+        TestGame.Do("click", "btnContinue");
+        Program.Wait(1);
+        string me = Facebook.Unity.FB.LocalUserId;
+        Assert.Equal(new[] { me + ": ShareImage look at this", me + ": PostCatch " + api.lastCatch.fish.id }, GameService.GameServer.GetInstance().Posts);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void APlayerWithoutAClubFoundsOneFromTheSocialWindow()
+    {
+        MainMenu();
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        TestGame.Do("click", "btnFishingClub");
+        Program.Wait(1);
+        Assert.Equal("SOCIAL(Clone)", Open());
+        TestGame.Do("click", "noMemberView/createClub");
+        Program.Wait(1);
+        Assert.Equal("CLUB(Clone)", Open());
+        Program.Find("panelFound/inputName").GetComponent<UIInput>().value = "Early Birds";
+        TestGame.Do("click", "panelFound/btnFound");
+        Program.Wait(1);
+        Assert.Equal("Early Birds", Label("CLUB(Clone)/lblName"));
+        Assert.Equal("1/20", Label("CLUB(Clone)/lblMembers"));
+        Assert.True(api.player.club_member);
+        Assert.False(api.can_found_club);
+        Assert.Empty(Scene.Errors);
+    }
+
+    /// Another player, signed in with the Facebook login named, sends one request; answers the player's id.
+    static int As(string facebookId, string action, string args)
+    {
+        string me = Facebook.Unity.FB.LocalUserId;
+        Facebook.Unity.FB.LocalUserId = facebookId;
+        Facebook.Unity.FB.LogInWithReadPermissions(null, r => { });
+        GameService.GameServer server = GameService.GameServer.GetInstance();
+        string auth = server.Handle("{\"action\":\"FacebookAuth\",\"access_token\":\"" + Facebook.Unity.AccessToken.CurrentAccessToken.TokenString + "\"}");
+        server.Handle("{\"action\":\"" + action + "\",\"api_token\":\"" + Regex.Match(auth, "api_token\":\"(\\w+)").Groups[1].Value + "\"," + args + "}");
+        Facebook.Unity.FB.LocalUserId = me;
+        Facebook.Unity.FB.LogInWithReadPermissions(null, r => { });
+        return int.Parse(Regex.Match(auth, "\"player\":\\{\"id\":(\\d+)").Groups[1].Value);
+    }
+
+    [Fact]
+    public void APresidentAcceptsRefusesInvitesBansEditsAndLeavesWithASuccessor()
+    {
+        MainMenu();
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        Club club = null;
+        api.FoundClub("Early Birds", "emblem_1", "", false, c => club = c);
+        Program.Wait(1);
+        int eva = As("200001", "RequestClubMembership", "\"club_id\":" + club.id);
+        TestGame.Do("click", "btnMessages");
+        Program.Wait(1);
+        TestGame.Do("click", "MessageItem(Clone)/btnAccept");
+        Program.Wait(1);
+        int finn = As("200002", "RequestClubMembership", "\"club_id\":" + club.id);
+        TestGame.Do("click", "MESSAGECENTER(Clone)/btnClose");
+        Program.Wait(1);
+        TestGame.Do("click", "btnMessages");
+        Program.Wait(1);
+        Assert.Single(Object.FindObjectsOfType<MessageItem>());
+        TestGame.Do("click", "MessageItem(Clone)/btnRefuse");
+        Program.Wait(1);
+        int members = 0;
+        api.ShowClub(club.id, (c, m, max, ranks) => members = m);
+        Program.Wait(1);
+        Assert.Equal(2, members);
+        ClubMembership[] invited = null;
+        api.InvitePlayerToClub(finn, 1, (m, p) => invited = m); // after a refused request
+        api.BanPlayerFromClub(eva, 1, (m, p) => { });
+        api.EditClub(club.id, "Dawn Anglers", "emblem_2", "Up at five", false, c => club = c);
+        Program.Wait(1);
+        api.ShowClub(club.id, (c, m, max, ranks) => members = m);
+        Program.Wait(1);
+        Assert.NotNull(invited);
+        Assert.Equal(1, members);
+        Assert.Equal("Dawn Anglers", club.name);
+
+        // the president may leave a club with members only by naming one of them
+        As("200002", "AcceptClubInvitation", "\"club_id\":" + club.id);
+        api.LeaveClub(0, m => { });
+        Program.Wait(1);
+        Assert.True(api.player.club_member);
+        TestGame.Do("click", "MESSAGEBOX(Clone)/buttonGrid/Button_0");
+        api.LeaveClub(finn, m => { });
+        Program.Wait(1);
+        Assert.False(api.player.club_member);
+        Assert.True(api.can_found_club);
+    }
+
+    [Fact]
+    public void WhenTheChallengeAndTheHourEndTheWinnersGetTheirRewardsAndTheResults()
+    {
+        TestGame.Start();
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        api.AcceptClubInvitation(1, m => { });
+        Program.Wait(1);
+        Land();
+        Program.Wait(2);
+        for (string open = Open(); open != null; open = Open()) { TestGame.Do("click", open + "/btnClose"); Program.Wait(1); }
+        int cash = api.player.wallet.soft_currency;
+        GameService.GameServer.GetInstance().Later = System.TimeSpan.FromMinutes(61);
+        api.UpdateWalletAfterClaim();
+        Program.Wait(2);
+        Assert.Equal("kots_challenge_won", Label("SpeedFishingKotSController/lblKots"));
+        Assert.Equal("KOTS_REWARD(Clone)", Open());
+        Assert.True(api.player.wallet.soft_currency >= cash + 250);
+        Assert.Empty(Scene.Errors);
     }
 }
