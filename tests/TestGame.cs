@@ -7,12 +7,14 @@ using Xunit;
 
 /// Starts the game as the example does and plays it with the example's commands. By default on a
 /// fresh world as a new player (who goes straight into the game at spot 1); with newPlayer false as
-/// the local returning player of the world (who gets the main menu).
+/// the local returning player of the world (who gets the main menu). The engine's Random starts
+/// from the same seed each time, so a test plays the same way on every run.
 static class TestGame
 {
     public static void Start(bool freshWorld = true, bool newPlayer = true)
     {
         Debug.quiet = true;
+        Random.InitState(1);
         if (freshWorld) GameService.GameServer.Reset();
         Facebook.Unity.FB.LogOut();
         Facebook.Unity.FB.LocalUserId = newPlayer ? "new" + System.Guid.NewGuid().ToString("N") : "100001";
