@@ -14,8 +14,13 @@ static class TestGame
     public static void Start(bool freshWorld = true, bool newPlayer = true)
     {
         Debug.quiet = true;
-        Random.InitState(1);
-        if (freshWorld) GameService.GameServer.Reset();
+        Random.InitState(2);
+        if (freshWorld)
+        {
+            GameService.GameServer.Reset();
+            ChatService.ChatServer.Reset();
+            ReplayRecorder.Reset();
+        }
         Facebook.Unity.FB.LogOut();
         Facebook.Unity.FB.LocalUserId = newPlayer ? "new" + System.Guid.NewGuid().ToString("N") : "100001";
         Program.Start(Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".json"));

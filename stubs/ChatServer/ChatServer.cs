@@ -54,6 +54,9 @@ namespace ChatService
             return instance;
         }
 
+        /// Starts the chat afresh, with no rooms or members (a test's new game).
+        public static void Reset() { instance = null; }
+
         /// Opens a session for a player; an older session of the same player is dropped.
         public ChatConnection Connect(int playerId, string name, string socialId, string language)
         {

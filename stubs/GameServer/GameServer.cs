@@ -27,7 +27,22 @@ public class GameServer
     public readonly List<string> Posts = new List<string>();
     /// How far a test's own call has moved the server's clock on for the hours and the challenges.
     public TimeSpan Later;
-    DateTime Now { get { return DateTime.UtcNow + Later; } }
+    readonly DateTime started = DateTime.UtcNow;
+    double clock;
+    float lastFrameTime;
+
+    /// The server's time runs with the frames of the game it serves (the host's clock, so that a
+    /// run plays the same way every time), from when it started; a test may move it on with Later.
+    DateTime Now
+    {
+        get
+        {
+            float t = UnityEngine.Time.unscaledTime;
+            clock += t >= lastFrameTime ? t - lastFrameTime : t; // a new start of the game restarts its clock
+            lastFrameTime = t;
+            return started + TimeSpan.FromSeconds(clock) + Later;
+        }
+    }
     /// A king-of-the-spot challenge: started at a spot when a catch gives it a new leading club.
     class Challenge { public int spotId; public DateTime ends; }
     readonly List<Challenge> challenges = new List<Challenge>();
@@ -98,11 +113,11 @@ public class GameServer
         }
         foreach (JsonNode p in Arr("players"))
         {
-            Player pl = new Player { id = I(p["id"]), name = (string)p["name"], xp = I(p["xp"]), facebookId = (string)p["facebook_id"], joined = DateTime.UtcNow.AddDays(-100) };
+            Player pl = new Player { id = I(p["id"]), name = (string)p["name"], xp = I(p["xp"]), facebookId = (string)p["facebook_id"], joined = Now.AddDays(-100) };
             Club club = clubs.FirstOrDefault(c => c.members.Contains(pl.id));
             pl.clubId = club != null ? club.id : 0;
             foreach (JsonNode c in p["catches"].AsArray())
-                pl.catches.Add(new CatchRec { id = ++nextId, fishId = ++nextId, locationId = I(c[0]), typeId = I(c[1]), weight = I(c[2]), at = DateTime.UtcNow.AddHours(-I(c[3])), sold = true });
+                pl.catches.Add(new CatchRec { id = ++nextId, fishId = ++nextId, locationId = I(c[0]), typeId = I(c[1]), weight = I(c[2]), at = Now.AddHours(-I(c[3])), sold = true });
             players.Add(pl);
         }
     }
@@ -181,12 +196,12 @@ public class GameServer
             r["store_offers"] = Offers(o => o["product"] != null, 0);
             r["can_receive_promo"] = !me.promoBought;
             r["client_settings"] = me.settings;
-            r["can_claim_daily_prize"] = me.lastPrize != DateTime.UtcNow.Date;
+            r["can_claim_daily_prize"] = me.lastPrize != Now.Date;
             r["news_pages"] = Arr("news").DeepClone();
             JsonNode ad = seed["ad"];
             r["ad_info"] = new JsonObject { ["valid_from"] = Iso(me.joined), ["valid_until"] = Iso(me.joined.AddDays(I(ad["days"]))), ["image_url"] = (string)ad["image_url"], ["button_text"] = (string)ad["button_text"], ["client_params"] = (string)ad["client_params"] };
             r["hourly_tournaments"] = Tournaments();
-            r["remaining_time"] = Dhms(WeekStart().AddDays(7) - DateTime.UtcNow);
+            r["remaining_time"] = Dhms(WeekStart().AddDays(7) - Now);
             Market(r);
             Memberships(r);
             Equipment(r);
@@ -204,7 +219,7 @@ public class GameServer
         case "Map":
             MapJson(r);
             r["global_catches"] = players.Sum(p => p.catches.Count);
-            r["remaining_time"] = Dhms(WeekStart().AddDays(7) - DateTime.UtcNow);
+            r["remaining_time"] = Dhms(WeekStart().AddDays(7) - Now);
             break;
         case "MapBuyUnlock":
         case "ShopBuyUnlock":
@@ -251,7 +266,7 @@ public class GameServer
             foreach (JsonNode a in q["area_ids"].AsArray())
                 foreach (FishRec f in AreaFish(I(a)))
                     list.Add(FishJson(f));
-            r["last_update"] = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
+            r["last_update"] = Now.Ticks / TimeSpan.TicksPerMillisecond;
             r["fish"] = list;
             break;
         case "CaughtFish":
@@ -452,9 +467,9 @@ public class GameServer
 
     static TimeSpan Span(JsonNode d) { return new TimeSpan(I(d["days"]), I(d["hours"]), I(d["minutes"]), I(d["seconds"])); }
 
-    static DateTime WeekStart()
+    DateTime WeekStart()
     {
-        DateTime today = DateTime.UtcNow.Date;
+        DateTime today = Now.Date;
         return today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
     }
 
@@ -812,7 +827,7 @@ public class GameServer
     TimeSpan Left(Item item)
     {
         TimeSpan d = Span(ItemType(item.typeId)["initial_condition"]["duration"]);
-        return item.activeSince == null ? d : d - (DateTime.UtcNow - item.activeSince.Value);
+        return item.activeSince == null ? d : d - (Now - item.activeSince.Value);
     }
 
     JsonObject ItemJson(Item item)
@@ -864,7 +879,7 @@ public class GameServer
             string cond = Cond(item);
             if (cond == "DURABILITY") item.durability = Math.Clamp((float)u["durability_left"], 0f, 1f);
             if (cond == "USES") item.usesLeft = Math.Min(item.usesLeft, I(u["uses_left"]));
-            if (cond == "DURATION" && u["active"] != null && (bool)u["active"] && item.activeSince == null) item.activeSince = DateTime.UtcNow;
+            if (cond == "DURATION" && u["active"] != null && (bool)u["active"] && item.activeSince == null) item.activeSince = Now;
         }
         Expire();
     }
@@ -946,7 +961,7 @@ public class GameServer
     {
         JsonNode area = Area(areaId);
         if (area == null) throw Invalid("area_id", areaId);
-        while (fish.Count(f => f.areaId == areaId) < I(area["count"])) Spawn(area, DateTime.UtcNow);
+        while (fish.Count(f => f.areaId == areaId) < I(area["count"])) Spawn(area, Now);
         return fish.Where(f => f.areaId == areaId).ToList();
     }
 
@@ -961,11 +976,11 @@ public class GameServer
         return f;
     }
 
-    static JsonObject FishJson(FishRec f)
+    JsonObject FishJson(FishRec f)
     {
-        bool spawned = f.spawnAt <= DateTime.UtcNow;
+        bool spawned = f.spawnAt <= Now;
         JsonObject o = new JsonObject { ["id"] = f.id, ["fish_type_id"] = f.typeId, ["fish_area_id"] = f.areaId, ["weight"] = f.weight, ["spawned"] = spawned };
-        if (!spawned) o["spawns_in"] = Dhms(f.spawnAt - DateTime.UtcNow);
+        if (!spawned) o["spawns_in"] = Dhms(f.spawnAt - Now);
         return o;
     }
 
@@ -984,15 +999,15 @@ public class GameServer
     void CaughtFish(JsonObject q, JsonObject r)
     {
         int spotId = I(q["spot_id"]), fishId = I(q["fish_id"]);
-        FishRec f = fish.FirstOrDefault(x => x.id == fishId && I(Area(x.areaId)["spot_id"]) == spotId && x.spawnAt <= DateTime.UtcNow);
+        FishRec f = fish.FirstOrDefault(x => x.id == fishId && I(Area(x.areaId)["spot_id"]) == spotId && x.spawnAt <= Now);
         if (f == null) throw Invalid("fish_id", fishId);
         Use(q["usage"]);
         fish.Remove(f);
-        FishRec next = Spawn(Area(f.areaId), DateTime.UtcNow.AddSeconds(20));
+        FishRec next = Spawn(Area(f.areaId), Now.AddSeconds(20));
         JsonNode kind = FishType(f.typeId);
         bool first = !me.catches.Any(c => c.typeId == f.typeId);
         bool biggest = !first && me.catches.Where(c => c.typeId == f.typeId).Max(c => c.weight) < f.weight;
-        CatchRec rec = new CatchRec { id = ++nextId, fishId = f.id, typeId = f.typeId, areaId = f.areaId, locationId = LocationOf(spotId), weight = f.weight, at = DateTime.UtcNow };
+        CatchRec rec = new CatchRec { id = ++nextId, fishId = f.id, typeId = f.typeId, areaId = f.areaId, locationId = LocationOf(spotId), weight = f.weight, at = Now };
         int king = King(spotId);
         me.catches.Add(rec);
         bool challenge = King(spotId) != king && King(spotId) != 0 && !challenges.Any(c => c.spotId == spotId);
@@ -1133,7 +1148,7 @@ public class GameServer
 
     long Score(Player p, int locationId, string scope)
     {
-        DateTime now = DateTime.UtcNow, week = WeekStart(), hour = now.Date.AddHours(now.Hour);
+        DateTime now = Now, week = WeekStart(), hour = now.Date.AddHours(now.Hour);
         DateTime from = scope == "this_week" ? week : scope == "last_week" ? week.AddDays(-7) : scope == "this_hour" ? hour : scope == "last_hour" ? hour.AddHours(-1) : DateTime.MinValue;
         DateTime to = scope == "last_week" ? week : scope == "last_hour" ? hour : DateTime.MaxValue;
         return p.catches.Where(c => (locationId <= 0 || c.locationId == locationId) && c.at >= from && c.at < to).Sum(c => (long)c.weight);
@@ -1497,7 +1512,7 @@ public class GameServer
 
     void DailyPrizes(JsonObject r)
     {
-        DateTime today = DateTime.UtcNow.Date;
+        DateTime today = Now.Date;
         JsonArray days = Arr("daily_prizes");
         bool now = me.lastPrize != today;
         if (now)

@@ -12,6 +12,13 @@ public static class ReplayRecorder
     public static float recordedLength { get; private set; }
     public static int timesShared { get; private set; }
 
+    /// Forgets the kept recording, as on a device that has none (a test's new game).
+    public static void Reset()
+    {
+        isRecording = false;
+        recordedLength = 0f;
+    }
+
     public static void StartRecording()
     {
         isRecording = true;
