@@ -366,6 +366,19 @@ public class SocialTests
     }
 
     [Fact]
+    public void ACompletedQuestIsPostedWhenItsWindowClosesWithSharingOn()
+    {
+        TestGame.Start();
+        Land();
+        while (Open() != "QUESTS(Clone)") { TestGame.Do("click", Open() + "/btnClose"); Program.Wait(1); }
+        TestGame.Do("click", "QUESTS(Clone)/cbShare");
+        TestGame.Do("click", "QUESTS(Clone)/btnClose");
+        Program.Wait(1);
+        Assert.Contains(Facebook.Unity.FB.LocalUserId + ": PostQuest 1", GameService.GameServer.GetInstance().Posts);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
     public void APlayerWithoutAClubFoundsOneFromTheSocialWindow()
     {
         MainMenu();
