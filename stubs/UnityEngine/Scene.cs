@@ -131,12 +131,13 @@ namespace UnityEngine
             Time.Advance(deltaTime);
             SceneManagement.SceneManager.LoadPending();
             RunStarts();
-            foreach (MonoBehaviour mb in Live()) Messages.Call(mb, "Update");
+            // As in the engine, a behaviour disabled or deactivated earlier in the pass is skipped.
+            foreach (MonoBehaviour mb in Live()) if (mb.isActiveAndEnabled && !mb.destroyed) Messages.Call(mb, "Update");
             RunInvokes();
             AnimationDriver.Tick(Time.deltaTime);
             StepCoroutines(false);
             RunStarts();
-            foreach (MonoBehaviour mb in Live()) Messages.Call(mb, "LateUpdate");
+            foreach (MonoBehaviour mb in Live()) if (mb.isActiveAndEnabled && !mb.destroyed) Messages.Call(mb, "LateUpdate");
             StepCoroutines(true);
             RunDestroys();
             Input.EndFrame();
