@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// Fishing in the location scene: enter a spot, cast, bite and strike, fight, land or lose the fish,
-/// gear in danger (jobs 4 to 9), played with the HUD action button as the example does.
+/// gear in danger and broken, gadgets and the HUD equipment (jobs 4 to 12), played with the HUD action button as the example does.
 public class FishingTests
 {
     const string Action = "UIController(Clone)/ActionButton";
@@ -20,8 +20,9 @@ public class FishingTests
 
     static void StartAndCast(int seed)
     {
-        TestGame.Start();
+        // Seeded before the start, which places the fish, so a round plays the same each time.
         UnityEngine.Random.InitState(seed);
+        TestGame.Start();
         Assert.StartsWith("clicked", TestGame.Do("click", Action));
         Assert.Equal(GameController.State.Casting, Game.state);
         Assert.True(WaitFor(() => Game.state == GameController.State.Attracting, 10));
@@ -50,7 +51,7 @@ public class FishingTests
     [Fact]
     public void TheSpotIsEnteredWithItsGearAndFishAndACastLandsInAttracting()
     {
-        StartAndCast(1);
+        StartAndCast(2);
         Assert.Equal("Spot_1", Game.CurrentSpotTransform.name);
         foreach (ItemType.Type t in new[] { ItemType.Type.ROD, ItemType.Type.LINE, ItemType.Type.HOOK, ItemType.Type.BAIT })
             Assert.Contains(FishingClubInterface.GetInstance().equipped_items, i => i.item_type.type == t);
@@ -66,7 +67,7 @@ public class FishingTests
     [Fact]
     public void AStruckFishIsReeledInLandedReportedAndShownThenContinueStartsTheNextRound()
     {
-        StartAndCast(1);
+        StartAndCast(2);
         var api = FishingClubInterface.GetInstance();
         StrikeWhenPrompted();
         Assert.Equal(GameController.State.ReelIn, Game.state);
@@ -92,7 +93,7 @@ public class FishingTests
     [Fact]
     public void AFishNotStruckEscapesAndTheBaitUseReachesTheServerWhileAnEmptyHookReeledBackCostsNothing()
     {
-        StartAndCast(1);
+        StartAndCast(2);
         Assert.True(WaitFor(() => Game.CanStrike(), 120));
         Assert.Equal("notification_pull", Notification());
         Assert.True(WaitFor(() => Game.state == GameController.State.Escape, 30));
@@ -115,7 +116,7 @@ public class FishingTests
     [Fact]
     public void AWornLineOpensDangerAndWithoutARepairItSnapsTheFishIsLostAndTheGearIsMissing()
     {
-        StartAndCast(1);
+        StartAndCast(2);
         Game.currentLine.Wear(0.93f);
         StrikeWhenPrompted();
         Fight(2f, 60);
@@ -128,6 +129,121 @@ public class FishingTests
         Assert.True(WaitFor(() => Game.state == GameController.State.Escape, 5));
         Assert.True(WaitFor(() => Game.state == GameController.State.EquipmentMissing, 15));
         Assert.Equal("equipMissing_line", Notification());
+        Assert.Empty(Scene.Errors);
+    }
+
+    static FishingClubInterface Api { get { return FishingClubInterface.GetInstance(); } }
+    static Item Equipped(ItemType.GadgetType g) { return Api.equipped_items.FirstOrDefault(i => i.item_type.type == ItemType.Type.GADGET && i.item_type.gadget_type == g); }
+    static int Soft() { return Api.player.wallet.soft_currency; }
+
+    [Fact]
+    public void AFishTooHeavyForTheHookSlipsOffTheStrikeWithAMessageAndIsNotDrawnAgain()
+    {
+        StartAndCast(2);
+        Assert.True(WaitFor(() => Game.CanStrike(), 120));
+        FishController fish = Game.GetNibblingFish();
+        // Pick a fish over the hook's limit: the spot's fish all weigh under the small hook's 2000 g.
+        typeof(Fish).GetProperty("weight").SetValue(fish.fish, Game.currentHook.item_type.max_fish_weight + 1);
+        TestGame.Do("click", Action);
+        Assert.Equal("notification_fishTooHeavy", Notification());
+        Assert.Equal(GameController.State.Attracting, Game.state);
+        Assert.Null(Game.GetNibblingFish());
+        Assert.Equal(int.MaxValue, fish.ticksBeforeNextAttraction);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void AWornOutRodBreaksTheLossIsReportedAndGearBrokenSellsTheReplacementForTheNextRound()
+    {
+        StartAndCast(2);
+        Game.currentRod.Wear(1f);
+        StrikeWhenPrompted();
+        Fight(2f, 60);
+        Assert.Equal("DANGER(Clone)", Open());
+        Assert.Contains("DANGER(Clone)/breakMessage: aboutToBreakRod", Program.Show());
+        TestGame.Do("click", "DANGER(Clone)/cbNoThanks");
+        Assert.True(WaitFor(() => Game.state == GameController.State.ItemsBroke, 3));
+        // LostFish reports the rod at no durability; the server destroys it and offers another.
+        Assert.True(WaitFor(() => Open() == "GEAR_BROKEN(Clone)", 20));
+        Assert.DoesNotContain(Api.equipped_items, i => i.item_type.type == ItemType.Type.ROD);
+        Assert.True(WaitFor(() => Game.state == GameController.State.EquipmentMissing, 5));
+        string shown = Program.Show();
+        Assert.Contains("GEAR_BROKEN(Clone)/gearBroken: yourRodBroke", shown);
+        Assert.Contains("GEAR_BROKEN(Clone)/priceTag/text: 150", shown);
+        TestGame.Do("click", "GEAR_BROKEN(Clone)/getOffer");
+        Program.Wait(1);
+        Assert.Equal(350, Soft());
+        TestGame.Do("click", "GEAR_BROKEN(Clone)/btnClose");
+        Assert.True(WaitFor(() => Game.state == GameController.State.Targeting, 10));
+        Assert.Null(Open());
+        Assert.Equal(1f, Game.currentRod.condition.durability_left);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void MissingOutOnABrokenLineLeavesTheRoundWaitingForALine()
+    {
+        StartAndCast(2);
+        Game.currentLine.Wear(1f);
+        StrikeWhenPrompted();
+        Fight(2f, 60);
+        TestGame.Do("click", "DANGER(Clone)/cbNoThanks");
+        Assert.True(WaitFor(() => Open() == "GEAR_BROKEN(Clone)", 25));
+        Assert.Contains("GEAR_BROKEN(Clone)/gearBroken: yourLineBroke", Program.Show());
+        TestGame.Do("click", "GEAR_BROKEN(Clone)/missOut");
+        Program.Wait(3);
+        Assert.Null(Open());
+        Assert.Equal(GameController.State.EquipmentMissing, Game.state);
+        Assert.Equal("equipMissing_line", Notification());
+        Assert.Equal(500, Soft());
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void DangerRepairsTheLineWithTheOwnedKitWhichIsUsedUpAndReportedWithTheCatch()
+    {
+        StartAndCast(2);
+        // Once the promo is had, DANGER offers an owned kit instead of the promo.
+        Api.ShopBuyOffer(Game.currentSpot, Api.promo_offers.First(o => o.name == "Rod Kit Promo"), false, w => { });
+        Game.currentLine.Wear(0.93f);
+        StrikeWhenPrompted();
+        Fight(2f, 60);
+        Assert.Equal("DANGER(Clone)", Open());
+        DangerController danger = UnityEngine.Object.FindObjectOfType<DangerController>();
+        Assert.True(WaitFor(() => danger.panelRepair.activeSelf, 3));
+        Assert.False(danger.panelBuy.activeSelf);
+        TestGame.Do("click", "DANGER(Clone)/cbRepair");
+        Assert.True(WaitFor(() => Open() == null, 3));
+        Assert.False(Game.paused);
+        Item kit = Equipped(ItemType.GadgetType.LINEREPAIRKIT);
+        Assert.NotNull(kit);
+        // The next second the kit mends the line by its 50 % and the fight goes on.
+        Assert.True(WaitFor(() => Game.currentLine.condition.durability_left > 0.4f, 3));
+        Assert.Equal(0, kit.condition.uses_left);
+        Fight(0.75f, 90);
+        Assert.True(WaitFor(() => Open() == "FISH_CAUGHT(Clone)", 15));
+        Assert.Null(Equipped(ItemType.GadgetType.LINEREPAIRKIT));
+        Assert.DoesNotContain(Api.inventory ?? new Item[0], i => i.item_type.gadget_type == ItemType.GadgetType.LINEREPAIRKIT);
+        Assert.Equal(Game.currentLine.condition.durability_left, Api.equipped_items.First(i => i.item_type.type == ItemType.Type.LINE).condition.durability_left);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void DangerSellsARodKitWhichIsEquippedAndMendsTheRod()
+    {
+        StartAndCast(2);
+        Game.currentRod.Wear(0.93f);
+        StrikeWhenPrompted();
+        Fight(2f, 60);
+        DangerController danger = UnityEngine.Object.FindObjectOfType<DangerController>();
+        Assert.True(WaitFor(() => danger.panelBuy.activeSelf, 3));
+        Assert.Equal("180", danger.price.text);
+        TestGame.Do("click", "DANGER(Clone)/cbBuy");
+        Assert.True(WaitFor(() => Open() == null, 3));
+        Assert.Equal(320, Soft());
+        Assert.True(WaitFor(() => Game.currentRod.condition.durability_left > 0.4f, 3));
+        Assert.Equal(0, Equipped(ItemType.GadgetType.RODREPAIRKIT).condition.uses_left);
+        Assert.Equal(GameController.State.ReelIn, Game.state);
         Assert.Empty(Scene.Errors);
     }
 }
