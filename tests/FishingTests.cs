@@ -23,6 +23,11 @@ public class FishingTests
         // Seeded before the start, which places the fish, so a round plays the same each time.
         UnityEngine.Random.InitState(seed);
         TestGame.Start();
+        Cast();
+    }
+
+    static void Cast()
+    {
         Assert.StartsWith("clicked", TestGame.Do("click", Action));
         Assert.Equal(GameController.State.Casting, Game.state);
         Assert.True(WaitFor(() => Game.state == GameController.State.Attracting, 10));
@@ -69,6 +74,7 @@ public class FishingTests
     {
         StartAndCast(2);
         var api = FishingClubInterface.GetInstance();
+        int xp = api.player.experience.xp;
         StrikeWhenPrompted();
         Assert.Equal(GameController.State.ReelIn, Game.state);
         float rod = Game.currentRod.condition.durability_left, line = Game.currentLine.condition.durability_left;
@@ -79,6 +85,8 @@ public class FishingTests
         string shown = Program.Show();
         Assert.Contains("FISH_CAUGHT(Clone)/fish: " + api.lastCatch.fish.fish_type.name, shown);
         Assert.Contains("FISH_CAUGHT(Clone)/xp: +" + api.lastCatchResult.xp.boosted_value + "XP", shown);
+        // The player comes back with the answer, the catch's XP added (and any quest reward).
+        Assert.True(api.player.experience.xp >= xp + api.lastCatchResult.xp.boosted_value);
         Assert.Equal("19", GameObject.Find("UIController(Clone)/ItemPanel/Slot3/pieces/text").GetComponent<UILabel>().text);
         TestGame.Do("click", "FISH_CAUGHT(Clone)/btnContinue");
         Program.Wait(1);
@@ -244,6 +252,70 @@ public class FishingTests
         Assert.True(WaitFor(() => Game.currentRod.condition.durability_left > 0.4f, 3));
         Assert.Equal(0, Equipped(ItemType.GadgetType.RODREPAIRKIT).condition.uses_left);
         Assert.Equal(GameController.State.ReelIn, Game.state);
+        Assert.Empty(Scene.Errors);
+    }
+
+    /// Buys a shop offer of the spot, equipped, as the shop's "buy and equip" does.
+    static void Buy(ShopTabType tab, string name)
+    {
+        Offer offer = null;
+        Api.Shop(Game.currentSpot, tab, offers => offer = offers.First(o => o.name == name));
+        Program.Wait(0.2f);
+        Api.ShopBuyOffer(Game.currentSpot, offer, true, w => { });
+        Program.Wait(0.2f);
+    }
+
+    static string Slot(int n) { return GameObject.Find("UIController(Clone)/ItemPanel/Slot" + n + "/pieces/text").GetComponent<UILabel>().text; }
+
+    [Fact]
+    public void TheReelBoosterStartsAtTheHookAndTheXpBoosterAtTheCatchBothReportedAndTheXpBoosted()
+    {
+        UnityEngine.Random.InitState(2);
+        TestGame.Start();
+        Buy(ShopTabType.Gadget, "Reel Booster");
+        Buy(ShopTabType.Gadget, "XP Booster");
+        Cast();
+        StrikeWhenPrompted();
+        Assert.Equal(0.5f, Game.reelSpeedBoost);
+        Assert.True(Equipped(ItemType.GadgetType.REELBOOSTER).condition.active);
+        Assert.False(Equipped(ItemType.GadgetType.XPBOOSTER).condition.active);
+        Fight(0.75f, 90);
+        Assert.True(WaitFor(() => Open() == "FISH_CAUGHT(Clone)", 15));
+        Assert.Equal(50, Api.lastCatchResult.xp.boost_percent);
+        // The server's copies come back running.
+        Assert.True(Equipped(ItemType.GadgetType.REELBOOSTER).condition.active);
+        Assert.True(Equipped(ItemType.GadgetType.XPBOOSTER).condition.active);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void TheHudShowsTheGearAndGadgetsASlotClickOpensTheGearBoxOrStartsTheRadarWhoseBlipsShowAndTheCashBoosterCountsItsUse()
+    {
+        UnityEngine.Random.InitState(2);
+        TestGame.Start();
+        Buy(ShopTabType.Gadget, "Cash Booster");
+        Buy(ShopTabType.Gadget, "Fish Radar");
+        Program.Wait(1);
+        Assert.Equal("30", Slot(2));
+        Assert.Equal("3", Slot(4));
+        Assert.Equal("00:10abbrHour", Slot(5));
+        TestGame.Do("click", "UIController(Clone)/ItemPanel/Slot0");
+        Assert.Equal("SHOP_INVENTORY(Clone)", Open());
+        UIController.GetInstance().HideModal();
+        Program.Wait(1);
+        TestGame.Do("click", "UIController(Clone)/ItemPanel/Slot5");
+        Assert.True(Game.IsUsingRadar);
+        Assert.Equal("notification_fishRadar", Notification());
+        Program.Wait(3);
+        Assert.True(Equipped(ItemType.GadgetType.FISHRADAR).condition.active);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "RadarBlip(Clone)");
+        // The cash booster counts a use at the catch, on the HUD and on the server.
+        Cast();
+        StrikeWhenPrompted();
+        Fight(0.75f, 90);
+        Assert.True(WaitFor(() => Open() == "FISH_CAUGHT(Clone)", 15));
+        Assert.Equal("2", Slot(4));
+        Assert.Equal(2, Equipped(ItemType.GadgetType.SCBOOSTER).condition.uses_left);
         Assert.Empty(Scene.Errors);
     }
 }
