@@ -44,10 +44,14 @@ public static class Scenes
     {
         Spawn("{'name': 'Terrain', 'components': {'Terrain': {}}, 'position': [0, -5, 0]}");
         Spawn("{'name': 'Water', 'components': {'UnityStandardAssets.Water.WaterTile': {}, 'ROAM': {}}}");
-        Spawn("{'name': 'GameController', 'components': {'GameController': {'locationId': " + locationId + ", 'playerCamera': 'PlayerCamera', 'demoMovement': 'PlayerCamera', 'lineController': 'Line'}}, 'children': ["
+        // A hidden spot is the hired boat's mobile spot, which the boat trip moves; the nautical map camera looks down.
+        var mobile = World.Spots(locationId).Where(s => s.boat).Select(s => ", 'mobileSpot': 'Spot_" + s.id + "'").FirstOrDefault() ?? "";
+        var mobileSpot = World.Spots(locationId).Where(s => s.boat).Select(s => ",{'name': 'Spot_" + s.id + "', 'position': [" + s.x + ", 0, " + s.z + "], 'components': {'SpotController': {'isOnBoat': true, 'isMobile': true, 'boat': 'Spot_" + s.id + "/Boat'}}, 'children': [{'name': 'Boat', 'components': {'GerstnerBob': {}, 'BoatTripAnimation': {}}}]}").FirstOrDefault() ?? "";
+        Spawn("{'name': 'GameController', 'components': {'GameController': {'locationId': " + locationId + ", 'playerCamera': 'PlayerCamera', 'demoMovement': 'PlayerCamera', 'lineController': 'Line', 'nauticalMapCamera': 'NauticalMapCamera'" + mobile + "}}, 'children': ["
             + "{'name': 'PlayerCamera', 'tag': 'MainCamera', 'position': [0, 3, -10], 'components': {'Camera': {}, 'CameraController': {}, 'MoveThroughWaypoints': {}, 'GerstnerBob': {}}},"
-            + "{'name': 'Line', 'components': {'LineController': {'stepSize': 0.1}}}]}");
-        foreach (var spot in World.Spots(locationId))
+            + "{'name': 'NauticalMapCamera', 'rotation': [90, 0, 0], 'components': {'Camera': {}}},"
+            + "{'name': 'Line', 'components': {'LineController': {'stepSize': 0.1}}}" + mobileSpot + "]}");
+        foreach (var spot in World.Spots(locationId).Where(s => !s.boat))
             Spawn("{'name': 'Spot_" + spot.id + "', 'position': [" + spot.x + ", 0, " + spot.z + "], 'rotation': [0, " + spot.yaw + ", 0], 'components': {'SpotController': {'isOnBoat': " + (spot.boat ? "true" : "false") + "}}}");
         Spawn("{'name': 'TensionMeter', 'components': {'TensionMeter': {}}}");
         Spawn("{'name': 'LineDistance', 'components': {'LineDistance': {}}}");
