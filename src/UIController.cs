@@ -437,7 +437,7 @@ public class UIController : MonoBehaviour
 			case GameEvent.Type.ITEMDESTROYED:
 				if (_event.item.item_type.type == ItemType.Type.LINE || _event.item.item_type.type == ItemType.Type.ROD) {
 					ShowModal("GEAR_BROKEN", null).SetData(_event);
-				} else if (_event.item.item_type.type != ItemType.Type.GADGET) {
+				} else if (_event.item.item_type.type != ItemType.Type.GADGET || _event.item.item_type.gadget_type == ItemType.GadgetType.BOATHIRE) {
 					if (_event.item.item_type.gadget_type == ItemType.GadgetType.BOATHIRE) {
 						GetInstance ().ShowMessageBox (MessageBoxController.Type.INFORMATION, Localization.Get ("boatTicketExpired"), new int[]{0}, new MessageBoxController.ButtonType[]{MessageBoxController.ButtonType.GREEN}, new string[]{"ok_UC"}, null);
 					} else {

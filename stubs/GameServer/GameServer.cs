@@ -840,6 +840,7 @@ public class GameServer
 
     void Equipment(JsonObject r)
     {
+        Expire(); // a time-limited item runs out by the clock, used or not
         r["equipped_items"] = new JsonArray(me.equipped.Select(id => (JsonNode)ItemJson(Owned(id))).ToArray());
         r["inventory"] = new JsonArray(me.items.Select(i => (JsonNode)ItemJson(i)).ToArray());
     }
