@@ -295,7 +295,10 @@ public class FishingTests
         TestGame.Start();
         Buy(ShopTabType.Gadget, "Cash Booster");
         Buy(ShopTabType.Gadget, "Fish Radar");
+        Buy(ShopTabType.Gadget, "Line Repair Kit");
         Program.Wait(1);
+        // A kit sits in the grid of permanent gadgets with its uses.
+        Assert.Equal("1", GameObject.Find("UIController(Clone)/ItemPanel/gadgetGrid/0_pg/count").GetComponent<UILabel>().text);
         Assert.Equal("30", Slot(2));
         Assert.Equal("3", Slot(4));
         Assert.Equal("00:10abbrHour", Slot(5));
@@ -316,6 +319,45 @@ public class FishingTests
         Assert.True(WaitFor(() => Open() == "FISH_CAUGHT(Clone)", 15));
         Assert.Equal("2", Slot(4));
         Assert.Equal(2, Equipped(ItemType.GadgetType.SCBOOSTER).condition.uses_left);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void ABoatTicketSailsToTheMapsTargetAndBackToThePierWhenItsTimeIsUp()
+    {
+        // The returning player (level 3) at the pier, where tickets are sold.
+        TestGame.Start(newPlayer: false);
+        foreach (string b in new[] { "btnClaim", "NEWS(Clone)/btnClose", "btnStart", "btnMap", "btnBack", "location2/MapNeedle(Clone)", "location2/MapNeedle(Clone)", "spot7/MapNeedle(Clone)", "spot7/MapNeedle(Clone)" })
+        { TestGame.Do("click", b); Program.Wait(b == "btnStart" || b.StartsWith("spot7") ? 5 : 2); }
+        Assert.Equal("Spot_7", Game.CurrentSpotTransform.name);
+        Buy(ShopTabType.Gadget, "Boat Ticket");
+        Assert.Equal("00:15abbrHour", Slot(4));
+        TestGame.Do("click", "UIController(Clone)/ItemPanel/Slot4");
+        Assert.Equal(GameController.State.BoatTargeting, Game.state);
+        Assert.Equal(UILauncher.State.NAUTIC_MAP, UIController.GetInstance().GetState());
+        Program.Wait(0.5f);
+        TestGame.Do("click", Action);
+        Assert.Equal(GameController.State.BoatCastOff, Game.state);
+        Assert.True(WaitFor(() => Game.state == GameController.State.Targeting, 15));
+        Assert.Equal("Spot_12", Game.CurrentSpotTransform.name);
+        Assert.True(Game.IsOnBoatTrip);
+        Assert.True(Equipped(ItemType.GadgetType.BOATHIRE).condition.active);
+        // The ticket's 15 minutes pass on the server; its next answer (the gear box) drops it.
+        object server = GameService.GameServer.GetInstance();
+        object me = server.GetType().GetField("me", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(server);
+        foreach (object item in (System.Collections.IList)me.GetType().GetField("items").GetValue(me))
+        {
+            var since = item.GetType().GetField("activeSince");
+            if (since.GetValue(item) != null) since.SetValue(item, ((DateTime?)since.GetValue(item)).Value.AddMinutes(-16));
+        }
+        TestGame.Do("click", "UIController(Clone)/ItemPanel/Slot0");
+        Program.Wait(1);
+        UIController.GetInstance().HideModal();
+        Program.Wait(1);
+        Assert.Contains("MESSAGEBOX(Clone)/text: boatTicketExpired", Program.Show());
+        TestGame.Do("click", "MESSAGEBOX(Clone)/buttonGrid/Button_0");
+        Assert.True(WaitFor(() => Game.state == GameController.State.Targeting && Game.CurrentSpotTransform.name == "Spot_7", 10));
+        Assert.False(Game.IsOnBoatTrip);
         Assert.Empty(Scene.Errors);
     }
 }
