@@ -335,6 +335,10 @@ public class FishingTests
         TestGame.Do("click", "UIController(Clone)/ItemPanel/Slot4");
         Assert.Equal(GameController.State.BoatTargeting, Game.state);
         Assert.Equal(UILauncher.State.NAUTIC_MAP, UIController.GetInstance().GetState());
+        TestGame.Do("click", "btnCancelNauticMap");
+        Assert.Equal(GameController.State.Targeting, Game.state);
+        Assert.Null(GameObject.Find("UIController(Clone)/NauticalKotsInfo"));
+        TestGame.Do("click", "UIController(Clone)/ItemPanel/Slot4");
         Program.Wait(0.5f);
         TestGame.Do("click", Action);
         Assert.Equal(GameController.State.BoatCastOff, Game.state);
