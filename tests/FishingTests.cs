@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// Fishing in the location scene: enter a spot, cast, bite and strike, fight, land or lose the fish,
-/// gear in danger (jobs 4 to 9), played with the HUD action button as the example does.
+/// gear in danger and broken, gadgets and the HUD equipment (jobs 4 to 12), played with the HUD action button as the example does.
 public class FishingTests
 {
     const string Action = "UIController(Clone)/ActionButton";
@@ -20,8 +20,14 @@ public class FishingTests
 
     static void StartAndCast(int seed)
     {
-        TestGame.Start();
+        // Seeded before the start, which places the fish, so a round plays the same each time.
         UnityEngine.Random.InitState(seed);
+        TestGame.Start();
+        Cast();
+    }
+
+    static void Cast()
+    {
         Assert.StartsWith("clicked", TestGame.Do("click", Action));
         Assert.Equal(GameController.State.Casting, Game.state);
         Assert.True(WaitFor(() => Game.state == GameController.State.Attracting, 10));
@@ -50,7 +56,7 @@ public class FishingTests
     [Fact]
     public void TheSpotIsEnteredWithItsGearAndFishAndACastLandsInAttracting()
     {
-        StartAndCast(1);
+        StartAndCast(2);
         Assert.Equal("Spot_1", Game.CurrentSpotTransform.name);
         foreach (ItemType.Type t in new[] { ItemType.Type.ROD, ItemType.Type.LINE, ItemType.Type.HOOK, ItemType.Type.BAIT })
             Assert.Contains(FishingClubInterface.GetInstance().equipped_items, i => i.item_type.type == t);
@@ -66,8 +72,9 @@ public class FishingTests
     [Fact]
     public void AStruckFishIsReeledInLandedReportedAndShownThenContinueStartsTheNextRound()
     {
-        StartAndCast(1);
+        StartAndCast(2);
         var api = FishingClubInterface.GetInstance();
+        int xp = api.player.experience.xp;
         StrikeWhenPrompted();
         Assert.Equal(GameController.State.ReelIn, Game.state);
         float rod = Game.currentRod.condition.durability_left, line = Game.currentLine.condition.durability_left;
@@ -78,6 +85,8 @@ public class FishingTests
         string shown = Program.Show();
         Assert.Contains("FISH_CAUGHT(Clone)/fish: " + api.lastCatch.fish.fish_type.name, shown);
         Assert.Contains("FISH_CAUGHT(Clone)/xp: +" + api.lastCatchResult.xp.boosted_value + "XP", shown);
+        // The player comes back with the answer, the catch's XP added (and any quest reward).
+        Assert.True(api.player.experience.xp >= xp + api.lastCatchResult.xp.boosted_value);
         Assert.Equal("19", GameObject.Find("UIController(Clone)/ItemPanel/Slot3/pieces/text").GetComponent<UILabel>().text);
         TestGame.Do("click", "FISH_CAUGHT(Clone)/btnContinue");
         Program.Wait(1);
@@ -92,7 +101,7 @@ public class FishingTests
     [Fact]
     public void AFishNotStruckEscapesAndTheBaitUseReachesTheServerWhileAnEmptyHookReeledBackCostsNothing()
     {
-        StartAndCast(1);
+        StartAndCast(2);
         Assert.True(WaitFor(() => Game.CanStrike(), 120));
         Assert.Equal("notification_pull", Notification());
         Assert.True(WaitFor(() => Game.state == GameController.State.Escape, 30));
@@ -115,7 +124,7 @@ public class FishingTests
     [Fact]
     public void AWornLineOpensDangerAndWithoutARepairItSnapsTheFishIsLostAndTheGearIsMissing()
     {
-        StartAndCast(1);
+        StartAndCast(2);
         Game.currentLine.Wear(0.93f);
         StrikeWhenPrompted();
         Fight(2f, 60);
@@ -128,6 +137,231 @@ public class FishingTests
         Assert.True(WaitFor(() => Game.state == GameController.State.Escape, 5));
         Assert.True(WaitFor(() => Game.state == GameController.State.EquipmentMissing, 15));
         Assert.Equal("equipMissing_line", Notification());
+        Assert.Empty(Scene.Errors);
+    }
+
+    static FishingClubInterface Api { get { return FishingClubInterface.GetInstance(); } }
+    static Item Equipped(ItemType.GadgetType g) { return Api.equipped_items.FirstOrDefault(i => i.item_type.type == ItemType.Type.GADGET && i.item_type.gadget_type == g); }
+    static int Soft() { return Api.player.wallet.soft_currency; }
+
+    [Fact]
+    public void AFishTooHeavyForTheHookSlipsOffTheStrikeWithAMessageAndIsNotDrawnAgain()
+    {
+        StartAndCast(2);
+        Assert.True(WaitFor(() => Game.CanStrike(), 120));
+        FishController fish = Game.GetNibblingFish();
+        // Pick a fish over the hook's limit: the spot's fish all weigh under the small hook's 2000 g.
+        typeof(Fish).GetProperty("weight").SetValue(fish.fish, Game.currentHook.item_type.max_fish_weight + 1);
+        TestGame.Do("click", Action);
+        Assert.Equal("notification_fishTooHeavy", Notification());
+        Assert.Equal(GameController.State.Attracting, Game.state);
+        Assert.Null(Game.GetNibblingFish());
+        Assert.Equal(int.MaxValue, fish.ticksBeforeNextAttraction);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void AWornOutRodBreaksTheLossIsReportedAndGearBrokenSellsTheReplacementForTheNextRound()
+    {
+        StartAndCast(2);
+        Game.currentRod.Wear(1f);
+        StrikeWhenPrompted();
+        Fight(2f, 60);
+        Assert.Equal("DANGER(Clone)", Open());
+        Assert.Contains("DANGER(Clone)/breakMessage: aboutToBreakRod", Program.Show());
+        TestGame.Do("click", "DANGER(Clone)/cbNoThanks");
+        Assert.True(WaitFor(() => Game.state == GameController.State.ItemsBroke, 3));
+        // LostFish reports the rod at no durability; the server destroys it and offers another.
+        Assert.True(WaitFor(() => Open() == "GEAR_BROKEN(Clone)", 20));
+        Assert.DoesNotContain(Api.equipped_items, i => i.item_type.type == ItemType.Type.ROD);
+        Assert.True(WaitFor(() => Game.state == GameController.State.EquipmentMissing, 5));
+        string shown = Program.Show();
+        Assert.Contains("GEAR_BROKEN(Clone)/gearBroken: yourRodBroke", shown);
+        Assert.Contains("GEAR_BROKEN(Clone)/priceTag/text: 150", shown);
+        TestGame.Do("click", "GEAR_BROKEN(Clone)/getOffer");
+        Program.Wait(1);
+        Assert.Equal(350, Soft());
+        TestGame.Do("click", "GEAR_BROKEN(Clone)/btnClose");
+        Assert.True(WaitFor(() => Game.state == GameController.State.Targeting, 10));
+        Assert.Null(Open());
+        Assert.Equal(1f, Game.currentRod.condition.durability_left);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void MissingOutOnABrokenLineLeavesTheRoundWaitingForALine()
+    {
+        StartAndCast(2);
+        Game.currentLine.Wear(1f);
+        StrikeWhenPrompted();
+        Fight(2f, 60);
+        TestGame.Do("click", "DANGER(Clone)/cbNoThanks");
+        Assert.True(WaitFor(() => Open() == "GEAR_BROKEN(Clone)", 25));
+        Assert.Contains("GEAR_BROKEN(Clone)/gearBroken: yourLineBroke", Program.Show());
+        TestGame.Do("click", "GEAR_BROKEN(Clone)/missOut");
+        Program.Wait(3);
+        Assert.Null(Open());
+        Assert.Equal(GameController.State.EquipmentMissing, Game.state);
+        Assert.Equal("equipMissing_line", Notification());
+        Assert.Equal(500, Soft());
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void DangerRepairsTheLineWithTheOwnedKitWhichIsUsedUpAndReportedWithTheCatch()
+    {
+        StartAndCast(2);
+        // Once the promo is had, DANGER offers an owned kit instead of the promo.
+        Api.ShopBuyOffer(Game.currentSpot, Api.promo_offers.First(o => o.name == "Rod Kit Promo"), false, w => { });
+        Game.currentLine.Wear(0.93f);
+        StrikeWhenPrompted();
+        Fight(2f, 60);
+        Assert.Equal("DANGER(Clone)", Open());
+        DangerController danger = UnityEngine.Object.FindObjectOfType<DangerController>();
+        Assert.True(WaitFor(() => danger.panelRepair.activeSelf, 3));
+        Assert.False(danger.panelBuy.activeSelf);
+        TestGame.Do("click", "DANGER(Clone)/cbRepair");
+        Assert.True(WaitFor(() => Open() == null, 3));
+        Assert.False(Game.paused);
+        Item kit = Equipped(ItemType.GadgetType.LINEREPAIRKIT);
+        Assert.NotNull(kit);
+        // The next second the kit mends the line by its 50 % and the fight goes on.
+        Assert.True(WaitFor(() => Game.currentLine.condition.durability_left > 0.4f, 3));
+        Assert.Equal(0, kit.condition.uses_left);
+        Fight(0.75f, 90);
+        Assert.True(WaitFor(() => Open() == "FISH_CAUGHT(Clone)", 15));
+        Assert.Null(Equipped(ItemType.GadgetType.LINEREPAIRKIT));
+        Assert.DoesNotContain(Api.inventory ?? new Item[0], i => i.item_type.gadget_type == ItemType.GadgetType.LINEREPAIRKIT);
+        Assert.Equal(Game.currentLine.condition.durability_left, Api.equipped_items.First(i => i.item_type.type == ItemType.Type.LINE).condition.durability_left);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void DangerSellsARodKitWhichIsEquippedAndMendsTheRod()
+    {
+        StartAndCast(2);
+        Game.currentRod.Wear(0.93f);
+        StrikeWhenPrompted();
+        Fight(2f, 60);
+        DangerController danger = UnityEngine.Object.FindObjectOfType<DangerController>();
+        Assert.True(WaitFor(() => danger.panelBuy.activeSelf, 3));
+        Assert.Equal("180", danger.price.text);
+        TestGame.Do("click", "DANGER(Clone)/cbBuy");
+        Assert.True(WaitFor(() => Open() == null, 3));
+        Assert.Equal(320, Soft());
+        Assert.True(WaitFor(() => Game.currentRod.condition.durability_left > 0.4f, 3));
+        Assert.Equal(0, Equipped(ItemType.GadgetType.RODREPAIRKIT).condition.uses_left);
+        Assert.Equal(GameController.State.ReelIn, Game.state);
+        Assert.Empty(Scene.Errors);
+    }
+
+    /// Buys a shop offer of the spot, equipped, as the shop's "buy and equip" does.
+    static void Buy(ShopTabType tab, string name)
+    {
+        Offer offer = null;
+        Api.Shop(Game.currentSpot, tab, offers => offer = offers.First(o => o.name == name));
+        Program.Wait(0.2f);
+        Api.ShopBuyOffer(Game.currentSpot, offer, true, w => { });
+        Program.Wait(0.2f);
+    }
+
+    static string Slot(int n) { return GameObject.Find("UIController(Clone)/ItemPanel/Slot" + n + "/pieces/text").GetComponent<UILabel>().text; }
+
+    [Fact]
+    public void TheReelBoosterStartsAtTheHookAndTheXpBoosterAtTheCatchBothReportedAndTheXpBoosted()
+    {
+        UnityEngine.Random.InitState(2);
+        TestGame.Start();
+        Buy(ShopTabType.Gadget, "Reel Booster");
+        Buy(ShopTabType.Gadget, "XP Booster");
+        Cast();
+        StrikeWhenPrompted();
+        Assert.Equal(0.5f, Game.reelSpeedBoost);
+        Assert.True(Equipped(ItemType.GadgetType.REELBOOSTER).condition.active);
+        Assert.False(Equipped(ItemType.GadgetType.XPBOOSTER).condition.active);
+        Fight(0.75f, 90);
+        Assert.True(WaitFor(() => Open() == "FISH_CAUGHT(Clone)", 15));
+        Assert.Equal(50, Api.lastCatchResult.xp.boost_percent);
+        // The server's copies come back running.
+        Assert.True(Equipped(ItemType.GadgetType.REELBOOSTER).condition.active);
+        Assert.True(Equipped(ItemType.GadgetType.XPBOOSTER).condition.active);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void TheHudShowsTheGearAndGadgetsASlotClickOpensTheGearBoxOrStartsTheRadarWhoseBlipsShowAndTheCashBoosterCountsItsUse()
+    {
+        UnityEngine.Random.InitState(2);
+        TestGame.Start();
+        Buy(ShopTabType.Gadget, "Cash Booster");
+        Buy(ShopTabType.Gadget, "Fish Radar");
+        Buy(ShopTabType.Gadget, "Line Repair Kit");
+        Program.Wait(1);
+        // A kit sits in the grid of permanent gadgets with its uses.
+        Assert.Equal("1", GameObject.Find("UIController(Clone)/ItemPanel/gadgetGrid/0_pg/count").GetComponent<UILabel>().text);
+        Assert.Equal("30", Slot(2));
+        Assert.Equal("3", Slot(4));
+        Assert.Equal("00:10abbrHour", Slot(5));
+        TestGame.Do("click", "UIController(Clone)/ItemPanel/Slot0");
+        Assert.Equal("SHOP_INVENTORY(Clone)", Open());
+        UIController.GetInstance().HideModal();
+        Program.Wait(1);
+        TestGame.Do("click", "UIController(Clone)/ItemPanel/Slot5");
+        Assert.True(Game.IsUsingRadar);
+        Assert.Equal("notification_fishRadar", Notification());
+        Program.Wait(3);
+        Assert.True(Equipped(ItemType.GadgetType.FISHRADAR).condition.active);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "RadarBlip(Clone)");
+        // The cash booster counts a use at the catch, on the HUD and on the server.
+        Cast();
+        StrikeWhenPrompted();
+        Fight(0.75f, 90);
+        Assert.True(WaitFor(() => Open() == "FISH_CAUGHT(Clone)", 15));
+        Assert.Equal("2", Slot(4));
+        Assert.Equal(2, Equipped(ItemType.GadgetType.SCBOOSTER).condition.uses_left);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
+    public void ABoatTicketSailsToTheMapsTargetAndBackToThePierWhenItsTimeIsUp()
+    {
+        // The returning player (level 3) at the pier, where tickets are sold.
+        TestGame.Start(newPlayer: false);
+        foreach (string b in new[] { "btnClaim", "NEWS(Clone)/btnClose", "btnStart", "btnMap", "btnBack", "location2/MapNeedle(Clone)", "location2/MapNeedle(Clone)", "spot7/MapNeedle(Clone)", "spot7/MapNeedle(Clone)" })
+        { TestGame.Do("click", b); Program.Wait(b == "btnStart" || b.StartsWith("spot7") ? 5 : 2); }
+        Assert.Equal("Spot_7", Game.CurrentSpotTransform.name);
+        Buy(ShopTabType.Gadget, "Boat Ticket");
+        Assert.Equal("00:15abbrHour", Slot(4));
+        TestGame.Do("click", "UIController(Clone)/ItemPanel/Slot4");
+        Assert.Equal(GameController.State.BoatTargeting, Game.state);
+        Assert.Equal(UILauncher.State.NAUTIC_MAP, UIController.GetInstance().GetState());
+        TestGame.Do("click", "btnCancelNauticMap");
+        Assert.Equal(GameController.State.Targeting, Game.state);
+        Assert.Null(GameObject.Find("UIController(Clone)/NauticalKotsInfo"));
+        TestGame.Do("click", "UIController(Clone)/ItemPanel/Slot4");
+        Program.Wait(0.5f);
+        TestGame.Do("click", Action);
+        Assert.Equal(GameController.State.BoatCastOff, Game.state);
+        Assert.True(WaitFor(() => Game.state == GameController.State.Targeting, 15));
+        Assert.Equal("Spot_12", Game.CurrentSpotTransform.name);
+        Assert.True(Game.IsOnBoatTrip);
+        Assert.True(Equipped(ItemType.GadgetType.BOATHIRE).condition.active);
+        // The ticket's 15 minutes pass on the server; its next answer (the gear box) drops it.
+        object server = GameService.GameServer.GetInstance();
+        object me = server.GetType().GetField("me", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(server);
+        foreach (object item in (System.Collections.IList)me.GetType().GetField("items").GetValue(me))
+        {
+            var since = item.GetType().GetField("activeSince");
+            if (since.GetValue(item) != null) since.SetValue(item, ((DateTime?)since.GetValue(item)).Value.AddMinutes(-16));
+        }
+        TestGame.Do("click", "UIController(Clone)/ItemPanel/Slot0");
+        Program.Wait(1);
+        UIController.GetInstance().HideModal();
+        Program.Wait(1);
+        Assert.Contains("MESSAGEBOX(Clone)/text: boatTicketExpired", Program.Show());
+        TestGame.Do("click", "MESSAGEBOX(Clone)/buttonGrid/Button_0");
+        Assert.True(WaitFor(() => Game.state == GameController.State.Targeting && Game.CurrentSpotTransform.name == "Spot_7", 10));
+        Assert.False(Game.IsOnBoatTrip);
         Assert.Empty(Scene.Errors);
     }
 }
