@@ -265,7 +265,7 @@ public class SocialTests
         Assert.Equal(1, Object.FindObjectOfType<FlagPole>().currentKingClubId);
         Assert.Equal("Pike Masters", Label("FlagPole(Clone)_UI/ClubName"));
         // the new king opens a challenge at the spot
-        Assert.StartsWith("kots_challenge_running 9:5", Label("SpeedFishingKotSController/lblKots"));
+        Assert.StartsWith("Pike Masters leads the challenge 9:5", Label("SpeedFishingKotSController/lblKots"));
         Assert.NotNull(Label("ContestTimer/minutes"));
         Assert.Empty(Scene.Errors);
     }
@@ -475,7 +475,7 @@ public class SocialTests
         GameService.GameServer.GetInstance().Later = System.TimeSpan.FromMinutes(61);
         api.UpdateWalletAfterClaim();
         Program.Wait(2);
-        Assert.Equal("kots_challenge_won", Label("SpeedFishingKotSController/lblKots"));
+        Assert.Equal("Pike Masters won the challenge", Label("SpeedFishingKotSController/lblKots"));
         Assert.Equal("KOTS_REWARD(Clone)", Open());
         Assert.True(api.player.wallet.soft_currency >= cash + 250);
         Assert.Empty(Scene.Errors);
