@@ -9,7 +9,7 @@ public class FishingTests
 {
     const string Action = "UIController(Clone)/ActionButton";
     static GameController Game { get { return GameController.GetInstance(); } }
-    static string Open() { ModalController top = UIController.GetInstance().GetCurrentModalView(); return top == null ? null : top.name; }
+    static string Open() { return TestGame.Open(); }
 
     /// Runs frames until the condition holds or the time is up; answers whether it held.
     static bool WaitFor(Func<bool> done, float seconds)

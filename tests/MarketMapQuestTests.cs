@@ -8,7 +8,7 @@ using Xunit;
 public class MarketMapQuestTests
 {
     static FishingClubInterface Api { get { return FishingClubInterface.GetInstance(); } }
-    static string Open() { ModalController top = UIController.GetInstance().GetCurrentModalView(); return top == null ? null : top.name; }
+    static string Open() { return TestGame.Open(); }
     static string Text(string path) { return Program.Find(path).GetComponent<UILabel>().text; }
     static bool Enabled(string path) { return Program.Find(path).GetComponent<UIButton>().isEnabled; }
     static int Cash { get { return Api.player.wallet.soft_currency; } }

@@ -7,7 +7,7 @@ using Xunit;
 public class ShopTests
 {
     static FishingClubInterface Fc { get { return FishingClubInterface.GetInstance(); } }
-    static string Open() { ModalController top = UIController.GetInstance().GetCurrentModalView(); return top == null ? null : top.name; }
+    static string Open() { return TestGame.Open(); }
     static void Click(string path, float wait = 2) { Assert.StartsWith("clicked", TestGame.Do("click", path)); Program.Wait(wait); }
     static string Label(string path) { return Program.Find(path).GetComponent<UILabel>().text; }
 

@@ -9,7 +9,7 @@ using Xunit;
 /// spot and player storage (jobs 23 to 30), played in the game as the example starts it.
 public class SocialTests
 {
-    static string Open() { ModalController top = UIController.GetInstance().GetCurrentModalView(); return top == null ? null : top.name; }
+    static string Open() { return TestGame.Open(); }
 
     static string Label(string path) { GameObject go = Program.Find(path); return go == null ? null : go.GetComponent<UILabel>().text; }
 
@@ -25,18 +25,7 @@ public class SocialTests
         return id;
     }
 
-    static void Land()
-    {
-        FishingClubInterface api = FishingClubInterface.GetInstance();
-        Fish[] fish = null;
-        while (fish == null || !fish.Any(f => f.spawned))
-        {
-            api.Fish(0, new ArrayList(api.fishAreaInfos.Select(a => (object)a.id).ToList()), (t, f) => fish = f);
-            Program.Wait(1);
-        }
-        api.CaughtFish(ConfigController.GetInstance().CurrentSpot, fish.First(f => f.spawned), 10f, new ArrayList(), 0, (f, p) => { });
-        Program.Wait(1);
-    }
+    static void Land() { TestGame.Land(); }
 
     static void MainMenu()
     {

@@ -6,7 +6,7 @@ using Xunit;
 /// The start, the main menu, the settings kept on the server and the server's events (jobs 1, 2, 3, 22).
 public class StartTests
 {
-    static string Open() { ModalController top = UIController.GetInstance().GetCurrentModalView(); return top == null ? null : top.name; }
+    static string Open() { return TestGame.Open(); }
 
     [Fact]
     public void ANewPlayerGoesStraightIntoTheGame()
@@ -80,18 +80,10 @@ public class StartTests
     {
         TestGame.Start();
         FishingClubInterface api = FishingClubInterface.GetInstance();
-        Spot spot = ConfigController.GetInstance().CurrentSpot;
         var opened = new System.Collections.Generic.List<string>();
         for (int i = 0; i < 10 && !opened.Contains("LEVEL_UP(Clone)"); i++)
         {
-            Fish[] fish = null;
-            while (fish == null || !fish.Any(f => f.spawned))
-            {
-                api.Fish(0, new ArrayList(api.fishAreaInfos.Select(a => (object)a.id).ToList()), (t, f) => fish = f);
-                Program.Wait(1);
-            }
-            api.CaughtFish(spot, fish.First(f => f.spawned), 10f, new ArrayList(), 0, (f, p) => { });
-            Program.Wait(1);
+            TestGame.Land();
             for (string open = Open(); open != null; open = Open())
             {
                 opened.Add(open);

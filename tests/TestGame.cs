@@ -1,4 +1,6 @@
+using System.Collections;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -28,4 +30,21 @@ static class TestGame
     }
 
     public static string Do(string command, params string[] args) { return Program.Command(command, args); }
+
+    /// The name of the window on top, or null when none is open.
+    public static string Open() { ModalController top = UIController.GetInstance().GetCurrentModalView(); return top == null ? null : top.name; }
+
+    /// Lands a spawned fish of the spot through the game's server client, as a catch does.
+    public static void Land()
+    {
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        Fish[] fish = null;
+        while (fish == null || !fish.Any(f => f.spawned))
+        {
+            api.Fish(0, new ArrayList(api.fishAreaInfos.Select(a => (object)a.id).ToList()), (t, f) => fish = f);
+            Program.Wait(1);
+        }
+        api.CaughtFish(ConfigController.GetInstance().CurrentSpot, fish.First(f => f.spawned), 10f, new ArrayList(), 0, (f, p) => { });
+        Program.Wait(1);
+    }
 }

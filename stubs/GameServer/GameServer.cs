@@ -922,8 +922,8 @@ public class GameServer
                 ["radius"] = I(a["radius"]), ["height"] = 3, ["fish_type_ids"] = a["fish_type_ids"].DeepClone(),
                 ["min_delay"] = 2, ["max_delay"] = 6, ["min_speed"] = 0.3, ["max_speed"] = 1.2, ["min_distance"] = 2, ["max_distance"] = I(a["radius"])
             }).ToArray());
-            break;
             me.events.Add(KotsState(spotId));
+            break;
         case "Equip":
             List<Item> items = Ids(q["item_ids"]).Select(Owned).ToList();
             if (items.GroupBy(i => Kind(i) + (string)ItemType(i.typeId)["gadget_type"]).Any(g => g.Count() > 1)) throw Illegal("item_ids");
