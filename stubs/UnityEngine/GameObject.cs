@@ -101,10 +101,7 @@ namespace UnityEngine
 
         internal IEnumerable<GameObject> Tree(bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) yield break;
-            yield return this;
-            foreach (Transform child in transform.children.ToArray())
-                foreach (GameObject g in child.gameObject.Tree(includeInactive)) yield return g;
+            return includeInactive || activeInHierarchy ? SelfAndChildren(includeInactive) : Enumerable.Empty<GameObject>();
         }
 
         /// The object itself, whether active or not, then its active children (the search of GetComponent(s)InChildren).

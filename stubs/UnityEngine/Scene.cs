@@ -298,15 +298,5 @@ namespace UnityEngine
             foreach (GameObject g in all.Where(g => g.transform.parent == null && !g.dontDestroyOnLoad).ToArray())
                 DestroyNow(g);
         }
-
-        /// Sends OnApplicationPause to every active behaviour, as the host does when the app is paused.
-        public static void Pause(bool paused)
-        {
-            foreach (MonoBehaviour mb in Live())
-            {
-                MethodInfo m = Messages.Find(mb.GetType(), "OnApplicationPause", 1);
-                if (m != null && m.GetParameters().Length == 1) Messages.Invoke(mb, m, new object[] { paused });
-            }
-        }
     }
 }
