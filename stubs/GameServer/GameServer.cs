@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.Json.Nodes;
 
 namespace GameService;
@@ -69,7 +68,7 @@ public class GameServer
     class Player
     {
         public int id, xp, sc, hc, clubId, prizeDay, tournamentsWon;
-        public string name, facebookId, deviceId, settings = "", pushToken;
+        public string name, facebookId, deviceId, settings = "";
         public DateTime joined = DateTime.UtcNow;
         public DateTime? lastPrize;
         public long hourSeen;
@@ -81,7 +80,6 @@ public class GameServer
         public HashSet<int> questsDone = new HashSet<int>();
         public Dictionary<int, int[]> questProgress = new Dictionary<int, int[]>();
         public HashSet<int> trophies = new HashSet<int>();
-        public HashSet<string> friends = new HashSet<string>();
         public List<Deal> deals = new List<Deal>();
         public int nextDeal;
         public JsonArray events = new JsonArray();
@@ -94,8 +92,6 @@ public class GameServer
     readonly List<Membership> memberships = new List<Membership>();
     readonly List<FishRec> fish = new List<FishRec>();
     readonly Dictionary<string, int> sessions = new Dictionary<string, int>();
-    readonly HashSet<string> receipts = new HashSet<string>();
-    readonly Dictionary<string, int> payRequests = new Dictionary<string, int>();
     int nextId = 1000;
     Player me;
     int spotOfRequest; // the spot_id of the request being answered, 0 when it names none
@@ -227,31 +223,14 @@ public class GameServer
         case "BuyQuestUnlock":
             BuyUnlock(I(q["purchase_id"]), r);
             break;
-        case "MobileShop":
-            MobileShop((string)q["country"], r);
-            break;
         case "Shop":
             r["offers"] = Offers(o => InTab(o, (string)q["tab"]), I(q["spot_id"]));
             break;
         case "ShopBuyOffer":
             BuyOffer(I(q["offer_id"]), I(q["spot_id"]), (bool)q["equip"], r);
             break;
-        case "ShopFacebookOfferDetails":
-        case "MobileShopFacebookOfferDetails":
-            JsonNode offer = q["offer_id"] != null ? FindOffer(I(q["offer_id"])) : Arr("offers").FirstOrDefault(o => (string)o["product"] == (string)q["purchase_id"]);
-            if (offer == null || offer["product"] == null) throw Illegal("offer_id");
-            string requestId = "R" + (++nextId);
-            payRequests[requestId] = I(offer["id"]);
-            r["product_url"] = "offers/" + (string)offer["product"];
-            r["request_id"] = requestId;
-            r["currency"] = "USD";
-            break;
         case "ShopFacebookPayResult":
-            PayResult((string)q["signed_request"], r);
-            break;
-        case "ShopFacebookPaymentCancelled":
-            payRequests.Remove((string)q["request_id"] ?? "");
-            break;
+            throw new Refusal("INVALIDSIGNATURE", new JsonObject { ["signature"] = ((string)q["signed_request"] ?? "").Split('.')[0] });
         case "Inventory":
         case "SpotInfo":
         case "Equip":
@@ -308,9 +287,6 @@ public class GameServer
         case "GetClubMemberships":
             MembershipAction(action, q, r);
             break;
-        case "Trophies":
-            r["trophies"] = new JsonArray(FindPlayer(I(q["player_id"])).trophies.Select(t => (JsonNode)new JsonObject { ["trophy_type_id"] = t }).ToArray());
-            break;
         case "GetAlbum":
             r["album"] = new JsonArray(FindPlayer(I(q["player_id"])).catches.GroupBy(c => c.typeId).Select(g =>
             {
@@ -326,12 +302,6 @@ public class GameServer
             break;
         case "SaveClientSettings":
             me.settings = (string)q["settings"];
-            break;
-        case "SetPushNotificationToken":
-            me.pushToken = (string)q["token"];
-            break;
-        case "SetFriends":
-            foreach (JsonNode f in q["friends"].AsArray()) me.friends.Add((string)(f is JsonObject ? f["id"] : f));
             break;
         case "GetFacebookFriends":
             r["facebook_friends"] = new JsonArray((me.facebookId != null ? Arr("facebook_friends") : new JsonArray()).Select(f =>
@@ -363,13 +333,7 @@ public class GameServer
             break;
         case "ProcessReceiptAppStore":
         case "ProcessReceiptGooglePlay":
-            string receipt = (string)q["receipt"] ?? (string)q["token"] ?? "";
-            JsonNode paid = Arr("offers").FirstOrDefault(o => o["product"] != null && (action == "ProcessReceiptGooglePlay" ? (string)q["product_id"] == (string)o["product"] : receipt.Contains((string)o["product"])));
-            if (paid == null || receipt.Length == 0 || !receipts.Add(receipt)) throw new Refusal("RECEIPTVERIFICATIONFAILED");
-            Grant(paid["positions"].AsArray());
-            me.payer = true;
-            r["wallet"] = WalletJson();
-            break;
+            throw new Refusal("RECEIPTVERIFICATIONFAILED");
         default:
             throw Illegal("action");
         }
@@ -753,39 +717,6 @@ public class GameServer
         Equipment(r);
         r["wallet"] = WalletJson();
         r["can_receive_promo"] = !me.promoBought;
-    }
-
-    void MobileShop(string country, JsonObject r)
-    {
-        JsonObject money = seed["money"].AsObject();
-        if (country == null || !money.ContainsKey(country)) country = money.First().Key;
-        r["country"] = country;
-        r["countries"] = new JsonArray(money.Select(kv => (JsonNode)kv.Key).ToArray());
-        r["mobile_offers"] = new JsonArray(Arr("offers").Where(o => o["product"] != null).Select(o =>
-        {
-            JsonObject price = Amount(o["prices"][0], I(o["prices"][0]["quantity"]));
-            price["currency"] = (string)money[country];
-            return (JsonNode)new JsonObject { ["purchase_id"] = (string)o["product"], ["price"] = price, ["position"] = Amount(o["positions"][0], I(o["positions"][0]["quantity"])) };
-        }).ToArray());
-    }
-
-    /// A signed request is "signature.payload", the payload base64 JSON with the request id and the payment status.
-    void PayResult(string signedRequest, JsonObject r)
-    {
-        string[] parts = (signedRequest ?? "").Split('.');
-        JsonNode payload;
-        try { payload = JsonNode.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(parts[1]))); }
-        catch (Exception) { throw new Refusal("INVALIDSIGNATURE", new JsonObject { ["signature"] = parts[0] }); }
-        int offerId;
-        string requestId = (string)payload["request_id"], status = (string)payload["status"];
-        if (requestId == null || !payRequests.TryGetValue(requestId, out offerId)) throw new Refusal("PURCHASEIDEXPIRED", new JsonObject { ["purchase_id"] = 0 });
-        payRequests.Remove(requestId);
-        JsonArray positions = status == "completed" ? FindOffer(offerId)["positions"].AsArray() : new JsonArray();
-        Grant(positions);
-        if (positions.Count > 0) me.payer = true;
-        r["status"] = status;
-        r["positions"] = Amounts(positions);
-        r["wallet"] = WalletJson();
     }
 
     // ---- gear ----
@@ -1194,7 +1125,7 @@ public class GameServer
         if (action == "RankingsFriends")
         {
             HashSet<string> fb = me.facebookId != null ? new HashSet<string>(Arr("facebook_friends").Select(f => (string)f)) : new HashSet<string>();
-            list = players.Where(p => p == me || (p.facebookId != null && (fb.Contains(p.facebookId) || me.friends.Contains(p.facebookId))) || me.friends.Contains(p.deviceId ?? "")).ToList();
+            list = players.Where(p => p == me || (p.facebookId != null && (fb.Contains(p.facebookId)))).ToList();
         }
         if (action == "RankingsClubMembers")
         {

@@ -1,4 +1,4 @@
-// Stand-in for the gameplay-recording plug-in: records no pictures, but keeps whether a recording runs, how long the kept one is, and how often it was shared.
+// Stand-in for the gameplay-recording plug-in: records no pictures, but keeps whether a recording runs and how long the kept one is.
 using System;
 using UnityEngine;
 
@@ -10,7 +10,6 @@ public static class ReplayRecorder
     public static bool isRecording { get; private set; }
     /// Length in seconds of the last recording kept; 0 when none is kept.
     public static float recordedLength { get; private set; }
-    public static int timesShared { get; private set; }
 
     /// Forgets the kept recording, as on a device that has none (a test's new game).
     public static void Reset()
@@ -33,10 +32,9 @@ public static class ReplayRecorder
         recordedLength = keep ? Time.time - startedAt : 0f;
     }
 
-    /// The share sheet: the kept recording is shared and the sheet closes.
+    /// The share sheet: it closes at once.
     public static void ShowSharing(Action onClosed)
     {
-        if (recordedLength > 0f) timesShared++;
         onClosed();
     }
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
         public AudioClip(float length) { this.length = length; samples = (int)(length * 44100); }
         public float length { get; private set; }
         public int samples { get; private set; }
-        public int frequency { get { return 44100; } }
         public int channels { get { return 1; } }
     }
 
@@ -20,7 +19,6 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
         public float time { get { return isPlaying ? (Time.time - startedAt) * Mathf.Abs(pitch) : 0f; } set { startedAt = Time.time - value; } }
         /// Plays until the clip's length has passed, unless it loops.
         public bool isPlaying
@@ -29,13 +27,10 @@ namespace UnityEngine
         }
         public void Play() { startedAt = Time.time; }
         public void Play(ulong delay) { Play(); }
-        public void PlayDelayed(float delay) { startedAt = Time.time + delay; }
         public void Stop() { startedAt = -1f; }
         public void Pause() { startedAt = -1f; }
-        public void UnPause() { }
         public void PlayOneShot(AudioClip c) { }
         public void PlayOneShot(AudioClip c, float volumeScale) { }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
     }
 
     public class AudioListener : Behaviour

@@ -22,16 +22,12 @@ namespace UnityEngine
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
         public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
         public Rect pixelRect { get { return new Rect(m_Rect.x * Screen.width, m_Rect.y * Screen.height, m_Rect.width * Screen.width, m_Rect.height * Screen.height); } }
-        public int pixelWidth { get { return (int)pixelRect.width; } }
-        public int pixelHeight { get { return (int)pixelRect.height; } }
         public float aspect { get { return m_Aspect > 0f ? m_Aspect : pixelRect.width / pixelRect.height; } set { m_Aspect = value; } }
         public int cullingMask { get; set; } = -1;
         public float depth { get; set; }
         public RenderTexture targetTexture { get; set; }
         public Color backgroundColor { get; set; }
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public bool useOcclusionCulling { get; set; }
-        public int eventMask { get; set; } = -1;
 
         public static Camera main
         {
@@ -42,7 +38,6 @@ namespace UnityEngine
             get { return Object.FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).OrderBy(c => c.depth).ToArray(); }
         }
         public static Camera current { get { return main; } }
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         float TanHalf { get { return Mathf.Tan(m_FieldOfView * 0.5f * Mathf.Deg2Rad); } }
 
@@ -68,16 +63,8 @@ namespace UnityEngine
             }
             return new Vector3(r.x + (nx + 1f) * 0.5f * r.width, r.y + (ny + 1f) * 0.5f * r.height, l.z);
         }
-        public Vector3 WorldToViewportPoint(Vector3 world)
-        {
-            Vector3 s = WorldToScreenPoint(world);
-            Rect r = pixelRect;
-            return new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z);
-        }
         public Vector3 ScreenToWorldPoint(Vector3 screen) { return transform.TransformPoint(ScreenToLocal(screen, screen.z)); }
         public Vector3 ViewportToScreenPoint(Vector3 v) { Rect r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
-        public Vector3 ScreenToViewportPoint(Vector3 s) { Rect r = pixelRect; return new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z); }
-        public Vector3 ViewportToWorldPoint(Vector3 v) { return ScreenToWorldPoint(ViewportToScreenPoint(v)); }
         public Ray ScreenPointToRay(Vector3 screen)
         {
             Vector3 near = transform.TransformPoint(ScreenToLocal(screen, m_Near));

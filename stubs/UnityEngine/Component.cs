@@ -88,9 +88,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
 
-        public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -118,7 +116,6 @@ namespace UnityEngine
         public void StopAllCoroutines() { Scene.StopCoroutines(this, null); }
 
         public void Invoke(string methodName, float time) { Scene.invokes.Add(new Scene.PendingInvoke { target = this, method = methodName, at = Time.time + time, repeat = -1 }); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Scene.invokes.Add(new Scene.PendingInvoke { target = this, method = methodName, at = Time.time + time, repeat = repeatRate }); }
         public void CancelInvoke() { Scene.invokes.RemoveAll(i => i.target == (object)this); }
         public void CancelInvoke(string methodName) { Scene.invokes.RemoveAll(i => i.target == (object)this && i.method == methodName); }
         public bool IsInvoking() { return Scene.invokes.Exists(i => i.target == (object)this); }
@@ -178,6 +175,5 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 }

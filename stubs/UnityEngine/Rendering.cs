@@ -7,7 +7,6 @@ namespace UnityEngine
     public class Shader : Object
     {
         public static Shader Find(string name) { return new Shader { name = name }; }
-        public static int PropertyToID(string name) { return name.GetHashCode(); }
     }
 
     public class Material : Object
@@ -17,23 +16,16 @@ namespace UnityEngine
         public Material(string contents) { shader = new Shader { name = contents }; }
         public Material(Material source) { shader = source.shader; foreach (var kv in source.props) props[kv.Key] = kv.Value; name = source.name; }
         public Shader shader { get; set; }
-        public int renderQueue { get; set; } = 2000;
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get; set; }
-        public Vector2 mainTextureScale { get; set; } = Vector2.one;
-        public bool HasProperty(string name) { return props.ContainsKey(name); }
         public void SetFloat(string name, float value) { props[name] = value; }
         public float GetFloat(string name) { return props.TryGetValue(name, out object v) && v is float f ? f : 0f; }
         public void SetInt(string name, int value) { props[name] = (float)value; }
         public int GetInt(string name) { return (int)GetFloat(name); }
         public void SetColor(string name, Color value) { props[name] = value; }
         public Color GetColor(string name) { return props.TryGetValue(name, out object v) && v is Color c ? c : Color.white; }
-        public void SetVector(string name, Vector4 value) { props[name] = value; }
-        public Vector4 GetVector(string name) { return props.TryGetValue(name, out object v) && v is Vector4 c ? c : Vector4.zero; }
         public void SetTexture(string name, Texture value) { props[name] = value; }
         public Texture GetTexture(string name) { return props.TryGetValue(name, out object v) ? v as Texture : null; }
-        public void SetTextureOffset(string name, Vector2 offset) { props[name + "_ST_offset"] = offset; }
         public bool SetPass(int pass) { return true; }
     }
 
@@ -57,7 +49,6 @@ namespace UnityEngine
         public virtual int height { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; }
     }
 
     /// A blank picture of a size; its pixels are kept so that reads and writes hold.
@@ -67,10 +58,7 @@ namespace UnityEngine
         public Texture2D(int width, int height) { Resize(width, height); }
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
         public bool Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; return true; }
-        public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-        public void SetPixels(Color[] colors) { pixels = (Color[])colors.Clone(); }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
         /// Reads the screen's pixels: the stand-in draws nothing, so they read as black.
@@ -114,7 +102,6 @@ namespace UnityEngine
             foreach (Vector3 v in vertices) b.Encapsulate(v);
             bounds = b;
         }
-        public void RecalculateNormals() { }
     }
 
     public class MeshFilter : Component
@@ -123,7 +110,6 @@ namespace UnityEngine
         public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
     }
 
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
 
     public class Renderer : Component
     {
@@ -132,17 +118,10 @@ namespace UnityEngine
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
         public Material material { get { return mats[0]; } set { mats = new[] { value }; } }
-        public Material sharedMaterial { get { return mats[0]; } set { mats = new[] { value }; } }
-        public Material[] materials { get { return mats; } set { mats = value; } }
         public Material[] sharedMaterials { get { return mats; } set { mats = value; } }
         public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public bool receiveShadows { get; set; }
-        public ShadowCastingMode shadowCastingMode { get; set; }
         readonly MaterialPropertyBlock block = new MaterialPropertyBlock();
         public void SetPropertyBlock(MaterialPropertyBlock properties) { block.values.Clear(); foreach (var kv in properties.values) block.values[kv.Key] = kv.Value; }
-        public void GetPropertyBlock(MaterialPropertyBlock dest) { dest.values.Clear(); foreach (var kv in block.values) dest.values[kv.Key] = kv.Value; }
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh { get; set; } }
@@ -150,19 +129,13 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] points = new Vector3[2];
-        public bool useWorldSpace { get; set; } = true;
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
         public int positionCount { get { return points.Length; } set { System.Array.Resize(ref points, value); } }
-        public int numPositions { get { return positionCount; } set { positionCount = value; } }
         public void SetVertexCount(int count) { positionCount = count; }
         public void SetPosition(int index, Vector3 position) { points[index] = position; }
-        public Vector3 GetPosition(int index) { return points[index]; }
-        public void SetPositions(Vector3[] positions) { points = (Vector3[])positions.Clone(); }
         public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
     }
 
     public enum LightType { Spot, Directional, Point }
@@ -170,7 +143,6 @@ namespace UnityEngine
     {
         public LightType type { get; set; } = LightType.Directional;
         public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
     }
 
@@ -196,7 +168,6 @@ namespace UnityEngine
         }
         public bool isPlaying { get; private set; }
         public bool isPaused { get; private set; }
-        public bool isStopped { get { return !isPlaying && !isPaused; } }
         public int particleCount { get; private set; }
         public Color startColor { get; set; } = Color.white;
         public float startSize { get; set; } = 1f;
@@ -205,10 +176,8 @@ namespace UnityEngine
         public float duration { get; set; } = 5f;
         public bool loop { get; set; } = true;
         public bool enableEmission { get; set; } = true;
-        public float emissionRate { get; set; } = 10f;
         public bool playOnAwake { get; set; } = true;
         public MainModule main { get { return new MainModule(this); } }
-        public EmissionModule emission { get { return new EmissionModule(this); } }
         public void Play() { Play(true); }
         public void Play(bool withChildren) { isPlaying = true; isPaused = false; }
         public void Stop() { Stop(true); }
@@ -245,7 +214,6 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; }
         public float length { get { return clip != null ? clip.length : 1f; } }
         public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
-        public float normalizedSpeed { get { return length > 0f ? speed / length : 0f; } set { speed = value * length; } }
     }
 
     /// Keeps its clips' states; Play/CrossFade start a state, and the states' times advance each frame.
@@ -253,12 +221,10 @@ namespace UnityEngine
     {
         readonly List<AnimationState> states = new List<AnimationState>();
         public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
         public bool isPlaying { get { return states.Exists(s => s.enabled); } }
         public AnimationState this[string name] { get { return State(name); } }
         public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
-        public int GetClipCount() { return states.Count; }
 
         AnimationState State(string name)
         {
@@ -271,8 +237,6 @@ namespace UnityEngine
             }
             return s;
         }
-        public void AddClip(AnimationClip clip, string newName) { State(newName).clip = clip; }
-        public bool IsPlaying(string name) { AnimationState s = states.Find(x => x.name == name); return s != null && s.enabled; }
         public bool Play() { return Play(clip != null ? clip.name : states.Count > 0 ? states[0].name : "default"); }
         public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
         public bool Play(string name, PlayMode mode)
@@ -328,12 +292,7 @@ namespace UnityEngine
     {
         public static Terrain activeTerrain { get { return Object.FindObjectOfType<Terrain>(); } }
         public static Terrain[] activeTerrains { get { return Object.FindObjectsOfType<Terrain>(); } }
-        public TerrainData terrainData { get; set; } = new TerrainData();
         public float treeDistance { get; set; } = 5000f;
-        public float treeBillboardDistance { get; set; } = 50f;
-        public float detailObjectDistance { get; set; } = 80f;
-        public float basemapDistance { get; set; } = 1000f;
-        public float heightmapPixelError { get; set; } = 5f;
         public float SampleHeight(Vector3 worldPosition) { return 0f; }
     }
 
@@ -343,11 +302,9 @@ namespace UnityEngine
         public static void Begin(int mode) { }
         public static void End() { }
         public static void Vertex3(float x, float y, float z) { }
-        public static void Vertex(Vector3 v) { }
         public static void Color(Color c) { }
         public static void PushMatrix() { }
         public static void PopMatrix() { }
-        public static void LoadOrtho() { }
         public static void LoadPixelMatrix() { }
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
     }
@@ -360,15 +317,12 @@ namespace UnityEngine
         public static void Label(Rect position, string text, GUIStyle style) { }
         public static void Box(Rect position, string text) { }
         public static bool Button(Rect position, string text) { return false; }
-        public static void DrawTexture(Rect position, Texture image) { }
     }
     public static class Gizmos
     {
         public static Color color { get; set; } = Color.white;
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
         public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
@@ -381,7 +335,6 @@ namespace UnityEngine
         public int fontSize { get; set; }
         public TextAnchor anchor { get; set; }
         public Material material { get; set; }
-        public Vector2 pixelOffset { get; set; }
     }
 
     public class Font : Object { }

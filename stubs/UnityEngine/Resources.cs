@@ -82,7 +82,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfTypeAll<T>() where T : Object { return FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray(); }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
-        public static void UnloadAsset(Object asset) { foreach (var kv in loaded.Where(kv => kv.Value == asset).ToArray()) loaded.Remove(kv.Key); }
     }
 
     public class AssetBundleRequest : AsyncOperation
@@ -113,7 +112,6 @@ namespace UnityEngine
             Object asset = Resources.LoadFile(folder, name, type, true);
             return asset != null && type.IsInstanceOfType(asset) ? asset : null;
         }
-        public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest { asset = LoadAsset(name, type), isDone = true }; }
 
         public static void UnloadAllAssetBundles(bool unloadAllObjects)
         {

@@ -17,10 +17,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
-        internal static float levelLoadTime;
 
         internal static void Advance(float dt)
         {
@@ -30,7 +27,7 @@ namespace UnityEngine
             deltaTime = dt * timeScale;
             time += deltaTime;
         }
-        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0f; frameCount = 0; timeScale = 1f; }
+        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0f; frameCount = 0; timeScale = 1f; }
     }
 
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
@@ -97,10 +94,8 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
-        public static float dpi { get { return 96f; } }
         public static bool fullScreen { get; set; }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static int sleepTimeout { get; set; }
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
         public static Resolution[] resolutions { get { return new[] { currentResolution }; } }
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
@@ -108,23 +103,15 @@ namespace UnityEngine
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
     public enum SystemLanguage { English = 10, German = 15, French = 14, Spanish = 34, Italian = 21, Russian = 30, Portuguese = 28, Unknown = 42 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static string version { get { return "1.0"; } }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-        public static string persistentDataPath { get { return Path.Combine(Path.GetTempPath(), "game-data"); } }
-        public static string temporaryCachePath { get { return Path.GetTempPath(); } }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         /// The last address that OpenURL was asked to open (nothing is opened; the request is logged).
         public static string lastOpenedURL { get; private set; }
         public static bool quitRequested { get; private set; }
@@ -154,8 +141,6 @@ namespace UnityEngine
             if (file != null) File.WriteAllText(file, JsonSerializer.Serialize(values));
         }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); }
-        public static void DeleteAll() { values.Clear(); }
         public static void SetInt(string key, int value) { values[key] = value; }
         public static void SetFloat(string key, float value) { values[key] = value; }
         public static void SetString(string key, string value) { values[key] = value ?? ""; }
@@ -167,23 +152,18 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") { return values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
 
     /// Writes to standard error; exceptions are also kept in Scene.Errors.
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
         public static bool quiet;
         static void Write(string kind, object message) { if (!quiet) Console.Error.WriteLine(kind + message); }
         public static void Log(object message) { Write("", message); }
         public static void Log(object message, Object context) { Write("", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(CultureInfo.InvariantCulture, format, args)); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(CultureInfo.InvariantCulture, format, args)); }
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogError(object message, Object context) { Write("Error: ", message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(CultureInfo.InvariantCulture, format, args)); }
         public static void LogException(Exception e) { Scene.Errors.Add(e); Write("Exception: ", e); }
         public static void LogException(Exception e, Object context) { LogException(e); }
         public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
@@ -192,7 +172,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-        public static void Break() { }
     }
 
     public static class Handheld

@@ -31,11 +31,6 @@ namespace UnityEngine.SceneManagement
             pending = sceneName;
         }
         public static void LoadScene(int sceneBuildIndex) { LoadScene(buildOrder[sceneBuildIndex]); }
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            LoadScene(sceneName);
-            return new AsyncOperation { isDone = false };
-        }
 
         internal static void LoadPending()
         {
@@ -44,7 +39,6 @@ namespace UnityEngine.SceneManagement
             pending = null;
             Scene.UnloadScene();
             activeSceneName = name;
-            Time.levelLoadTime = Time.time;
             Scene.Load(builders[name]);
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): a store that answers unpaid. Purchases fail unless a test's own call sets it paid.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): a store that answers unpaid: every purchase fails.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,7 +32,6 @@ namespace UnityEngine.Purchasing
     {
         public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
         public string id { get; private set; }
-        public string storeSpecificId { get { return id; } }
         public ProductType type { get; private set; }
     }
 
@@ -40,8 +39,6 @@ namespace UnityEngine.Purchasing
     public class ProductMetadata
     {
         public string localizedPriceString { get; internal set; }
-        public string localizedTitle { get; internal set; } = "";
-        public string localizedDescription { get; internal set; } = "";
         public string isoCurrencyCode { get; internal set; } = "";
         public decimal localizedPrice { get; internal set; }
     }
@@ -52,8 +49,6 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; } = new ProductMetadata();
         public bool availableToPurchase { get { return true; } }
-        public string transactionID { get; internal set; }
-        public bool hasReceipt { get { return receipt != null; } }
         public string receipt { get; internal set; }
     }
 
@@ -62,7 +57,6 @@ namespace UnityEngine.Purchasing
         readonly List<Product> list;
         internal ProductCollection(List<Product> list) { this.list = list; }
         public Product WithID(string id) { return list.FirstOrDefault(p => p.definition.id == id); }
-        public Product[] all { get { return list.ToArray(); } }
     }
 
     public class PurchaseEventArgs
@@ -89,11 +83,6 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        static bool paid;
-
-        /// For a test's own use only: lets the store take payments (true) or refuse them (false, the default).
-        public static void SetPaidForTest(bool value) { paid = value; }
-
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             if (builder.products.Count == 0) { listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable); return; }
@@ -105,20 +94,15 @@ namespace UnityEngine.Purchasing
         class Controller : IStoreController
         {
             readonly IStoreListener listener;
-            readonly List<Product> pending = new List<Product>();
             public ProductCollection products { get; private set; }
             public Controller(IStoreListener listener, List<Product> list) { this.listener = listener; products = new ProductCollection(list); }
 
             public void InitiatePurchase(Product product)
             {
-                if (!paid) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); return; }
-                product.transactionID = Guid.NewGuid().ToString("N");
-                string payload = "{\"json\":\"{\\\"productId\\\":\\\"" + product.definition.id + "\\\",\\\"purchaseToken\\\":\\\"" + product.transactionID + "\\\"}\",\"signature\":\"\"}";
-                product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":" + System.Text.Json.JsonSerializer.Serialize(payload) + "}";
-                if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending) pending.Add(product);
+                listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
             }
 
-            public void ConfirmPendingPurchase(Product product) { pending.Remove(product); }
+            public void ConfirmPendingPurchase(Product product) { }
         }
     }
 }
