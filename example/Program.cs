@@ -16,7 +16,9 @@ public static class Program
 
     public static int Main(string[] args)
     {
-        Start(args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "game-playerprefs.json"));
+        string playerPrefsFile = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "game-playerprefs.json");
+        GameService.GameServer.SettingsFile = Path.ChangeExtension(playerPrefsFile, ".server.json");
+        Start(playerPrefsFile);
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -100,6 +102,8 @@ public static class Program
                 sb.AppendLine(PathOf(label.transform) + ": " + label.text.Replace("\n", " / "));
         foreach (UIButton button in Object.FindObjectsOfType<UIButton>())
             sb.AppendLine("[" + PathOf(button.transform) + "]" + (button.isEnabled ? "" : " (disabled)"));
+        foreach (UIToggle toggle in Object.FindObjectsOfType<UIToggle>())
+            sb.AppendLine("[" + PathOf(toggle.transform) + "] " + (toggle.value ? "on" : "off"));
         return sb.ToString().TrimEnd();
     }
 }

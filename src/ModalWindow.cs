@@ -17,7 +17,7 @@ public abstract class ModalWindow : MonoBehaviour, IModalWindow
 	{
 	}
 
-	public void OnHide()
+	public virtual void OnHide()
 	{
 	}
 

@@ -59,15 +59,22 @@ public class StartTests
     }
 
     [Fact]
-    public void SettingsReachTheServerAtMostEveryFiveSecondsAndComeBackAtTheNextStart()
+    public void SettingsChangedInTheirWindowReachTheServerAtMostEveryFiveSecondsAndComeBackAtTheNextStart()
     {
         TestGame.Start(newPlayer: false);
-        ConfigController.GetInstance().SaveInt("first", 1);
+        bool metric = ConfigController.GetInstance().isMetricSystem;
+        UIController.GetInstance().ShowModal("SETTINGS");
+        Program.Wait(1);
+        TestGame.Do("click", "SETTINGS(Clone)/cbMetric");
+        Assert.NotEqual(metric, ConfigController.GetInstance().isMetricSystem);
+        TestGame.Do("click", "SETTINGS(Clone)/btnClose");
         Program.Wait(1);
         ConfigController.GetInstance().SaveInt("second", 2);
         Program.Wait(1);
         TestGame.Start(freshWorld: false, newPlayer: false);
-        Assert.Equal(1, ConfigController.GetInstance().LoadInt("first", -1));
+        UIController.GetInstance().ShowModal("SETTINGS");
+        Program.Wait(1);
+        Assert.NotEqual(metric, Program.Find("SETTINGS(Clone)/cbMetric").GetComponent<UIToggle>().value);
         Assert.Equal(-1, ConfigController.GetInstance().LoadInt("second", -1));
         ConfigController.GetInstance().SaveInt("second", 2);
         Program.Wait(6);

@@ -21,6 +21,8 @@ public class GameServer
     /// Starts the world afresh from the seed (a test's new game).
     public static void Reset() { instance = null; }
 
+    /// Where each player's client settings are kept between runs (the host names it); without it they stay in memory.
+    public static string SettingsFile;
     /// While true the server is down (a test's own call): every request fails.
     public static bool Down;
     /// What players posted to their Facebook feeds through the server: "facebook id: action fish, quest or message".
@@ -326,6 +328,12 @@ public class GameServer
             break;
         case "SaveClientSettings":
             me.settings = (string)q["settings"];
+            if (SettingsFile != null)
+            {
+                JsonObject all = KeptSettings();
+                all[me.facebookId ?? me.deviceId] = me.settings;
+                File.WriteAllText(SettingsFile, all.ToJsonString());
+            }
             break;
         case "SetPushNotificationToken":
             me.pushToken = (string)q["token"];
@@ -402,10 +410,18 @@ public class GameServer
             foreach (JsonNode t in n["equipped"].AsArray()) me.equipped.Add(me.items.First(i => i.typeId == I(t)).id);
             memberships.Add(new Membership { playerId = me.id, clubId = I(n["invited_by_club"]), status = "INVITED" });
         }
+        JsonNode kept = KeptSettings()[me.facebookId ?? me.deviceId];
+        if (kept != null) me.settings = (string)kept;
         string token = Guid.NewGuid().ToString("N");
         sessions[token] = me.id;
         r["api_token"] = token;
         r["player"] = PlayerJson(me, true);
+    }
+
+    /// The client settings kept in SettingsFile by Facebook user or device: none without the file.
+    JsonObject KeptSettings()
+    {
+        return SettingsFile != null && File.Exists(SettingsFile) ? JsonNode.Parse(File.ReadAllText(SettingsFile)).AsObject() : new JsonObject();
     }
 
     void LinkFacebook(JsonObject q, JsonObject r)
