@@ -492,7 +492,7 @@ public class FishingClubInterfaceServer : FishingClubInterface, IGlobalObjectsPr
 
 	public override void PlayerProfile(int id, Action<Player> callback)
 	{
-		Call("PlayerProfile", Params("player_id", id), data => callback(JsonHelper.FromJson<Player>((Hashtable)data["player"])));
+		Call("PlayerProfile", Params("player_id", id), data => callback(JsonHelper.FromJson<Player>((Hashtable)data["profile"])));
 	}
 
 	public override void GetFacebookFriends(Action<FacebookFriend[]> callback)

@@ -136,18 +136,27 @@ public class SocialTests
         TestGame.Do("click", "tabClubs");
         Program.Wait(1);
         Assert.Equal("Pike Masters", Label("rankingGrid/0000000001/_name"));
-        TestGame.Do("click", "rankingGrid/0000000002/btnInfoSmall");
+        TestGame.Do("click", "rankingGrid/0000000002/btnInfo");
         Program.Wait(1);
         Assert.Equal("CLUB(Clone)", Open());
-        Assert.Equal("Lake Hunters", Label("CLUB(Clone)/lblName"));
+        Assert.Equal("Lake Hunters", Label("CLUB(Clone)/panelHome/lblName"));
+        // a join request leaves Join off and the window closable
+        TestGame.Do("click", "CLUB(Clone)/panelHome/btnJoin");
+        Program.Wait(1);
+        Assert.False(Program.Find("CLUB(Clone)/panelHome/btnJoin").GetComponent<ColorButton>().IsEnabled());
         TestGame.Do("click", "CLUB(Clone)/btnClose");
         Program.Wait(1);
+        Assert.Equal("RANKING(Clone)", Open());
         TestGame.Do("click", "tabFriends");
         Program.Wait(1);
+        Assert.Null(Program.Find("rankingGrid/0000000002/btnInfoSmall"));
         TestGame.Do("click", "rankingGrid/0000000002/btnProfile");
         Program.Wait(1);
         Assert.Equal("PROFILE(Clone)", Open());
         Assert.Equal("Carla", Label("PROFILE(Clone)/profile/lblName"));
+        // another player's profile leaves the signed-in player as it was
+        Assert.Equal("Local Angler", FishingClubInterface.GetInstance().player.name);
+        Assert.NotNull(FishingClubInterface.GetInstance().player.wallet);
         Assert.Empty(Scene.Errors);
     }
 
@@ -180,7 +189,7 @@ public class SocialTests
         TestGame.Do("click", "btnFishingClub");
         Program.Wait(1);
         Assert.Equal("CLUB(Clone)", Open());
-        Assert.Equal("3/20", Label("CLUB(Clone)/lblMembers"));
+        Assert.Equal("3/20", Label("CLUB(Clone)/panelHome/lblMembers"));
 
         TestGame.Start();
         api = FishingClubInterface.GetInstance();
@@ -378,11 +387,12 @@ public class SocialTests
         TestGame.Do("click", "noMemberView/createClub");
         Program.Wait(1);
         Assert.Equal("CLUB(Clone)", Open());
+        Assert.Null(Program.Find("btnJoin"));
         Program.Find("panelFound/inputName").GetComponent<UIInput>().value = "Early Birds";
         TestGame.Do("click", "panelFound/btnFound");
         Program.Wait(1);
-        Assert.Equal("Early Birds", Label("CLUB(Clone)/lblName"));
-        Assert.Equal("1/20", Label("CLUB(Clone)/lblMembers"));
+        Assert.Equal("Early Birds", Label("CLUB(Clone)/panelHome/lblName"));
+        Assert.Equal("1/20", Label("CLUB(Clone)/panelHome/lblMembers"));
         Assert.True(api.player.club_member);
         Assert.False(api.can_found_club);
         Assert.Empty(Scene.Errors);

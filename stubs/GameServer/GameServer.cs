@@ -214,7 +214,7 @@ public class GameServer
             r["wallet"] = WalletJson();
             break;
         case "PlayerProfile":
-            r["player"] = PlayerJson(FindPlayer(I(q["player_id"])), false);
+            r["profile"] = PlayerJson(FindPlayer(I(q["player_id"])), false);
             break;
         case "Map":
             MapJson(r);
