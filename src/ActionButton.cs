@@ -34,7 +34,9 @@ public class ActionButton : MonoBehaviour
 		pressed = false;
 	}
 
+	/// <summary>
 	/// NGUI's press message: down on press, up on release.
+	/// </summary>
 	void OnPress(bool down)
 	{
 		pressed = down;

@@ -20,7 +20,9 @@ namespace TheFishingClub.Analytics
     /// </summary>
     public static class Analytics
     {
+        /// <summary>
         /// A colon-separated event id such as "Catch:Fish:AtSpot:3", with an optional value.
+        /// </summary>
         public static void CustomEvent(string eventId, float? value = null)
         {
             var fields = new Dictionary<string, object>();
@@ -36,7 +38,9 @@ namespace TheFishingClub.Analytics
             });
         }
 
+        /// <summary>
         /// Currency ("GOLDFISH" or "CASH") gained (Source) or spent (Sink), and on what.
+        /// </summary>
         public static void ResourceEvent(ResourceFlowType flow, string currency, float amount, string itemType, string itemId)
         {
             AnalyticsSink.Send("resource", flow + ":" + currency + ":" + itemType + ":" + itemId, new Dictionary<string, object> {
@@ -48,7 +52,9 @@ namespace TheFishingClub.Analytics
             });
         }
 
+        /// <summary>
         /// A store purchase; amount is in hundredths of the currency.
+        /// </summary>
         public static void Transaction(string productId, int amount, string currency, string receipt, string signature)
         {
             AnalyticsSink.Send("business", productId, new Dictionary<string, object> {

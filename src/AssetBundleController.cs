@@ -14,12 +14,16 @@ using Object = UnityEngine.Object;
 /// </summary>
 public class AssetBundleController : MonoSingleton<AssetBundleController>
 {
+    /// <summary>
     /// The server's bundle list by lower-case name; null until it has arrived.
+    /// </summary>
     Dictionary<string, AssetBundleInfo> bundles;
     bool isListRequested;
     Hashtable assetConfig;
 
+    /// <summary>
     /// Progress of the running LoadLocation, from 0 to 1.
+    /// </summary>
     public float BundleLoadProgress { get; private set; }
 
     public override void Init()
@@ -27,7 +31,9 @@ public class AssetBundleController : MonoSingleton<AssetBundleController>
         assetConfig = (Hashtable)JSON.JsonDecode(Resources.Load<TextAsset>("AssetConfig").text);
     }
 
+    /// <summary>
     /// Loads the location's bundle, then its scene.
+    /// </summary>
     public void LoadLocation(int locationId)
     {
         // A list request that failed (the server error box offers a retry) is sent again.
@@ -46,8 +52,10 @@ public class AssetBundleController : MonoSingleton<AssetBundleController>
         SceneManager.LoadScene("Location_" + locationId);
     }
 
+    /// <summary>
     /// Loads the asset from its bundle and hands it to the callback; null when the bundle is not
     /// in the server's list.
+    /// </summary>
     public IEnumerator LoadAsset(string path, Action<Object> callback)
     {
         string bundleName = path.Substring(0, path.IndexOf('/'));
@@ -60,8 +68,10 @@ public class AssetBundleController : MonoSingleton<AssetBundleController>
             callback(null);
     }
 
+    /// <summary>
     /// The settings of an asset: "fish" by fish type or "type_RARITY", "items" by item type id
     /// with a part ("rod", "line", "hook"). Null where the config has no entry.
+    /// </summary>
     public Hashtable GetAssetConfig(string category, string key, string part = null)
     {
         Hashtable entries = (Hashtable)assetConfig[category];
@@ -118,8 +128,10 @@ public class AssetBundleController : MonoSingleton<AssetBundleController>
         }
     }
 
+    /// <summary>
     /// The kind of asset that the path's file extension names; prefabs and the rest load as
     /// plain objects.
+    /// </summary>
     static Type AssetType(string path)
     {
         switch (Path.GetExtension(path).ToLowerInvariant())

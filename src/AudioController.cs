@@ -50,7 +50,9 @@ public class AudioController : MonoBehaviour
         }
     }
 
+    /// <summary>
     /// Loads a sound from its asset bundle ("Bundle/file.wav") and keeps it for PlayCachedSound.
+    /// </summary>
     public void CacheSound(string path)
     {
         StartCoroutine(AssetBundleController.GetInstance().LoadAsset(path, (Object obj) => {
@@ -58,7 +60,9 @@ public class AudioController : MonoBehaviour
         }));
     }
 
+    /// <summary>
     /// Plays a sound that CacheSound has loaded; one still loading is not played.
+    /// </summary>
     public void PlayCachedSound(string path)
     {
         AudioClip clip;
@@ -71,8 +75,10 @@ public class AudioController : MonoBehaviour
         PlaySound(Channel.SoundEffect, clip, false, 1f);
     }
 
+    /// <summary>
     /// A looping sound takes over its channel; a looping clip that already plays there keeps
     /// playing with the new volume. Other sounds play on a free source of the channel.
+    /// </summary>
     public void PlaySound(Channel channel, AudioClip clip, bool loop, float volume)
     {
         AudioSource source;
@@ -98,7 +104,9 @@ public class AudioController : MonoBehaviour
         PlaySound(Channel.Music, clip, true, 1f);
     }
 
+    /// <summary>
     /// A short piece over the music; with stopMusic the music channel falls silent for it.
+    /// </summary>
     public void PlayJingle(AudioClip clip, bool stopMusic)
     {
         if (stopMusic)

@@ -16,7 +16,9 @@ public class Authentication : MonoSingleton<Authentication>
 
     FishingClubInterface _interface;
 
+    /// <summary>
     /// The device's language as a "xx-YY" locale.
+    /// </summary>
     public static string GetLocale()
     {
         switch (Application.systemLanguage)
@@ -29,8 +31,10 @@ public class Authentication : MonoSingleton<Authentication>
         }
     }
 
+    /// <summary>
     /// Signs in and loads the startup data, then calls back. When the player declines the
     /// Facebook login, the callback comes without a sign-in.
+    /// </summary>
     public void Initialize(Action callback)
     {
         _interface = FishingClubInterface.GetInstance();
@@ -71,8 +75,10 @@ public class Authentication : MonoSingleton<Authentication>
         }
     }
 
+    /// <summary>
     /// The offers set up the store, the client settings the ConfigController, and the map the
     /// locations and spots that the menu enters.
+    /// </summary>
     void LoadStartupData(Action callback)
     {
         _interface.Startup((Player player, Offer[] offers) => {
@@ -84,9 +90,11 @@ public class Authentication : MonoSingleton<Authentication>
         });
     }
 
+    /// <summary>
     /// Links the current player to a Facebook login. The callback gets whether the link was
     /// made, whether the player must choose because the Facebook login already belongs to
     /// another player, and both players.
+    /// </summary>
     public void AdditionalFacebookAuth(Action<bool, bool, Player, Player> callback)
     {
         FB.LogInWithReadPermissions(READ_PERMISSIONS, (ILoginResult result) => {
@@ -101,7 +109,9 @@ public class Authentication : MonoSingleton<Authentication>
         });
     }
 
+    /// <summary>
     /// Settles the choice between the two players: the chosen one goes on with the Facebook login.
+    /// </summary>
     public void AdditionalFacebookAuthChoosePlayer(int chosenPlayerId, Action callback)
     {
         _interface.FacebookAdditionalAuth(AccessToken.CurrentAccessToken.TokenString, chosenPlayerId, (bool success, Player currentPlayer, Player existingPlayer) => {
@@ -109,13 +119,17 @@ public class Authentication : MonoSingleton<Authentication>
         });
     }
 
+    /// <summary>
     /// The currency of the locale's country, such as "EUR" for "de-DE".
+    /// </summary>
     static string GetCurrencyCode()
     {
         return new RegionInfo(GetLocale().Split('-')[1]).ISOCurrencySymbol;
     }
 
+    /// <summary>
     /// What the platform's game service sign-in sends: this device's id and the locale.
+    /// </summary>
     static Hashtable GetPlatformInfo()
     {
         if (!PlayerPrefs.HasKey("DEVICE_ID"))

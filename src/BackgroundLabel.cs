@@ -7,7 +7,9 @@ public class BackgroundLabel : MonoBehaviour
 {
 	public UILabel text;
 	public UISprite background;
+	/// <summary>
 	/// Space between the text and the edge of the background.
+	/// </summary>
 	public int padding = 8;
 
 	public void SetText(string s)

@@ -13,7 +13,9 @@ public class Chat : MonoBehaviour
 {
 	private static Chat _instance;
 
+	/// <summary>
 	/// True once the chat has opened its connection for the signed-in player.
+	/// </summary>
 	public static bool IsInitialized { get { return _instance != null && _instance.connection != null; } }
 
 	public event EventHandler Connected;

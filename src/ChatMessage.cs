@@ -14,7 +14,9 @@ public class ChatMessage : TFCGameObject
 
     public Type     type              {get; private set;}
     public int      roomId            {get; private set;}
+    /// <summary>
     /// The text; for JOINED the room name, for ERROR the reason. ChatController fills it for CATCH and MUTED.
+    /// </summary>
     public string   message           {get; set;}
     public int      playerId          {get; private set;}
     public string   playerName        {get; private set;}
@@ -24,7 +26,9 @@ public class ChatMessage : TFCGameObject
     public string   fishType          {get; private set;}
     public int      weight            {get; private set;}
     public int      rarity            {get; private set;}
+    /// <summary>
     /// Presence: 0 offline, 1 online, 2 fishing at a spot.
+    /// </summary>
     public int      status            {get; private set;}
     public DateTime timestamp         {get; private set;}
     public DateTime muted_until       {get; private set;}

@@ -17,7 +17,9 @@ public class ColorButton : MonoBehaviour
 
 	public UISprite background;
 	public UILabel label;
+	/// <summary>
 	/// Tooltip text shown while hovered; null shows none.
+	/// </summary>
 	public string tooltip;
 
 	private UIButton button;
@@ -25,7 +27,9 @@ public class ColorButton : MonoBehaviour
 	private ColorType _color;
 	private bool isEnabled = true;
 
+	/// <summary>
 	/// Localization key of the label.
+	/// </summary>
 	public string caption
 	{
 		get { return _caption; }
@@ -84,7 +88,9 @@ public class ColorButton : MonoBehaviour
 		}
 	}
 
+	/// <summary>
 	/// NGUI's click message, which reaches this component beside the UIButton.
+	/// </summary>
 	void OnClick()
 	{
 		if (!isEnabled)

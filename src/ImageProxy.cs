@@ -26,13 +26,17 @@ public static class ImageProxy
         delOnImageLoaded(tex, url);
     }
 
+    /// <summary>
     /// The profile picture of a social network user.
+    /// </summary>
     public static void GetSocialImage(string id, delOnImageLoaded delOnImageLoaded)
     {
         GetImage(string.Format(SOCIAL_IMAGE_URL, id), delOnImageLoaded);
     }
 
+    /// <summary>
     /// The engine's texture for the picture at the url; the engine stand-in gives a blank one.
+    /// </summary>
     static Texture Download(string url)
     {
         Texture2D tex = new Texture2D(4, 4);

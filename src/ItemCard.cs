@@ -616,7 +616,7 @@ public class ItemCard : UIComponent, IModalSubController
         if (it.type != ItemType.Type.BAIT && it.type != ItemType.Type.GADGET && showWeight != false)
         {
 
-            string min_kg = ConfigController.GetInstance().GetLocalWeightKg((float)it.min_fish_weight / 1000f, 0, true);
+            string min_kg = ConfigController.GetInstance().GetLocalWeightKg((float)it.min_fish_weight / 1000f, 0);
             string max_kg = ConfigController.GetInstance().GetLocalWeightKg((float)it.max_fish_weight / 1000f, 0, true);
             if (it.min_fish_weight > 0)
             {

@@ -36,7 +36,9 @@ public class MapTable : MonoBehaviour
 		UIEventListener.Get(btnBack.gameObject).onClick = OnClickBack;
 	}
 
+	/// <summary>
 	/// Each map keeps its controls locked while it moves; they unlock when it has moved in.
+	/// </summary>
 	void Update()
 	{
 		if (current == null)

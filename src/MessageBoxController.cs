@@ -21,14 +21,18 @@ public class MessageBoxController : MonoBehaviour, IModalWindow
 
 	public UILabel header;
 	public UILabel text;
+	/// <summary>
 	/// Template button, copied once per id and laid out by the grid.
+	/// </summary>
 	public ColorButton buttonTemplate;
 	public UIGrid buttonGrid;
 
 	private GameObject listener;
 	private int[] ids;
 	private ColorButton[] buttons;
+	/// <summary>
 	/// False for the loading scene's box, which lives outside UIController's window stack.
+	/// </summary>
 	private bool isModal;
 	private bool tutorialShown;
 

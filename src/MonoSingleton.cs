@@ -25,7 +25,9 @@ public class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T>
         return _instance;
     }
 
+    /// <summary>
     /// Set-up that a subclass needs once, when GetInstance first hands out the instance.
+    /// </summary>
     public virtual void Init()
     {
     }

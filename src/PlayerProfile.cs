@@ -9,10 +9,14 @@ public class PlayerProfile : MonoBehaviour
 	public UILabel lblName;
 	public UILabel lblLevel;
 	public UILabel lblCatches;
+	/// <summary>
 	/// Marks the account that is linked to the Facebook profile.
+	/// </summary>
 	public GameObject facebookMark;
 	public UIButton btnSelect;
+	/// <summary>
 	/// Marks the account that will be kept.
+	/// </summary>
 	public GameObject check;
 
 	public OnClickProfileSelect selectListener;

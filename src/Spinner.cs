@@ -5,7 +5,9 @@ using UnityEngine;
 /// </summary>
 public class Spinner : MonoBehaviour
 {
+	/// <summary>
 	/// Degrees per second.
+	/// </summary>
 	public float speed = 360f;
 
 	public void Show()

@@ -22,7 +22,9 @@ public abstract class TweenGameObject : MonoBehaviour
 		enabled = true;
 	}
 
+	/// <summary>
 	/// Sets the value at t, from 0 ("from") to 1 ("to").
+	/// </summary>
 	protected abstract void Apply(float t);
 
 	void Update()

@@ -7,16 +7,26 @@ using System.Collections.Generic;
 /// </summary>
 public class UIParticleSource : MonoBehaviour
 {
+	/// <summary>
 	/// Template particle, kept inactive.
+	/// </summary>
 	public UISprite particle;
+	/// <summary>
 	/// Seconds the source emits after Show; 0 emits until StopEmitting.
+	/// </summary>
 	public float lifetime = 1f;
+	/// <summary>
 	/// Seconds each particle lives.
+	/// </summary>
 	public float particleLifetime = 0.5f;
+	/// <summary>
 	/// Half width and half height of the ellipse the particles start on.
+	/// </summary>
 	public Vector2 startRadius = new Vector2(10, 10);
 	public float particlesPerSecond = 20f;
+	/// <summary>
 	/// Outward speed in pixels per second.
+	/// </summary>
 	public float speed = 30f;
 
 	class Particle

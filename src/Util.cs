@@ -3,20 +3,26 @@ using UnityEngine;
 
 public static class Util
 {
+    /// <summary>
     /// The transform of a GameObject or of a component's GameObject, such as Instantiate returns.
+    /// </summary>
     public static Transform FindTransform(Object obj)
     {
         GameObject go = obj as GameObject;
         return go != null ? go.transform : ((Component)obj).transform;
     }
 
+    /// <summary>
     /// The first T on the object or below it.
+    /// </summary>
     public static T FindComponent<T>(Object obj) where T : Component
     {
         return FindTransform(obj).GetComponentInChildren<T>(true);
     }
 
+    /// <summary>
     /// Reads a hex colour "RRGGBB" or "RRGGBBAA", with or without a leading '#'.
+    /// </summary>
     public static Color ColorFromString(string s)
     {
         string hex = s.TrimStart('#');

@@ -6,7 +6,9 @@ using UnityEngine;
 /// </summary>
 public class ZOffset : MonoBehaviour
 {
+	/// <summary>
 	/// The base the window's panels were laid out at.
+	/// </summary>
 	public int zBase;
 
 	private UIPanel[] panels;
