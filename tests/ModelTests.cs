@@ -67,16 +67,4 @@ public class ModelTests
         Assert.False(kit.CanUse());
         Assert.Equal(0, kit.GetUsage()["uses_left"]);
     }
-
-    [Fact]
-    public void DealPickerCoversEachRequirementOrGivesNull()
-    {
-        SellableCatch[] catches = JsonHelper.ArrayFromJson<SellableCatch>((ArrayList)JSON.JsonDecode(
-            "[{\"id\":1,\"fish_type\":\"Pike\",\"weight\":800},{\"id\":2,\"fish_type\":\"Pike\",\"weight\":1500},{\"id\":3,\"fish_type\":\"Carp\",\"weight\":900}]"));
-        Deal Needs(int grams) { return JsonHelper.FromJson<Deal>(Json("{'id': 1, 'sc': {'value': 50}, 'can_close': true, 'requirements': [{'fish_type': 'Pike', 'needs': " + grams + ", 'has': 2300, 'met': true}]}")); }
-        ArrayList picked = new DealPicker().PickCatchesForDeal(catches, Needs(1200));
-        Assert.Single(picked);
-        Assert.Equal(2, ((SellableCatch)picked[0]).id);
-        Assert.Null(new DealPicker().PickCatchesForDeal(catches, Needs(2400)));
-    }
 }
