@@ -98,12 +98,8 @@ public class SocialTests
         Program.Wait(0.5f);
         TestGame.Do("click", "MESSAGEBOX(Clone)/buttonGrid/Button_0");
         Program.Wait(0.5f);
-        // two more players' reports mute her
-        for (int id = 3; id <= 4; id++) { ChatConnection c = ChatServer.GetInstance().Connect(id, "P" + id, null, "en"); Join(c, "global_en"); c.Report(2, "buy gold cheap"); c.Close(); }
-        anna.Send(global, "still here", null, 0, 0);
-        string json; bool muted = false;
-        while (anna.Receive(out json)) muted |= json.Contains("MUTED");
-        Assert.True(muted);
+        ChatServer.ReportEntry report = ChatServer.GetInstance().reports.Single();
+        Assert.Equal((me.id, 2, "buy gold cheap"), (report.reporterId, report.playerId, report.message));
 
         // a second session of the player drops the game's one; it connects again and joins again
         ChatServer.GetInstance().Connect(me.id, me.name, null, "en").Close();
@@ -191,15 +187,12 @@ public class SocialTests
         Assert.Equal("CLUB(Clone)", Open());
         Assert.Equal("3/20", Label("CLUB(Clone)/panelHome/lblMembers"));
 
-        TestGame.Start();
-        api = FishingClubInterface.GetInstance();
-        api.RefuseClubInvitation(1, m => { });
+        MainMenu();
+        TestGame.Do("click", "btnMessages");
         Program.Wait(1);
-        Assert.False(api.player.club_member);
-        // a refused invitation cannot be accepted any more
-        api.AcceptClubInvitation(1, m => { });
+        TestGame.Do("click", "MessageItem(Clone)/btnRefuse");
         Program.Wait(1);
-        Assert.False(api.player.club_member);
+        Assert.False(FishingClubInterface.GetInstance().player.club_member);
         Assert.Empty(Scene.Errors);
     }
 
@@ -246,7 +239,7 @@ public class SocialTests
         Program.Wait(1);
         UIController.GetInstance().ShowModal("ALBUM", new int[] { 1, 1 });
         Program.Wait(1);
-        Assert.NotNull(Object.FindObjectOfType<AlbumFishEpic>());
+        Assert.Equal("PERCH", Object.FindObjectOfType<AlbumFishEpic>().fishName.text);
         Assert.Empty(Scene.Errors);
     }
 

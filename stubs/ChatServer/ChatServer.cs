@@ -35,7 +35,7 @@ namespace ChatService
             public DateTime mutedUntil;
         }
 
-        class ReportEntry
+        public class ReportEntry
         {
             public int reporterId;
             public int playerId;
@@ -46,7 +46,8 @@ namespace ChatService
         readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
         readonly Dictionary<int, Member> members = new Dictionary<int, Member>();
         readonly List<ChatConnection> connections = new List<ChatConnection>();
-        readonly List<ReportEntry> reports = new List<ReportEntry>();
+        /// The reports received, for the moderators (and a test) to read.
+        public readonly List<ReportEntry> reports = new List<ReportEntry>();
 
         public static ChatServer GetInstance()
         {
