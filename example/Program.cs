@@ -16,6 +16,8 @@ public static class Program
 
     public static int Main(string[] args)
     {
+        // The Facebook user who signs in: the seed's returning player, unless another is given.
+        if (args.Length > 1) Facebook.Unity.FB.LocalUserId = args[1];
         Start(args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "game-playerprefs.json"));
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -56,6 +58,17 @@ public static class Program
             case "point":
                 Input.SimulateMouseMove(new Vector3(float.Parse(args[0], CultureInfo.InvariantCulture), float.Parse(args[1], CultureInfo.InvariantCulture), 0f));
                 return "pointer at " + Input.mousePosition;
+            case "drag":
+                float[] xy = args.Select(a => float.Parse(a, CultureInfo.InvariantCulture)).ToArray();
+                Drag(new Vector2(xy[0], xy[1]), new Vector2(xy[2], xy[3]));
+                return "dragged to " + Input.mousePosition;
+            case "type":
+                return Type(args[0], string.Join(" ", args.Skip(1)));
+            case "facebook":
+                // The player picks another account in the login dialog: the session ends, the next login is USERID.
+                Facebook.Unity.FB.LogOut();
+                Facebook.Unity.FB.LocalUserId = args[0];
+                return "signed out of Facebook; the next Facebook login is " + args[0];
             case "show":
                 return Show();
             default:
@@ -67,6 +80,53 @@ public static class Program
     public static void Wait(float seconds)
     {
         for (float t = 0f; t < seconds - 0.0001f; t += FrameTime) Scene.RunFrame(FrameTime);
+    }
+
+    /// A finger goes down at one point, moves to the other over a few frames, rests there for a
+    /// second (the view keeps turning while it is held) and comes up.
+    static void Drag(Vector2 from, Vector2 to)
+    {
+        const int moveFrames = 10, restFrames = 30;
+        Vector2 last = from;
+        for (int i = 0; i <= moveFrames + restFrames + 1; i++)
+        {
+            Vector2 at = Vector2.Lerp(from, to, Mathf.Clamp01((float)i / moveFrames));
+            bool up = i == moveFrames + restFrames + 1;
+            Input.SimulateMouseMove(at);
+            Input.SimulateMouseButton(0, !up);
+            Input.SimulateTouch(new Touch { position = at, deltaPosition = at - last, tapCount = 1,
+                phase = i == 0 ? TouchPhase.Began : up ? TouchPhase.Ended : at != last ? TouchPhase.Moved : TouchPhase.Stationary });
+            last = at;
+            Scene.RunFrame(FrameTime);
+        }
+    }
+
+    /// Types text as the player does: into the phone's keyboard while one is open, else into the
+    /// named input field (its value, then Return), or picks the entry of the named popup list.
+    static string Type(string name, string text)
+    {
+        GameObject go = Find(name);
+        if (go == null) return "no active object named " + name;
+        TouchScreenKeyboard keyboard = TouchScreenKeyboard.lastOpened;
+        if (keyboard != null && keyboard.active && !keyboard.done)
+        {
+            keyboard.text = text;
+            keyboard.done = true;
+            keyboard.active = false;
+            return "typed on the keyboard: " + text;
+        }
+        UIInput input = go.GetComponent<UIInput>();
+        if (input != null)
+        {
+            input.value = text;
+            input.Submit();
+            return "typed into " + PathOf(go.transform) + ": " + text;
+        }
+        UIPopupList list = go.GetComponent<UIPopupList>();
+        if (list == null) return name + " takes no text";
+        if (!list.items.Contains(text)) return "no entry " + text + " in " + string.Join(", ", list.items);
+        list.value = text;
+        return "selected " + text + " in " + PathOf(go.transform);
     }
 
     static string Deliver(string[] args, Func<GameObject, bool> deliver, string done)
@@ -91,15 +151,30 @@ public static class Program
         return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
     }
 
-    /// Each active label's path and text, and each active button and whether it is enabled.
+    /// Each active label that can be seen with its path and text, each progress bar and durability
+    /// bar with its value, and each active button and whether it is enabled.
     public static string Show()
     {
         var sb = new StringBuilder();
         foreach (UILabel label in Object.FindObjectsOfType<UILabel>())
-            if (label.enabled && !string.IsNullOrEmpty(label.text))
+            if (label.enabled && !string.IsNullOrEmpty(label.text) && Alpha(label.transform) > 0f)
                 sb.AppendLine(PathOf(label.transform) + ": " + label.text.Replace("\n", " / "));
+        foreach (UIProgressBar bar in Object.FindObjectsOfType<UIProgressBar>())
+            if (!(bar is UIScrollBar))
+                sb.AppendLine(PathOf(bar.transform) + " = " + bar.value.ToString("F2", CultureInfo.InvariantCulture));
+        foreach (ConditionBar bar in Object.FindObjectsOfType<ConditionBar>())
+            sb.AppendLine(PathOf(bar.transform) + " = " + ((float)bar.bar.width / bar.fullWidth).ToString("F2", CultureInfo.InvariantCulture));
         foreach (UIButton button in Object.FindObjectsOfType<UIButton>())
             sb.AppendLine("[" + PathOf(button.transform) + "]" + (button.isEnabled ? "" : " (disabled)"));
         return sb.ToString().TrimEnd();
+    }
+
+    /// How much of an object shows: its own and its parents' alpha multiplied, as NGUI's final alpha.
+    static float Alpha(Transform t)
+    {
+        float alpha = 1f;
+        for (; t != null; t = t.parent)
+            foreach (UIRect rect in t.GetComponents<UIRect>()) alpha *= rect.alpha;
+        return alpha;
     }
 }

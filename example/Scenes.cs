@@ -6,6 +6,8 @@ using UnityEngine.SceneManagement;
 public static class Scenes
 {
     public const string Loading = "Loading";
+    /// The spots stand on piers this high above the water, the height the game gives a hired boat's spot.
+    const float PierHeight = 2.5f;
 
     /// Registers the loading scene and a scene for each location of the game's world.
     public static void Register()
@@ -51,8 +53,10 @@ public static class Scenes
             + "{'name': 'PlayerCamera', 'tag': 'MainCamera', 'position': [0, 3, -10], 'components': {'Camera': {}, 'CameraController': {}, 'MoveThroughWaypoints': {}, 'GerstnerBob': {}}},"
             + "{'name': 'NauticalMapCamera', 'rotation': [90, 0, 0], 'components': {'Camera': {}}},"
             + "{'name': 'Line', 'components': {'LineController': {'stepSize': 0.1}}}" + mobileSpot + "]}");
+        // A spot looks down onto the water 10 m ahead, where the game starts the casting cursor.
+        string pitch = (Mathf.Asin(PierHeight / 10f) * Mathf.Rad2Deg).ToString(System.Globalization.CultureInfo.InvariantCulture);
         foreach (var spot in World.Spots(locationId).Where(s => !s.boat))
-            Spawn("{'name': 'Spot_" + spot.id + "', 'position': [" + spot.x + ", 0, " + spot.z + "], 'rotation': [0, " + spot.yaw + ", 0], 'components': {'SpotController': {'isOnBoat': " + (spot.boat ? "true" : "false") + "}}}");
+            Spawn("{'name': 'Spot_" + spot.id + "', 'position': [" + spot.x + ", " + PierHeight + ", " + spot.z + "], 'rotation': [" + pitch + ", " + spot.yaw + ", 0], 'components': {'SpotController': {'isOnBoat': " + (spot.boat ? "true" : "false") + "}}}");
         Spawn("{'name': 'TensionMeter', 'components': {'TensionMeter': {}}}");
         Spawn("{'name': 'LineDistance', 'components': {'LineDistance': {}}}");
         Spawn("{'name': 'UILauncher', 'components': {'UILauncher': {}}}");

@@ -942,7 +942,10 @@ public class ChatController : MonoBehaviour, IModalWindow
 
   public void OnClickClose()
   {
-    UIController.GetInstance().HideModal();
+    // The chat is on the window stack only when opened through ShowModal("CHAT"); otherwise the
+    // window on top is another one, which stays open.
+    if (UIController.GetInstance().GetCurrentModalView() == GetComponent<ModalController>())
+      UIController.GetInstance().HideModal();
     panel.alpha = 0.0f;
   }
 

@@ -28,6 +28,8 @@ public class FishingTests
 
     static void Cast()
     {
+        // The view, which looks at the water 10 m ahead, is dragged up to the fish areas further out.
+        TestGame.Do("drag", "640", "360", "640", "160");
         Assert.StartsWith("clicked", TestGame.Do("click", Action));
         Assert.Equal(GameController.State.Casting, Game.state);
         Assert.True(WaitFor(() => Game.state == GameController.State.Attracting, 10));
@@ -56,7 +58,11 @@ public class FishingTests
     [Fact]
     public void TheSpotIsEnteredWithItsGearAndFishAndACastLandsInAttracting()
     {
-        StartAndCast(2);
+        UnityEngine.Random.InitState(2);
+        TestGame.Start();
+        // Before the drag the cursor holds where the game starts it, 10 m down the spot's view.
+        Assert.InRange(Vector3.Distance(Game.castingCursor.transform.position, Game.CurrentSpotTransform.position), 9.5f, 10.5f);
+        Cast();
         Assert.Equal("Spot_1", Game.CurrentSpotTransform.name);
         foreach (ItemType.Type t in new[] { ItemType.Type.ROD, ItemType.Type.LINE, ItemType.Type.HOOK, ItemType.Type.BAIT })
             Assert.Contains(FishingClubInterface.GetInstance().equipped_items, i => i.item_type.type == t);

@@ -80,7 +80,7 @@ namespace UnityEngine
             Array.Clear(up, 0, 3);
             touches.Clear();
         }
-        internal static void Reset() { EndFrame(); Array.Clear(held, 0, 3); mousePosition = Vector3.zero; }
+        internal static void Reset() { EndFrame(); Array.Clear(held, 0, 3); mousePosition = Vector3.zero; TouchScreenKeyboard.lastOpened = null; }
     }
 
     public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
@@ -205,10 +205,12 @@ namespace UnityEngine
     {
         public static bool isSupported { get { return false; } }
         public static bool hideInput { get; set; }
-        public static TouchScreenKeyboard Open(string text) { return new TouchScreenKeyboard { text = text }; }
+        /// The keyboard opened last, kept for the host to type into.
+        public static TouchScreenKeyboard lastOpened { get; internal set; }
+        public static TouchScreenKeyboard Open(string text) { return lastOpened = new TouchScreenKeyboard { text = text }; }
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType type, bool autocorrection = true, bool multiline = false, bool secure = false)
         {
-            return new TouchScreenKeyboard { text = text };
+            return lastOpened = new TouchScreenKeyboard { text = text };
         }
         public string text { get; set; } = "";
         public bool active { get; set; } = true;
