@@ -151,8 +151,9 @@ public static class Program
         return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
     }
 
-    /// Each active label that can be seen with its path and text, each progress bar and durability
-    /// bar with its value, and each active button and whether it is enabled.
+    /// What can be seen of the active interface: each label with its path and text, each progress
+    /// bar and durability bar with its value, each popup list with its chosen entry, and each button
+    /// and whether it is enabled.
     public static string Show()
     {
         var sb = new StringBuilder();
@@ -160,12 +161,17 @@ public static class Program
             if (label.enabled && !string.IsNullOrEmpty(label.text) && Alpha(label.transform) > 0f)
                 sb.AppendLine(PathOf(label.transform) + ": " + label.text.Replace("\n", " / "));
         foreach (UIProgressBar bar in Object.FindObjectsOfType<UIProgressBar>())
-            if (!(bar is UIScrollBar))
+            if (!(bar is UIScrollBar) && Alpha(bar.transform) > 0f)
                 sb.AppendLine(PathOf(bar.transform) + " = " + bar.value.ToString("F2", CultureInfo.InvariantCulture));
         foreach (ConditionBar bar in Object.FindObjectsOfType<ConditionBar>())
-            sb.AppendLine(PathOf(bar.transform) + " = " + ((float)bar.bar.width / bar.fullWidth).ToString("F2", CultureInfo.InvariantCulture));
+            if (Alpha(bar.transform) > 0f)
+                sb.AppendLine(PathOf(bar.transform) + " = " + ((float)bar.bar.width / bar.fullWidth).ToString("F2", CultureInfo.InvariantCulture));
+        foreach (UIPopupList list in Object.FindObjectsOfType<UIPopupList>())
+            if (Alpha(list.transform) > 0f)
+                sb.AppendLine(PathOf(list.transform) + " = " + list.value);
         foreach (UIButton button in Object.FindObjectsOfType<UIButton>())
-            sb.AppendLine("[" + PathOf(button.transform) + "]" + (button.isEnabled ? "" : " (disabled)"));
+            if (Alpha(button.transform) > 0f)
+                sb.AppendLine("[" + PathOf(button.transform) + "]" + (button.isEnabled ? "" : " (disabled)"));
         return sb.ToString().TrimEnd();
     }
 

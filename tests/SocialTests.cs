@@ -57,12 +57,21 @@ public class SocialTests
         Assert.Equal(2, ChatLines().Length);
         Assert.StartsWith("Anna: ", ChatLines()[1]);
 
-        // own text goes out through the queue
-        ChatController.GetInstance().EnqueueMessage(0, "tight lines");
+        // own text, typed on the keyboard that the chat field opens, goes out through the queue
+        TestGame.Do("click", "CHAT/Input");
+        Assert.StartsWith("typed on the keyboard", TestGame.Do("type", "CHAT/Input", "tight", "lines"));
         Program.Wait(1);
         string json; bool got = false;
         while (anna.Receive(out json)) got |= json.Contains("tight lines");
         Assert.True(got);
+
+        // the chat's close leaves the window on top open
+        TestGame.Do("click", "UIController(Clone)/ItemPanel/Slot0");
+        TestGame.Do("click", "CHAT/btnClose");
+        Program.Wait(0.5f);
+        Assert.Equal("SHOP_INVENTORY(Clone)", Open());
+        UIController.GetInstance().HideModal();
+        Program.Wait(1);
 
         // the context menu of Anna's line ignores her
         ChatMessageItem line = Object.FindObjectsOfType<ChatMessageItem>().First(i => i.Message.playerId == 2);
@@ -77,8 +86,18 @@ public class SocialTests
         anna.Send(global, "can you hear me", null, 0, 0);
         Program.Wait(1);
         Assert.DoesNotContain("Anna: can you hear me", ChatLines());
-        ChatController.GetInstance().UnignorePlayer(2);
+        TestGame.Do("click", "CHAT/Tabs/tabSettings");
+        TestGame.Do("click", "IgnoredPlayerListItem(Clone)/btnUnignore");
         Assert.False(chat.IsIgnored(2));
+
+        // the settings tab's filter for the language tab keeps a pike (rarity 1) out
+        TestGame.Do("type", "CHAT/Settings/CatchesAll", "rare", "and", "rarer");
+        TestGame.Do("click", "CHAT/Tabs/tabGlobal");
+        Program.Wait(0.2f);
+        int lines = ChatLines().Length;
+        anna.Send(catches, null, "pike", 3200, 1);
+        Program.Wait(1);
+        Assert.Equal(lines, ChatLines().Length);
         Assert.Empty(Scene.Errors);
     }
 
