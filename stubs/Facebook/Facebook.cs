@@ -42,7 +42,7 @@ namespace Facebook.Unity
     public static class FB
     {
         /// The local user that signs in (a returning player of the game server stand-in's world);
-        /// a test may sign in as another.
+        /// the example host (its second argument, its facebook command) or a test may sign in as another.
         public static string LocalUserId { get; set; } = "100001";
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
