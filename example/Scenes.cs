@@ -56,7 +56,7 @@ public static class Scenes
         // A spot looks down onto the water 10 m ahead, where the game starts the casting cursor.
         string pitch = (Mathf.Asin(PierHeight / 10f) * Mathf.Rad2Deg).ToString(System.Globalization.CultureInfo.InvariantCulture);
         foreach (var spot in World.Spots(locationId).Where(s => !s.boat))
-            Spawn("{'name': 'Spot_" + spot.id + "', 'position': [" + spot.x + ", " + PierHeight + ", " + spot.z + "], 'rotation': [" + pitch + ", " + spot.yaw + ", 0], 'components': {'SpotController': {'isOnBoat': " + (spot.boat ? "true" : "false") + "}}}");
+            Spawn("{'name': 'Spot_" + spot.id + "', 'position': [" + spot.x + ", " + PierHeight + ", " + spot.z + "], 'rotation': [" + pitch + ", " + spot.yaw + ", 0], 'components': {'SpotController': {'isOnBoat': false}}}");
         Spawn("{'name': 'TensionMeter', 'components': {'TensionMeter': {}}}");
         Spawn("{'name': 'LineDistance', 'components': {'LineDistance': {}}}");
         Spawn("{'name': 'UILauncher', 'components': {'UILauncher': {}}}");

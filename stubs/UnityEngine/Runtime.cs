@@ -34,7 +34,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
@@ -49,17 +48,11 @@ namespace UnityEngine
         static readonly bool[] held = new bool[3], down = new bool[3], up = new bool[3];
         static readonly List<Touch> touches = new List<Touch>();
         public static Vector3 mousePosition { get; private set; }
-        public static bool multiTouchEnabled { get; set; }
-        public static bool touchSupported { get { return false; } }
         public static int touchCount { get { return touches.Count; } }
         public static Touch GetTouch(int index) { return touches[index]; }
         public static bool GetMouseButton(int button) { return held[button]; }
         public static bool GetMouseButtonDown(int button) { return down[button]; }
         public static bool GetMouseButtonUp(int button) { return up[button]; }
-        public static bool anyKey { get { return held.Any(h => h); } }
-        public static bool GetKeyDown(KeyCode key) { return false; }
-        public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetKeyUp(KeyCode key) { return false; }
 
         public static void SimulateMouseMove(Vector3 position) { mousePosition = position; }
         public static void SimulateMouseButton(int button, bool pressed)
@@ -183,7 +176,6 @@ namespace UnityEngine
     public class TouchScreenKeyboard
     {
         public static bool isSupported { get { return false; } }
-        public static bool hideInput { get; set; }
         /// The keyboard opened last, kept for the host to type into.
         public static TouchScreenKeyboard lastOpened { get; internal set; }
         public static TouchScreenKeyboard Open(string text) { return lastOpened = new TouchScreenKeyboard { text = text }; }
@@ -194,7 +186,6 @@ namespace UnityEngine
         public string text { get; set; } = "";
         public bool active { get; set; } = true;
         public bool done { get; set; }
-        public bool wasCanceled { get; set; }
     }
     public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
 }
