@@ -16,8 +16,8 @@ public class IngameMenu : MonoBehaviour
 
 	private static IngameMenu _instance;
 
-	private int shopUnlocks;
-	private int mapUnlocks;
+	public int shopUnlocks { get; private set; }
+	public int mapUnlocks { get; private set; }
 
 	public static IngameMenu GetInstance()
 	{

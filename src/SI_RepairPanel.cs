@@ -18,6 +18,7 @@ public class SI_RepairPanel : MonoBehaviour {
 	private ArrayList alRepair = new ArrayList();
 	private Amount.Type currency = Amount.Type.SOFTCURRENCY;
 	private int totalPrice = 0;
+	private Item[] items;
 
 	void Awake() {
 		UIEventListener.Get(btnRepairAll.gameObject).onClick = OnClickRepairAll;
@@ -27,11 +28,26 @@ public class SI_RepairPanel : MonoBehaviour {
 	/// Null means nothing is left to repair. The currency is that of the first repair price.
 	/// </summary>
 	public void SetData(Item[] items) {
+		this.items = items;
+		Count();
+	}
+
+	/// <summary>
+	/// An item repaired from its card is whole again and drops out of the total.
+	/// </summary>
+	void Update() {
+		Count();
+	}
+
+	/// <summary>
+	/// Counts the items still worn.
+	/// </summary>
+	void Count() {
 		alRepair.Clear();
 		totalPrice = 0;
 		if(items != null) {
 			foreach(Item item in items) {
-				if(item.needs_repair && item.item_type.repairable && item.repair_price != null && item.repair_price.prices.Length > 0) {
+				if(item.needs_repair && item.condition.durability_left < 1f && item.item_type.repairable && item.repair_price != null && item.repair_price.prices.Length > 0) {
 					if(alRepair.Count == 0) {
 						currency = item.repair_price.prices[0].type;
 					}

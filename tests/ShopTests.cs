@@ -77,6 +77,9 @@ public class ShopTests
         Click("SHOP_INVENTORY(Clone)/categorySelection/Sets");
         Assert.Equal(new[] { "Pike Set", "Worm Box" }, Names());
         Assert.False(Card("Worm Box").pieces.gameObject.activeSelf);
+        Assert.True(Card("Pike Set").stickerBestValue.activeSelf);
+        Assert.True(Card("Worm Box").stickerFlashsale.activeSelf);
+        Assert.Equal("10 of 10 left", Card("Worm Box").stickerLimited.text.text);
         Click("SHOP_INVENTORY(Clone)/btnBack");
         Click("SHOP_INVENTORY(Clone)/categorySelection/Goldfish");
         Assert.Equal("$1.99", Card("Goldfish Bowl").control.realPrice.label.text);
@@ -163,6 +166,8 @@ public class ShopTests
         Assert.False(rod.btnRepair.gameObject.activeSelf);
         Assert.Equal("100%", rod.control.durability.progress.text);
         Assert.Equal(1f, Fc.inventory.Single(i => i.item_type_id == 1).condition.durability_left);
+        Assert.Equal("0", Label("SHOP_INVENTORY(Clone)/repairPanel/lblPrice"));
+        Assert.False(Program.Find("SHOP_INVENTORY(Clone)/repairPanel/btnRepairAll").GetComponent<UIButton>().isEnabled);
         Click("SHOP_INVENTORY(Clone)/btnClose", 4);
 
         OpenOn("btnGearBox", "Lines");
@@ -259,6 +264,7 @@ public class ShopTests
         Click("SHOP_INVENTORY(Clone)/btnClose");
         Click("UIController(Clone)/IngameMenu/btnShop");
         Assert.Equal("shop_UC", Label("SHOP_INVENTORY(Clone)/header"));
+        Assert.False(Program.Find("SHOP_INVENTORY(Clone)").GetComponent<ShopInventoryController>().btnShop.gameObject.activeInHierarchy);
         Click("SHOP_INVENTORY(Clone)/btnClose");
         Click("UIController(Clone)/IngameMenu/btnMarket");
         Assert.Equal("FISHMARKET(Clone)", Open());

@@ -93,5 +93,9 @@ public class StartTests
         }
         Assert.Equal(new[] { "TROPHY(Clone)", "LEVEL_UP(Clone)" }, opened.Where(o => o == "TROPHY(Clone)" || o == "LEVEL_UP(Clone)"));
         Assert.Equal(2, api.player.experience.level);
+        // level 2 unlocks the pike hook and the spinner for the shop and spot 2 for the map
+        Assert.Equal("2", IngameMenu.GetInstance().shopUnlockCount.text.text);
+        Assert.Equal("1", IngameMenu.GetInstance().mapUnlockCount.text.text);
+        Assert.True(Program.Find("UIController(Clone)/OpenCloseMenu").GetComponent<OpenCloseMenu>().marker.gameObject.activeSelf);
     }
 }

@@ -96,6 +96,7 @@ public class GameServer
     readonly Dictionary<string, int> sessions = new Dictionary<string, int>();
     readonly HashSet<string> receipts = new HashSet<string>();
     readonly Dictionary<string, int> payRequests = new Dictionary<string, int>();
+    readonly Dictionary<int, int> offersSold = new Dictionary<int, int>();
     int nextId = 1000;
     Player me;
     int spotOfRequest; // the spot_id of the request being answered, 0 when it names none
@@ -717,6 +718,12 @@ public class GameServer
         bool here = o["spot_ids"] == null || spotId == 0 || o["spot_ids"].AsArray().Any(s => I(s) == spotId);
         JsonObject pricing = Pricing(I(o["id"]), o["prices"].AsArray(), (string)o["product"]);
         if (o["marker"] != null) pricing["marker"] = (string)o["marker"];
+        if (o["limited"] != null)
+        {
+            // A limited offer's stock is shared by all players.
+            int left = I(o["limited"]) - offersSold.GetValueOrDefault(I(o["id"]));
+            pricing["quantity_limited"] = true; pricing["quantity"] = I(o["limited"]); pricing["quantity_left"] = left; pricing["sold_out"] = left <= 0;
+        }
         JsonObject j = new JsonObject
         {
             ["id"] = I(o["id"]), ["name"] = (string)o["name"], ["description"] = (string)o["name"], ["image_url"] = "offers/" + I(o["id"]) + ".png",
@@ -748,6 +755,7 @@ public class GameServer
         // A locked offer can be bought; its items can be equipped once the level is reached or the item type unlocked.
         Pay(o["prices"].AsArray());
         if (o["promo"] != null) me.promoBought = true;
+        offersSold[offerId] = offersSold.GetValueOrDefault(offerId) + 1;
         List<Item> added = Grant(o["positions"].AsArray());
         if (equip && added.Count > 0) EquipItem(added[0]);
         Equipment(r);
