@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// The LEVEL_UP window: shows the new level as InfoWindow does and adds the item types and spots
 /// that the level unlocked to the in-game menu's shop and map counts.
