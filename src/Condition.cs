@@ -26,7 +26,15 @@ public class Condition : TFCGameObject
     public int uses { get; private set; }
     public int uses_left { get; private set; }
     public DHMS duration { get; private set; }
-    public DHMS duration_left { get; private set; }
+    /// <summary>
+    /// The time left as the server last sent it, running down from then while the item is active.
+    /// </summary>
+    public DHMS duration_left
+    {
+        get { return active ? _duration_left.Less(Time.time - receivedAt) : _duration_left; }
+    }
+    DHMS _duration_left;
+    float receivedAt;
     public bool active { get; private set; }
 
     /// <summary>
@@ -119,7 +127,8 @@ public class Condition : TFCGameObject
             case "DURATION":
                 type = Type.DURATION;
                 duration = JsonHelper.FromJson<DHMS>((Hashtable)data["duration"]);
-                duration_left = JsonHelper.FromJson<DHMS>((Hashtable)data["duration_left"]);
+                _duration_left = JsonHelper.FromJson<DHMS>((Hashtable)data["duration_left"]);
+                receivedAt = Time.time;
                 active = (bool)data["active"];
                 break;
         }

@@ -18,6 +18,16 @@ public class DHMS : TFCGameObject
         get { return days * 86400 + hours * 3600 + minutes * 60 + seconds; }
     }
 
+    /// <summary>
+    /// The span less the given seconds, in whole seconds rounded up so that it reaches zero only when
+    /// all is gone: 1 h less 90.5 s gives 0d 00:58:30.
+    /// </summary>
+    public DHMS Less(float elapsed)
+    {
+        int left = System.Math.Max(0, (int)System.Math.Ceiling(totalTimeSeconds - elapsed));
+        return new DHMS { days = left / 86400, hours = left / 3600 % 24, minutes = left / 60 % 60, seconds = left % 60 };
+    }
+
     public override string ToString()
     {
         return string.Format("{0}d {1:D2}:{2:D2}:{3:D2}", days, hours, minutes, seconds);

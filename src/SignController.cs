@@ -51,7 +51,8 @@ public class SignController : MonoBehaviour
 		currentParam = param;
 		if (state == State.AT_THE_SPOT)
 		{
-			Spot spot = FishingClubInterface.GetInstance().GetSpot(param);
+			// Spot id 0 means the current spot.
+			Spot spot = param != 0 ? FishingClubInterface.GetInstance().GetSpot(param) : ConfigController.GetInstance().CurrentSpot;
 			title.text = spot != null ? spot.name : string.Empty;
 		}
 		else

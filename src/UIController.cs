@@ -1185,6 +1185,14 @@ public class UIController : MonoBehaviour
 		GameController gameCtrl = GameController.GetInstance ();
 		gameCtrl.CloseBoatTargetSelection(GameController.State.Targeting);
 	}
+
+	/// <summary>
+	/// The HUD's cancel button: aborts the round while attracting or reeling.
+	/// </summary>
+	public void OnCancelRound()
+	{
+		GameController.GetInstance().CancelRound();
+	}
 	
 	public void ShowNauticalMapArrows(bool[] arrows)
 	{	

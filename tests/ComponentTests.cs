@@ -77,21 +77,6 @@ public class ComponentTests
     }
 
     [Fact]
-    public void ActionButtonCastsWhileTargetingAndDoesNothingWhileWaitingForABite()
-    {
-        GameController gc = Targeting();
-        Press();
-        Assert.NotEqual(GameController.State.Targeting, gc.state);
-
-        for (int i = 0; i < 30 * 20 && gc.state != GameController.State.Attracting; i++) Program.Wait(1f / 30f);
-        Assert.Equal(GameController.State.Attracting, gc.state);
-        Assert.False(gc.CanStrike());
-        Press();
-        Assert.Equal(GameController.State.Attracting, gc.state);
-        Assert.Empty(Scene.Errors);
-    }
-
-    [Fact]
     public void MessageBoxClickClosesTheBoxAndDeliversThatButtonsIdToTheListener()
     {
         Targeting();

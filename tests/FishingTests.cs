@@ -66,6 +66,11 @@ public class FishingTests
         Assert.InRange(Game.lineController.currentLength, 30f, 41f);
         // A slot flashes for 3 s when its item changes, not for ever.
         Assert.Equal(1f, GameObject.Find("UIController(Clone)/ItemPanel/Slot0").GetComponent<ItemSlot>().item.alpha);
+        Assert.Equal("Jetty", GameObject.Find("UIController(Clone)/Sign/title").GetComponent<UILabel>().text);
+        // While waiting for a bite the button does nothing.
+        Assert.False(Game.CanStrike());
+        TestGame.Do("click", Action);
+        Assert.Equal(GameController.State.Attracting, Game.state);
         Assert.Empty(Scene.Errors);
     }
 
@@ -122,9 +127,13 @@ public class FishingTests
     }
 
     [Fact]
-    public void AWornLineOpensDangerAndWithoutARepairItSnapsTheFishIsLostAndTheGearIsMissing()
+    public void AWornLineOpensDangerAndWithoutARepairItSnapsGearBrokenWantsMoreMoneyAndMissingOutLeavesTheRoundWaitingForALine()
     {
-        StartAndCast(2);
+        UnityEngine.Random.InitState(2);
+        TestGame.Start();
+        // Three rods leave 50 of the 500, less than a new line's 80.
+        for (int i = 0; i < 3; i++) Buy(ShopTabType.Rod, "Reed Rod");
+        Cast();
         Game.currentLine.Wear(0.93f);
         StrikeWhenPrompted();
         Fight(2f, 60);
@@ -134,9 +143,20 @@ public class FishingTests
         Assert.Contains("DANGER(Clone)/breakMessage: aboutToBreakLine", shown);
         TestGame.Do("click", "DANGER(Clone)/cbNoThanks");
         Assert.True(WaitFor(() => Game.state == GameController.State.ItemsBroke, 3));
-        Assert.True(WaitFor(() => Game.state == GameController.State.Escape, 5));
-        Assert.True(WaitFor(() => Game.state == GameController.State.EquipmentMissing, 15));
+        // The line is reported with what little is left; the server destroys it and offers another.
+        Assert.True(WaitFor(() => Open() == "GEAR_BROKEN(Clone)", 25));
+        Assert.Contains("GEAR_BROKEN(Clone)/gearBroken: yourLineBroke", Program.Show());
+        TestGame.Do("click", "GEAR_BROKEN(Clone)/getOffer");
+        Program.Wait(1);
+        Assert.Equal("OUT_OF_MONEY(Clone)", Open());
+        UIController.GetInstance().HideModal();
+        Program.Wait(1);
+        TestGame.Do("click", "GEAR_BROKEN(Clone)/missOut");
+        Program.Wait(3);
+        Assert.Null(Open());
+        Assert.Equal(GameController.State.EquipmentMissing, Game.state);
         Assert.Equal("equipMissing_line", Notification());
+        Assert.Equal(50, Soft());
         Assert.Empty(Scene.Errors);
     }
 
@@ -145,33 +165,17 @@ public class FishingTests
     static int Soft() { return Api.player.wallet.soft_currency; }
 
     [Fact]
-    public void AFishTooHeavyForTheHookSlipsOffTheStrikeWithAMessageAndIsNotDrawnAgain()
-    {
-        StartAndCast(2);
-        Assert.True(WaitFor(() => Game.CanStrike(), 120));
-        FishController fish = Game.GetNibblingFish();
-        // Pick a fish over the hook's limit: the spot's fish all weigh under the small hook's 2000 g.
-        typeof(Fish).GetProperty("weight").SetValue(fish.fish, Game.currentHook.item_type.max_fish_weight + 1);
-        TestGame.Do("click", Action);
-        Assert.Equal("notification_fishTooHeavy", Notification());
-        Assert.Equal(GameController.State.Attracting, Game.state);
-        Assert.Null(Game.GetNibblingFish());
-        Assert.Equal(int.MaxValue, fish.ticksBeforeNextAttraction);
-        Assert.Empty(Scene.Errors);
-    }
-
-    [Fact]
     public void AWornOutRodBreaksTheLossIsReportedAndGearBrokenSellsTheReplacementForTheNextRound()
     {
         StartAndCast(2);
-        Game.currentRod.Wear(1f);
+        Game.currentRod.Wear(0.93f);
         StrikeWhenPrompted();
         Fight(2f, 60);
         Assert.Equal("DANGER(Clone)", Open());
         Assert.Contains("DANGER(Clone)/breakMessage: aboutToBreakRod", Program.Show());
         TestGame.Do("click", "DANGER(Clone)/cbNoThanks");
         Assert.True(WaitFor(() => Game.state == GameController.State.ItemsBroke, 3));
-        // LostFish reports the rod at no durability; the server destroys it and offers another.
+        // LostFish reports the rod with what little is left; the server destroys it and offers another.
         Assert.True(WaitFor(() => Open() == "GEAR_BROKEN(Clone)", 20));
         Assert.DoesNotContain(Api.equipped_items, i => i.item_type.type == ItemType.Type.ROD);
         Assert.True(WaitFor(() => Game.state == GameController.State.EquipmentMissing, 5));
@@ -189,25 +193,6 @@ public class FishingTests
     }
 
     [Fact]
-    public void MissingOutOnABrokenLineLeavesTheRoundWaitingForALine()
-    {
-        StartAndCast(2);
-        Game.currentLine.Wear(1f);
-        StrikeWhenPrompted();
-        Fight(2f, 60);
-        TestGame.Do("click", "DANGER(Clone)/cbNoThanks");
-        Assert.True(WaitFor(() => Open() == "GEAR_BROKEN(Clone)", 25));
-        Assert.Contains("GEAR_BROKEN(Clone)/gearBroken: yourLineBroke", Program.Show());
-        TestGame.Do("click", "GEAR_BROKEN(Clone)/missOut");
-        Program.Wait(3);
-        Assert.Null(Open());
-        Assert.Equal(GameController.State.EquipmentMissing, Game.state);
-        Assert.Equal("equipMissing_line", Notification());
-        Assert.Equal(500, Soft());
-        Assert.Empty(Scene.Errors);
-    }
-
-    [Fact]
     public void DangerRepairsTheLineWithTheOwnedKitWhichIsUsedUpAndReportedWithTheCatch()
     {
         StartAndCast(2);
@@ -220,7 +205,7 @@ public class FishingTests
         DangerController danger = UnityEngine.Object.FindObjectOfType<DangerController>();
         Assert.True(WaitFor(() => danger.panelRepair.activeSelf, 3));
         Assert.False(danger.panelBuy.activeSelf);
-        TestGame.Do("click", "DANGER(Clone)/cbRepair");
+        TestGame.Do("click", "DANGER(Clone)/panelRepair/cbRepair");
         Assert.True(WaitFor(() => Open() == null, 3));
         Assert.False(Game.paused);
         Item kit = Equipped(ItemType.GadgetType.LINEREPAIRKIT);
@@ -246,7 +231,8 @@ public class FishingTests
         DangerController danger = UnityEngine.Object.FindObjectOfType<DangerController>();
         Assert.True(WaitFor(() => danger.panelBuy.activeSelf, 3));
         Assert.Equal("180", danger.price.text);
-        TestGame.Do("click", "DANGER(Clone)/cbBuy");
+        Assert.Null(Program.Find("DANGER(Clone)/panelRepair/cbRepair"));
+        TestGame.Do("click", "DANGER(Clone)/panelBuy/cbBuy");
         Assert.True(WaitFor(() => Open() == null, 3));
         Assert.Equal(320, Soft());
         Assert.True(WaitFor(() => Game.currentRod.condition.durability_left > 0.4f, 3));
@@ -268,7 +254,7 @@ public class FishingTests
     static string Slot(int n) { return GameObject.Find("UIController(Clone)/ItemPanel/Slot" + n + "/pieces/text").GetComponent<UILabel>().text; }
 
     [Fact]
-    public void TheReelBoosterStartsAtTheHookAndTheXpBoosterAtTheCatchBothReportedAndTheXpBoosted()
+    public void TheReelAndXpBoostersShowOnTheHudTheReelBoosterIsUsedAtTheHookAndTheXpBoosterAtTheCatchBothReportedAndTheXpBoosted()
     {
         UnityEngine.Random.InitState(2);
         TestGame.Start();
@@ -277,19 +263,24 @@ public class FishingTests
         Cast();
         StrikeWhenPrompted();
         Assert.Equal(0.5f, Game.reelSpeedBoost);
-        Assert.True(Equipped(ItemType.GadgetType.REELBOOSTER).condition.active);
-        Assert.False(Equipped(ItemType.GadgetType.XPBOOSTER).condition.active);
+        Assert.Equal(4, Equipped(ItemType.GadgetType.REELBOOSTER).condition.uses_left);
+        Assert.Equal(5, Equipped(ItemType.GadgetType.XPBOOSTER).condition.uses_left);
         Fight(0.75f, 90);
         Assert.True(WaitFor(() => Open() == "FISH_CAUGHT(Clone)", 15));
         Assert.Equal(50, Api.lastCatchResult.xp.boost_percent);
-        // The server's copies come back running.
-        Assert.True(Equipped(ItemType.GadgetType.REELBOOSTER).condition.active);
-        Assert.True(Equipped(ItemType.GadgetType.XPBOOSTER).condition.active);
+        // The server's copies come back with a use less each.
+        Assert.Equal(4, Equipped(ItemType.GadgetType.REELBOOSTER).condition.uses_left);
+        Assert.Equal(4, Equipped(ItemType.GadgetType.XPBOOSTER).condition.uses_left);
+        // Both sit in the grid of permanent gadgets with their uses, which is built anew only on a change.
+        GameObject xp = GameObject.Find("UIController(Clone)/ItemPanel/gadgetGrid/1_pg");
+        Assert.Equal("4", GameObject.Find("UIController(Clone)/ItemPanel/gadgetGrid/1_pg/count").GetComponent<UILabel>().text);
+        Program.Wait(0.1f);
+        Assert.False(xp == null);
         Assert.Empty(Scene.Errors);
     }
 
     [Fact]
-    public void TheHudShowsTheGearAndGadgetsASlotClickOpensTheGearBoxOrStartsTheRadarWhoseBlipsShowAndTheCashBoosterCountsItsUse()
+    public void TheHudShowsTheGearAndGadgetsASlotClickOpensTheGearBoxOrStartsTheRadarWhoseBlipsShowAndTheCashBoosterCountsItsUseAndRaisesTheSale()
     {
         UnityEngine.Random.InitState(2);
         TestGame.Start();
@@ -319,17 +310,36 @@ public class FishingTests
         Assert.True(WaitFor(() => Open() == "FISH_CAUGHT(Clone)", 15));
         Assert.Equal("2", Slot(4));
         Assert.Equal(2, Equipped(ItemType.GadgetType.SCBOOSTER).condition.uses_left);
+        // The market hands in no booster; the catch landed with it sells for its 25 % more.
+        BoostedValue revenue = null;
+        Api.SellAllFish(Game.currentSpot, new System.Collections.ArrayList(), v => revenue = v);
+        Program.Wait(1);
+        Assert.Equal(25, revenue.boost_percent);
+        Assert.Equal(revenue.value * 125 / 100, revenue.boosted_value);
         Assert.Empty(Scene.Errors);
     }
 
     [Fact]
-    public void ABoatTicketSailsToTheMapsTargetAndBackToThePierWhenItsTimeIsUp()
+    public void AtThePierAFishTooHeavyForTheHookSlipsOffTheRoundIsCancelledAndABoatTicketSailsToTheMapsTargetAndBackWhenItsTimeIsUp()
     {
         // The returning player (level 3) at the pier, where tickets are sold.
         TestGame.Start(newPlayer: false);
         foreach (string b in new[] { "btnClaim", "NEWS(Clone)/btnClose", "btnStart", "btnMap", "btnBack", "location2/MapNeedle(Clone)", "location2/MapNeedle(Clone)", "spot7/MapNeedle(Clone)", "spot7/MapNeedle(Clone)" })
         { TestGame.Do("click", b); Program.Wait(b == "btnStart" || b.StartsWith("spot7") ? 5 : 2); }
         Assert.Equal("Spot_7", Game.CurrentSpotTransform.name);
+        // An eel of the pier, too heavy for the small hook, slips off the strike.
+        Cast();
+        Assert.True(WaitFor(() => Game.CanStrike(), 120));
+        FishController fish = Game.GetNibblingFish();
+        Assert.True(fish.fish.weight > Game.currentHook.item_type.max_fish_weight);
+        TestGame.Do("click", Action);
+        Assert.Equal("notification_fishTooHeavy", Notification());
+        Assert.Equal(GameController.State.Attracting, Game.state);
+        Assert.Null(Game.GetNibblingFish());
+        Assert.Equal(int.MaxValue, fish.ticksBeforeNextAttraction);
+        // The HUD's cancel button ends the round.
+        TestGame.Do("click", "btnCancelRound");
+        Assert.True(WaitFor(() => Game.state == GameController.State.Targeting, 10));
         Buy(ShopTabType.Gadget, "Boat Ticket");
         Assert.Equal("00:15abbrHour", Slot(4));
         TestGame.Do("click", "UIController(Clone)/ItemPanel/Slot4");
@@ -346,18 +356,11 @@ public class FishingTests
         Assert.Equal("Spot_12", Game.CurrentSpotTransform.name);
         Assert.True(Game.IsOnBoatTrip);
         Assert.True(Equipped(ItemType.GadgetType.BOATHIRE).condition.active);
-        // The ticket's 15 minutes pass on the server; its next answer (the gear box) drops it.
-        object server = GameService.GameServer.GetInstance();
-        object me = server.GetType().GetField("me", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(server);
-        foreach (object item in (System.Collections.IList)me.GetType().GetField("items").GetValue(me))
-        {
-            var since = item.GetType().GetField("activeSince");
-            if (since.GetValue(item) != null) since.SetValue(item, ((DateTime?)since.GetValue(item)).Value.AddMinutes(-16));
-        }
-        TestGame.Do("click", "UIController(Clone)/ItemPanel/Slot0");
-        Program.Wait(1);
-        UIController.GetInstance().HideModal();
-        Program.Wait(1);
+        // The ticket's time runs down on the HUD; when it is up the boat goes back by itself.
+        for (int i = 0; i < 60; i++) Scene.RunFrame(1f);
+        Assert.Equal("00:13abbrHour", Slot(4));
+        for (int i = 0; i < 900 && Game.CurrentSpotTransform.name == "Spot_12"; i++) Scene.RunFrame(1f);
+        Program.Wait(2);
         Assert.Contains("MESSAGEBOX(Clone)/text: boatTicketExpired", Program.Show());
         TestGame.Do("click", "MESSAGEBOX(Clone)/buttonGrid/Button_0");
         Assert.True(WaitFor(() => Game.state == GameController.State.Targeting && Game.CurrentSpotTransform.name == "Spot_7", 10));

@@ -72,7 +72,7 @@ public class ShopTests
         Click("SHOP_INVENTORY(Clone)/categorySelection/Gadgets");
         // single gadgets only: the boat ticket is sold at the river, the promos are elsewhere
         Assert.Equal(new[] { "Reel Booster", "Line Repair Kit", "Rod Repair Kit", "XP Booster", "Cash Booster", "Fish Radar", "Plumb", "Floater" }, Names());
-        Assert.Equal("01:00abbrHour", Card("XP Booster").pieces.text.text);
+        Assert.Equal("00:10abbrHour", Card("Fish Radar").pieces.text.text);
         Click("SHOP_INVENTORY(Clone)/btnBack");
         Click("SHOP_INVENTORY(Clone)/categorySelection/Sets");
         Assert.Equal(new[] { "Pike Set", "Worm Box" }, Names());

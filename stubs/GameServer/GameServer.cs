@@ -60,7 +60,7 @@ public class GameServer
     }
 
     class Item { public int id, typeId, usesLeft; public float durability = 1f; public DateTime? activeSince; }
-    class CatchRec { public int id, fishId, typeId, locationId, areaId, weight; public DateTime at; public bool sold; }
+    class CatchRec { public int id, fishId, typeId, locationId, areaId, weight, boost; public DateTime at; public bool sold; }
     class FishRec { public int id, areaId, typeId, weight; public DateTime spawnAt; }
     class Deal { public int id, index; }
     class Club { public int id, xp, presidentId; public string name, emblem, description; public List<int> members = new List<int>(); }
@@ -721,7 +721,7 @@ public class GameServer
         {
             ["id"] = I(o["id"]), ["name"] = (string)o["name"], ["description"] = (string)o["name"], ["image_url"] = "offers/" + I(o["id"]) + ".png",
             ["pricing"] = pricing, ["positions"] = Amounts(o["positions"].AsArray()), ["available_at_spot"] = here,
-            ["can_buy"] = met && here && (o["promo"] == null || !me.promoBought), ["requirements_met"] = met, ["requirements"] = Requirements(level)
+            ["can_buy"] = met && here && (o["promo"] == null || !me.promoBought) && (bool)pricing["can_afford"], ["requirements_met"] = met, ["requirements"] = Requirements(level)
         };
         if (o["base_prices"] != null) j["base_pricing"] = Pricing(I(o["id"]), o["base_prices"].AsArray(), null);
         return j;
@@ -885,6 +885,9 @@ public class GameServer
         Expire();
     }
 
+    /// Below this durability the client can't use a rod or line, and breaks it.
+    const float MinDurability = 0.05f;
+
     /// Removes used-up items: no durability, no uses or no time left. Each gives an ITEMDESTROYED event, a rod or
     /// line with an offer to replace it, and another owned item of the same kind takes its place.
     void Expire()
@@ -892,7 +895,7 @@ public class GameServer
         foreach (Item item in me.items.ToList())
         {
             string cond = Cond(item);
-            if (!(cond == "DURABILITY" && item.durability <= 0f || cond == "USES" && item.usesLeft <= 0 || cond == "DURATION" && Left(item) <= TimeSpan.Zero))
+            if (!(cond == "DURABILITY" && item.durability < MinDurability || cond == "USES" && item.usesLeft <= 0 || cond == "DURATION" && Left(item) <= TimeSpan.Zero))
                 continue;
             JsonObject ev = new JsonObject { ["type"] = "ITEMDESTROYED", ["item"] = ItemJson(item) };
             me.items.Remove(item);
@@ -997,18 +1000,28 @@ public class GameServer
             && (Cond(i) == "USES" ? i.usesLeft > 0 && offered.Contains(i.id) : i.activeSince != null && Left(i) > TimeSpan.Zero));
     }
 
+    /// The booster of the gadget type that the client reports a use of (fewer uses left than held here), or null.
+    Item Used(string gadgetType, JsonNode usage)
+    {
+        JsonNode u = usage?.AsArray().FirstOrDefault(x => x["uses_left"] != null && (string)ItemType(Owned(I(x["item_id"])).typeId)["gadget_type"] == gadgetType
+            && I(x["uses_left"]) < Owned(I(x["item_id"])).usesLeft);
+        return u == null ? null : Owned(I(u["item_id"]));
+    }
+
     void CaughtFish(JsonObject q, JsonObject r)
     {
         int spotId = I(q["spot_id"]), fishId = I(q["fish_id"]);
         FishRec f = fish.FirstOrDefault(x => x.id == fishId && I(Area(x.areaId)["spot_id"]) == spotId && x.spawnAt <= Now);
         if (f == null) throw Invalid("fish_id", fishId);
+        Item xpBooster = Used("XPBOOSTER", q["usage"]), cashBooster = Used("SCBOOSTER", q["usage"]);
         Use(q["usage"]);
         fish.Remove(f);
         FishRec next = Spawn(Area(f.areaId), Now.AddSeconds(20));
         JsonNode kind = FishType(f.typeId);
         bool first = !me.catches.Any(c => c.typeId == f.typeId);
         bool biggest = !first && me.catches.Where(c => c.typeId == f.typeId).Max(c => c.weight) < f.weight;
-        CatchRec rec = new CatchRec { id = ++nextId, fishId = f.id, typeId = f.typeId, areaId = f.areaId, locationId = LocationOf(spotId), weight = f.weight, at = Now };
+        CatchRec rec = new CatchRec { id = ++nextId, fishId = f.id, typeId = f.typeId, areaId = f.areaId, locationId = LocationOf(spotId), weight = f.weight, at = Now,
+            boost = cashBooster != null ? I(ItemType(cashBooster.typeId)["sc_boost_percent"]) : 0 };
         int king = King(spotId);
         me.catches.Add(rec);
         bool challenge = King(spotId) != king && King(spotId) != 0 && !challenges.Any(c => c.spotId == spotId);
@@ -1017,7 +1030,7 @@ public class GameServer
         if (challenge) players.ForEach(p => p.events.Add(new JsonObject { ["type"] = "KOTS_CHALLENGE_STARTED", ["spotRanks"] = KotsState(spotId)["spotRanks"].DeepClone() }));
 
         int xp = I(kind["xp"]) + f.weight / 100;
-        Item booster = Booster("XPBOOSTER", new int[0]);
+        Item booster = xpBooster ?? Booster("XPBOOSTER", new int[0]);
         int boost = booster != null ? I(ItemType(booster.typeId)["xp_boost_percent"]) : 0;
         int boosted = xp * (100 + boost) / 100;
         AddXp(boosted);
@@ -1110,11 +1123,13 @@ public class GameServer
         r["deals"] = deals;
     }
 
-    /// Pays the value of the catches, raised by a cash booster that the client hands in, and marks them sold.
+    /// Pays the value of the catches, raised by a cash booster that the client hands in, or else by the boost of the
+    /// catches landed with a cash booster in use (weighted by their value), and marks them sold.
     void Sell(List<CatchRec> catches, int value, int bonus, IEnumerable<int> gadgets, JsonObject r)
     {
         Item booster = Booster("SCBOOSTER", gadgets);
-        int boost = booster != null ? I(ItemType(booster.typeId)["sc_boost_percent"]) : 0;
+        int worth = catches.Sum(Value);
+        int boost = booster != null ? I(ItemType(booster.typeId)["sc_boost_percent"]) : worth > 0 ? catches.Sum(c => Value(c) * c.boost) / worth : 0;
         if (booster != null) booster.usesLeft--;
         int total = value * (100 + bonus) / 100;
         int boosted = total * (100 + boost) / 100;
