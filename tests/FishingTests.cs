@@ -129,7 +129,6 @@ public class FishingTests
     [Fact]
     public void AWornLineOpensDangerAndWithoutARepairItSnapsGearBrokenWantsMoreMoneyAndMissingOutLeavesTheRoundWaitingForALine()
     {
-        UnityEngine.Random.InitState(2);
         TestGame.Start();
         // Three rods leave 50 of the 500, less than a new line's 80.
         for (int i = 0; i < 3; i++) Buy(ShopTabType.Rod, "Reed Rod");
