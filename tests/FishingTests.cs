@@ -332,11 +332,19 @@ public class FishingTests
         foreach (string b in new[] { "btnClaim", "NEWS(Clone)/btnClose", "btnStart", "btnMap", "btnBack", "location2/MapNeedle(Clone)", "location2/MapNeedle(Clone)", "spot7/MapNeedle(Clone)", "spot7/MapNeedle(Clone)" })
         { TestGame.Do("click", b); Program.Wait(b == "btnStart" || b.StartsWith("spot7") ? 5 : 2); }
         Assert.Equal("Spot_7", Game.CurrentSpotTransform.name);
-        // An eel of the pier, too heavy for the small hook, slips off the strike.
-        Cast();
-        Assert.True(WaitFor(() => Game.CanStrike(), 120));
-        FishController fish = Game.GetNibblingFish();
-        Assert.True(fish.fish.weight > Game.currentHook.item_type.max_fish_weight);
+        // An eel of the pier, too heavy for the small hook, slips off the strike; a round with another fish is cancelled.
+        FishController fish = null;
+        for (int i = 0; i < 8 && fish == null; i++)
+        {
+            Cast();
+            Assert.True(WaitFor(() => Game.CanStrike(), 120));
+            fish = Game.GetNibblingFish();
+            if (fish.fish.weight > Game.currentHook.item_type.max_fish_weight) break;
+            fish = null;
+            TestGame.Do("click", "btnCancelRound");
+            Assert.True(WaitFor(() => Game.state == GameController.State.Targeting, 10));
+        }
+        Assert.NotNull(fish);
         TestGame.Do("click", Action);
         Assert.Equal("notification_fishTooHeavy", Notification());
         Assert.Equal(GameController.State.Attracting, Game.state);
