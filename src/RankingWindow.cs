@@ -19,14 +19,53 @@ public class RankingWindow : ModalWindow
 		Load();
 	}
 
-	public void ShowFriends() { mode = RanksList.MODE_FRIENDS; Load(); }
-	public void ShowPlayers() { mode = RanksList.MODE_ALL; Load(); }
-	public void ShowClubMembers() { mode = RanksList.MODE_CLUBMATES; Load(); }
-	public void ShowClubs() { mode = RanksList.MODE_CLUBS; Load(); }
-	public void ShowHourlyContest() { mode = RanksList.MODE_DAILYCONTEST; Load(); }
-	public void ShowThisWeek() { scope = RanksList.THIS_WEEK; Load(); }
-	public void ShowLastWeek() { scope = RanksList.LAST_WEEK; Load(); }
-	public void ShowAllTime() { scope = RanksList.ALL_TIME; Load(); }
+	public void ShowFriends()
+	{
+		mode = RanksList.MODE_FRIENDS;
+		Load();
+	}
+
+	public void ShowPlayers()
+	{
+		mode = RanksList.MODE_ALL;
+		Load();
+	}
+
+	public void ShowClubMembers()
+	{
+		mode = RanksList.MODE_CLUBMATES;
+		Load();
+	}
+
+	public void ShowClubs()
+	{
+		mode = RanksList.MODE_CLUBS;
+		Load();
+	}
+
+	public void ShowHourlyContest()
+	{
+		mode = RanksList.MODE_DAILYCONTEST;
+		Load();
+	}
+
+	public void ShowThisWeek()
+	{
+		scope = RanksList.THIS_WEEK;
+		Load();
+	}
+
+	public void ShowLastWeek()
+	{
+		scope = RanksList.LAST_WEEK;
+		Load();
+	}
+
+	public void ShowAllTime()
+	{
+		scope = RanksList.ALL_TIME;
+		Load();
+	}
 
 	private void Load()
 	{

@@ -201,9 +201,10 @@ public class RanksList : MonoBehaviour
 				// Determine time scope
 				FishingClubInterface.TimeScope tscope = FishingClubInterface.TimeScope.this_week;
 				
-				// The daily contest reuses the week scopes as this hour and last hour.
+				// The daily contest reuses the week scopes as this hour and last hour; all time
+				// shows this hour too.
 				if (currentMode == MODE_DAILYCONTEST) {
-					if (currentScope == THIS_WEEK)
+					if (currentScope != LAST_WEEK)
 						tscope = FishingClubInterface.TimeScope.this_hour;
 					else if (currentScope == LAST_WEEK)
 						tscope = FishingClubInterface.TimeScope.last_hour;
