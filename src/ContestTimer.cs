@@ -12,7 +12,7 @@ public class ContestTimer : MonoBehaviour
     public UILabel minutes;
 
     FishingClubInterface _interface;
-    float currentTimeLeft;
+    double currentTimeLeft;
 
     DHMS lastTime;
     int oldD = -1;
@@ -68,8 +68,8 @@ public class ContestTimer : MonoBehaviour
                 // The frame that resyncs neither counts down nor updates the labels.
                 return;
             }
-            currentTimeLeft = Mathf.Max(0f, currentTimeLeft - Time.deltaTime);
-            var timeleft = currentTimeLeft;
+            currentTimeLeft = System.Math.Max(0d, currentTimeLeft - Time.deltaTime);
+            var timeleft = (float)currentTimeLeft;
             var days = Mathf.FloorToInt(timeleft / SECONDS_PER_DAY);
             var hours = Mathf.FloorToInt((timeleft - days * SECONDS_PER_DAY) / SECONDS_PER_HOUR);
             var minutes = Mathf.FloorToInt((timeleft - days * SECONDS_PER_DAY - hours * SECONDS_PER_HOUR) / 60);
