@@ -152,6 +152,27 @@ public class SocialTests
     }
 
     [Fact]
+    public void TheHourlyContestAfterAllTimeRanksTheHeaviestFishOfTheHoursKindAsTheTournamentDoes()
+    {
+        TestGame.Start();
+        FishingClubInterface api = FishingClubInterface.GetInstance();
+        Land();
+        Land();
+        for (string open = Open(); open != null; open = Open()) { TestGame.Do("click", open + "/btnClose"); Program.Wait(1); }
+        UIController.GetInstance().ShowModal("RANKING");
+        Program.Wait(1);
+        TestGame.Do("click", "tabAllTime");
+        Program.Wait(1);
+        TestGame.Do("click", "tabHourlyContest");
+        api.HourlyTournaments(() => { });
+        Program.Wait(1);
+        RankingItem mine = Object.FindObjectsOfType<RankingItem>().First(i => i.currentPlayer.id == api.player.id);
+        long score = api.hourly_tournaments.hourly_tournament_ranks.First(r => r.hourly_tournament.location_id == 1).player_rank.score;
+        Assert.Equal(score.ToString("N0", ConfigController.GetInstance().cultureInfo), mine.score.text);
+        Assert.Empty(Scene.Errors);
+    }
+
+    [Fact]
     public void TheFriendsListDoesNotLoadItselfAgainWhenScrolledToTheEnd()
     {
         MainMenu();
@@ -171,10 +192,11 @@ public class SocialTests
         FishingClubInterface api = FishingClubInterface.GetInstance();
         TestGame.Do("click", "btnMessages");
         Program.Wait(1);
-        Assert.Equal("youveBeenInvited", Label("MessageItem(Clone)/message"));
+        Assert.Equal("You are invited to Pike Masters.", Label("MessageItem(Clone)/message"));
         TestGame.Do("click", "MessageItem(Clone)/btnAccept");
         Program.Wait(1);
         Assert.Equal("Pike Masters", api.player.club.name);
+        Assert.Equal("You are now a member of Pike Masters.", Label("MessageItem(Clone)/message"));
         TestGame.Do("click", "MESSAGECENTER(Clone)/btnClose");
         Program.Wait(1);
         TestGame.Do("click", "btnFishingClub");
@@ -420,7 +442,7 @@ public class SocialTests
         Program.Wait(1);
         TestGame.Do("click", "btnMessages");
         Program.Wait(1);
-        Assert.Single(Object.FindObjectsOfType<MessageItem>());
+        Assert.Equal(3, Object.FindObjectsOfType<MessageItem>().Length);
         TestGame.Do("click", "MessageItem(Clone)/btnRefuse");
         Program.Wait(1);
         int members = 0;

@@ -1152,7 +1152,11 @@ public class GameServer
         DateTime now = Now, week = WeekStart(), hour = now.Date.AddHours(now.Hour);
         DateTime from = scope == "this_week" ? week : scope == "last_week" ? week.AddDays(-7) : scope == "this_hour" ? hour : scope == "last_hour" ? hour.AddHours(-1) : DateTime.MinValue;
         DateTime to = scope == "last_week" ? week : scope == "last_hour" ? hour : DateTime.MaxValue;
-        return p.catches.Where(c => (locationId <= 0 || c.locationId == locationId) && c.at >= from && c.at < to).Sum(c => (long)c.weight);
+        IEnumerable<CatchRec> hits = p.catches.Where(c => (locationId <= 0 || c.locationId == locationId) && c.at >= from && c.at < to);
+        // An hour ranks as its tournaments do: the heaviest fish of the hour's kind at its location.
+        if (scope.EndsWith("_hour"))
+            return hits.Where(c => c.typeId == I(Tournament(c.locationId, c.at.Ticks / TimeSpan.TicksPerHour)["fish_type_id"])).Select(c => (long)c.weight).DefaultIfEmpty(0).Max();
+        return hits.Sum(c => (long)c.weight);
     }
 
     JsonObject RankedPlayer(Player p)
@@ -1495,15 +1499,17 @@ public class GameServer
         Memberships(r);
     }
 
-    /// The open messages of the player: invitations to the player and, for a president, requests to the club.
+    /// The messages of the player: each membership of the player's own, and, for a president, each of the club's
+    /// other players (for the club); the open ones are invitations to the player and requests to the club.
     void Memberships(JsonObject r)
     {
         Club club = clubs.FirstOrDefault(c => c.id == me.clubId && c.presidentId == me.id);
         List<Membership> open = memberships.Where(m => m.status == "INVITED" && !m.forClub && m.playerId == me.id
             || m.status == "REQUESTED" && m.forClub && club != null && m.clubId == club.id).ToList();
-        r["memberships"] = new JsonArray(open.Select(m => (JsonNode)new JsonObject
+        List<Membership> shown = memberships.Where(m => (m.playerId == me.id || club != null && m.clubId == club.id) && clubs.Any(c => c.id == m.clubId)).ToList();
+        r["memberships"] = new JsonArray(shown.Select(m => (JsonNode)new JsonObject
         {
-            ["status"] = m.status, ["player"] = RankedPlayer(FindPlayer(m.playerId)), ["club"] = ClubJson(FindClub(m.clubId)), ["is_for_club"] = m.forClub
+            ["status"] = m.status, ["player"] = RankedPlayer(FindPlayer(m.playerId)), ["club"] = ClubJson(FindClub(m.clubId)), ["is_for_club"] = m.playerId != me.id
         }).ToArray());
         r["important_memberships"] = open.Count;
         r["can_found_club"] = CanFoundClub();
