@@ -175,7 +175,7 @@ public class ServerTests
         Assert.False(invitation.is_for_club);
         Assert.Equal("Pike Masters", invitation.club.name);
         Assert.Equal(1, fc.important_memberships);
-        Assert.Empty(Ask<ClubMembership[]>(cb => fc.AcceptClubInvitation(invitation.club.id, cb)));
+        Assert.Equal(ClubMembership.Status.MEMBER, Assert.Single(Ask<ClubMembership[]>(cb => fc.AcceptClubInvitation(invitation.club.id, cb))).status);
         Assert.Equal(0, fc.important_memberships);
         Assert.True(fc.player.club_member);
         Assert.Equal(1, fc.player.club.id);

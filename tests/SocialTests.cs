@@ -173,6 +173,16 @@ public class SocialTests
     }
 
     [Fact]
+    public void TheWeeksContestTimerCountsDownAtTheGamesPace()
+    {
+        TestGame.Start();
+        int Minutes() { return int.Parse(Label("ContestTimer/days").Substring(0, 2)) * 1440 + int.Parse(Label("ContestTimer/hours").Substring(0, 2)) * 60 + int.Parse(Label("ContestTimer/minutes").Substring(0, 2)); }
+        int before = Minutes();
+        Program.Wait(180);
+        Assert.InRange(before - Minutes(), 3, 4);
+    }
+
+    [Fact]
     public void TheFriendsListDoesNotLoadItselfAgainWhenScrolledToTheEnd()
     {
         MainMenu();
