@@ -119,13 +119,10 @@ public class ClubController : MonoBehaviour, IModalWindow
 		}
 		else if (cb == btnJoin)
 		{
-			isLoading = true;
-			mc.Deactivate();
-			_interface.RequestClubMembership(club.id, (ClubMembership[] memberships) => {
-				isLoading = false;
-				btnJoin.SetEnabled(false);
-				mc.Activate();
-			});
+			// The window stays free while the request goes, so one the server refuses (a request
+			// already sent) leaves it usable.
+			btnJoin.SetEnabled(false);
+			_interface.RequestClubMembership(club.id, (ClubMembership[] memberships) => { });
 		}
 		else if (cb == btnLeave)
 		{
