@@ -33,9 +33,4 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip c, float volumeScale) { }
     }
 
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
-    }
 }

@@ -118,8 +118,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) { Scene.invokes.Add(new Scene.PendingInvoke { target = this, method = methodName, at = Time.time + time, repeat = -1 }); }
         public void CancelInvoke() { Scene.invokes.RemoveAll(i => i.target == (object)this); }
         public void CancelInvoke(string methodName) { Scene.invokes.RemoveAll(i => i.target == (object)this && i.method == methodName); }
-        public bool IsInvoking() { return Scene.invokes.Exists(i => i.target == (object)this); }
-        public bool IsInvoking(string methodName) { return Scene.invokes.Exists(i => i.target == (object)this && i.method == methodName); }
     }
 
     public class YieldInstruction { }
@@ -143,7 +141,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -152,28 +149,9 @@ namespace UnityEngine
         public bool MoveNext() { return keepWaiting; }
         public void Reset() { }
     }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
-    }
 
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 }

@@ -25,19 +25,6 @@ namespace UnityEngine
         public Vector3 size { get { return m_Size; } set { m_Size = value; } }
         public override Bounds bounds { get { return new Bounds(transform.TransformPoint(m_Center), Vector3.Scale(m_Size, transform.lossyScale)); } }
     }
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-    }
-    public class MeshCollider : Collider { public Mesh sharedMesh { get; set; } }
-    public class CapsuleCollider : Collider { public float radius { get; set; } = 0.5f; public float height { get; set; } = 2f; }
-
-    public class Rigidbody : Component
-    {
-        public Vector3 velocity { get; set; }
-        public float mass { get; set; } = 1f;
-    }
 
     public static class Physics
     {

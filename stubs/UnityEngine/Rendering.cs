@@ -107,7 +107,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh mesh { get; set; } = new Mesh();
-        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
     }
 
 
@@ -124,27 +123,7 @@ namespace UnityEngine
         public void SetPropertyBlock(MaterialPropertyBlock properties) { block.values.Clear(); foreach (var kv in properties.values) block.values[kv.Key] = kv.Value; }
     }
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh { get; set; } }
 
-    public class LineRenderer : Renderer
-    {
-        Vector3[] points = new Vector3[2];
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public int positionCount { get { return points.Length; } set { System.Array.Resize(ref points, value); } }
-        public void SetVertexCount(int count) { positionCount = count; }
-        public void SetPosition(int index, Vector3 position) { points[index] = position; }
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-    }
-
-    public enum LightType { Spot, Directional, Point }
-    public class Light : Behaviour
-    {
-        public LightType type { get; set; } = LightType.Directional;
-        public Color color { get; set; } = Color.white;
-        public float range { get; set; } = 10f;
-    }
 
     /// Particles are not simulated; the system keeps whether it plays and its settings.
     public class ParticleSystem : Component
@@ -188,7 +167,6 @@ namespace UnityEngine
         public void Emit(int count) { particleCount += count; }
         public void Simulate(float t) { }
     }
-    public class ParticleSystemRenderer : Renderer { }
 
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
@@ -282,11 +260,6 @@ namespace UnityEngine
         }
     }
 
-    public class TerrainData : Object
-    {
-        public Vector3 size { get; set; } = new Vector3(1000, 100, 1000);
-    }
-
     /// A flat terrain: every point samples the terrain's own height.
     public class Terrain : Behaviour
     {
@@ -337,5 +310,4 @@ namespace UnityEngine
         public Material material { get; set; }
     }
 
-    public class Font : Object { }
 }

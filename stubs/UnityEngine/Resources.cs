@@ -84,11 +84,6 @@ namespace UnityEngine
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
     }
 
-    public class AssetBundleRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
-    }
-
     /// An asset bundle is a folder below Resources; what it lacks loads as a blank placeholder (art).
     public class AssetBundle : Object
     {

@@ -10,14 +10,12 @@ namespace UnityEngine
 {
     public static class Time
     {
-        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
 
         internal static void Advance(float dt)
         {
@@ -39,8 +37,6 @@ namespace UnityEngine
         public TouchPhase phase { get; set; }
         public int tapCount { get; set; }
     }
-
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
 
     /// The pointer is moved and pressed by the host (the example or a test) through Simulate*.
     public static class Input
