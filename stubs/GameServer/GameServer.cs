@@ -74,7 +74,7 @@ public class GameServer
         public DateTime joined = DateTime.UtcNow;
         public DateTime? lastPrize;
         public long hourSeen;
-        public bool payer, promoBought, adReward;
+        public bool promoBought, adReward;
         public List<Item> items = new List<Item>();
         public List<int> equipped = new List<int>();
         public List<CatchRec> catches = new List<CatchRec>();
@@ -584,7 +584,7 @@ public class GameServer
             ["club_member"] = club != null, ["experience"] = new JsonObject { ["level"] = Level(p.xp), ["xp"] = p.xp },
             ["catch_count"] = p.catches.Count, ["catch_weight"] = p.catches.Sum(c => (long)c.weight),
             ["catch_weight_last_week"] = p.catches.Where(c => c.at >= week.AddDays(-7) && c.at < week).Sum(c => (long)c.weight),
-            ["hourly_tournaments_won"] = p.tournamentsWon, ["joined_on"] = Iso(p.joined), ["is_payer"] = p.payer
+            ["hourly_tournaments_won"] = p.tournamentsWon, ["joined_on"] = Iso(p.joined), ["is_payer"] = false // no payment passes the purchase check
         };
         if (club != null) o["club"] = ClubJson(club);
         if (own) o["wallet"] = new JsonObject { ["soft_currency"] = p.sc, ["hard_currency"] = p.hc };
@@ -1168,7 +1168,7 @@ public class GameServer
         if (action == "RankingsFriends")
         {
             HashSet<string> fb = me.facebookId != null ? new HashSet<string>(Arr("facebook_friends").Select(f => (string)f)) : new HashSet<string>();
-            list = players.Where(p => p == me || (p.facebookId != null && (fb.Contains(p.facebookId)))).ToList();
+            list = players.Where(p => p == me || p.facebookId != null && fb.Contains(p.facebookId)).ToList();
         }
         if (action == "RankingsClubMembers")
         {
