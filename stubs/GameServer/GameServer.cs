@@ -139,9 +139,9 @@ public class GameServer
                 if (token == null || !sessions.TryGetValue(token, out id))
                     throw new Refusal("INVALIDAPITOKEN", new JsonObject { ["api_token"] = token });
                 me = players.First(p => p.id == id);
+                EndChallenges(); // its rewards' event carries no wallet the client reads: the hour's results then tell the new one
                 CheckHour();
                 Expire();
-                EndChallenges();
             }
             int level = me != null ? Level(me.xp) : 0;
             Answer(action, q, r);
