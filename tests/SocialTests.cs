@@ -515,7 +515,7 @@ public class SocialTests
         Program.Wait(2);
         for (string open = Open(); open != null; open = Open()) { TestGame.Do("click", open + "/btnClose"); Program.Wait(1); }
         int cash = api.player.wallet.soft_currency;
-        GameService.GameServer.GetInstance().Later = System.TimeSpan.FromMinutes(61);
+        GameService.GameServer.GetInstance().Later += System.TimeSpan.FromMinutes(61);
         api.UpdateWalletAfterClaim();
         Program.Wait(2);
         Assert.Equal("Pike Masters won the challenge", Label("SpeedFishingKotSController/lblKots"));
