@@ -511,11 +511,14 @@ public class SocialTests
         FishingClubInterface api = FishingClubInterface.GetInstance();
         api.AcceptClubInvitation(1, m => { });
         Program.Wait(1);
+        GameService.GameServer server = GameService.GameServer.GetInstance();
+        System.DateTime now = System.DateTime.UtcNow + server.Later; // the week's catches crown the king: the catch and the end share a week
+        if (now.DayOfWeek == System.DayOfWeek.Sunday && now.AddMinutes(70).DayOfWeek == System.DayOfWeek.Monday) server.Later += System.TimeSpan.FromMinutes(70);
         Land();
         Program.Wait(2);
         for (string open = Open(); open != null; open = Open()) { TestGame.Do("click", open + "/btnClose"); Program.Wait(1); }
         int cash = api.player.wallet.soft_currency;
-        GameService.GameServer.GetInstance().Later += System.TimeSpan.FromMinutes(61);
+        server.Later += System.TimeSpan.FromMinutes(61);
         api.UpdateWalletAfterClaim();
         Program.Wait(2);
         Assert.Equal("Pike Masters won the challenge", Label("SpeedFishingKotSController/lblKots"));
