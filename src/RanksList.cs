@@ -206,7 +206,7 @@ public class RanksList : MonoBehaviour
 				if (currentMode == MODE_DAILYCONTEST) {
 					if (currentScope != LAST_WEEK)
 						tscope = FishingClubInterface.TimeScope.this_hour;
-					else if (currentScope == LAST_WEEK)
+					else
 						tscope = FishingClubInterface.TimeScope.last_hour;
 				} else {
 					if (currentScope == LAST_WEEK)
