@@ -182,7 +182,7 @@ public class SocialTests
         FishingClubInterface api = FishingClubInterface.GetInstance();
         Land();
         Land();
-        for (string open = Open(); open != null; open = Open()) { TestGame.Do("click", open + "/btnClose"); Program.Wait(1); }
+        TestGame.CloseWindows();
         UIController.GetInstance().ShowModal("RANKING");
         Program.Wait(1);
         TestGame.Do("click", "tabAllTime");
@@ -267,7 +267,7 @@ public class SocialTests
         TestGame.Start();
         FishingClubInterface api = FishingClubInterface.GetInstance();
         Land();
-        for (string open = Open(); open != null; open = Open()) { TestGame.Do("click", open + "/btnClose"); Program.Wait(1); }
+        TestGame.CloseWindows();
         int cash = api.player.wallet.soft_currency;
         UIController.GetInstance().ShowModal("FISH_CAUGHT", new int[0]);
         Program.Wait(4);
@@ -389,7 +389,7 @@ public class SocialTests
         TestGame.Start();
         FishingClubInterface api = FishingClubInterface.GetInstance();
         Land();
-        for (string open = Open(); open != null; open = Open()) { TestGame.Do("click", open + "/btnClose"); Program.Wait(1); }
+        TestGame.CloseWindows();
         UIController.GetInstance().ShowModal("FISH_CAUGHT", new int[0]);
         Program.Wait(4);
         if (!Program.Find("FISH_CAUGHT(Clone)/cbShare").GetComponent<UIToggle>().value) TestGame.Do("click", "cbShare");
@@ -516,7 +516,7 @@ public class SocialTests
         if (now.DayOfWeek == System.DayOfWeek.Sunday && now.AddMinutes(70).DayOfWeek == System.DayOfWeek.Monday) server.Later += System.TimeSpan.FromMinutes(70);
         Land();
         Program.Wait(2);
-        for (string open = Open(); open != null; open = Open()) { TestGame.Do("click", open + "/btnClose"); Program.Wait(1); }
+        TestGame.CloseWindows();
         int cash = api.player.wallet.soft_currency;
         server.Later += System.TimeSpan.FromMinutes(61);
         api.UpdateWalletAfterClaim();

@@ -91,12 +91,7 @@ public class StartTests
         for (int i = 0; i < 10 && !opened.Contains("LEVEL_UP(Clone)"); i++)
         {
             TestGame.Land();
-            for (string open = Open(); open != null; open = Open())
-            {
-                opened.Add(open);
-                TestGame.Do("click", open + "/btnClose");
-                Program.Wait(1);
-            }
+            opened.AddRange(TestGame.CloseWindows());
         }
         Assert.Equal(new[] { "TROPHY(Clone)", "LEVEL_UP(Clone)" }, opened.Where(o => o == "TROPHY(Clone)" || o == "LEVEL_UP(Clone)"));
         Assert.Equal(2, api.player.experience.level);

@@ -34,6 +34,19 @@ static class TestGame
     /// The name of the window on top, or null when none is open.
     public static string Open() { ModalController top = UIController.GetInstance().GetCurrentModalView(); return top == null ? null : top.name; }
 
+    /// Closes the window on top with its close button until none is open, as the player does; answers their names.
+    public static System.Collections.Generic.List<string> CloseWindows()
+    {
+        var closed = new System.Collections.Generic.List<string>();
+        for (string open = Open(); open != null; open = Open())
+        {
+            closed.Add(open);
+            Do("click", open + "/btnClose");
+            Program.Wait(1);
+        }
+        return closed;
+    }
+
     /// Lands a spawned fish of the spot through the game's server client, as a catch does.
     public static void Land()
     {
