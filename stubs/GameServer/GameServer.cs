@@ -1122,11 +1122,10 @@ public class GameServer
         DateTime now = Now, week = WeekStart(), hour = now.Date.AddHours(now.Hour);
         DateTime from = scope == "this_week" ? week : scope == "last_week" ? week.AddDays(-7) : scope == "this_hour" ? hour : scope == "last_hour" ? hour.AddHours(-1) : DateTime.MinValue;
         DateTime to = scope == "last_week" ? week : scope == "last_hour" ? hour : DateTime.MaxValue;
-        IEnumerable<CatchRec> hits = p.catches.Where(c => (locationId <= 0 || c.locationId == locationId) && c.at >= from && c.at < to);
         // An hour ranks as its tournaments do: the heaviest fish of the hour's kind at its location.
         if (scope.EndsWith("_hour"))
-            return hits.Where(c => c.typeId == I(Tournament(c.locationId, c.at.Ticks / TimeSpan.TicksPerHour)["fish_type_id"])).Select(c => (long)c.weight).DefaultIfEmpty(0).Max();
-        return hits.Sum(c => (long)c.weight);
+            return (locationId > 0 ? new[] { locationId } : Arr("locations").Select(l => I(l["id"]))).Max(l => (long)HourBest(p, l, from.Ticks / TimeSpan.TicksPerHour));
+        return p.catches.Where(c => (locationId <= 0 || c.locationId == locationId) && c.at >= from && c.at < to).Sum(c => (long)c.weight);
     }
 
     JsonObject RankedPlayer(Player p)
@@ -1211,11 +1210,17 @@ public class GameServer
         return new JsonObject { ["location_id"] = locationId, ["started_at"] = Iso(new DateTime(hourKey * TimeSpan.TicksPerHour, DateTimeKind.Utc)), ["fish_type_id"] = kinds[(int)(hourKey % kinds.Count)], ["or_better"] = false };
     }
 
+    /// The player's heaviest fish of the hour's kind at the location, 0 for none.
+    int HourBest(Player p, int locationId, long hourKey)
+    {
+        int kind = I(Tournament(locationId, hourKey)["fish_type_id"]);
+        return p.catches.Where(c => c.locationId == locationId && c.typeId == kind && c.at.Ticks / TimeSpan.TicksPerHour == hourKey).Select(c => c.weight).DefaultIfEmpty(0).Max();
+    }
+
     /// The players' heaviest fish of the hour's kind at the location, best first.
     List<KeyValuePair<Player, int>> TournamentRanks(JsonObject t, long hourKey)
     {
-        return players.Select(p => new KeyValuePair<Player, int>(p, p.catches.Where(c => c.locationId == I(t["location_id"]) && c.typeId == I(t["fish_type_id"])
-            && c.at.Ticks / TimeSpan.TicksPerHour == hourKey).Select(c => c.weight).DefaultIfEmpty(0).Max())).Where(kv => kv.Value > 0).OrderByDescending(kv => kv.Value).ToList();
+        return players.Select(p => new KeyValuePair<Player, int>(p, HourBest(p, I(t["location_id"]), hourKey))).Where(kv => kv.Value > 0).OrderByDescending(kv => kv.Value).ToList();
     }
 
     JsonObject TournamentRank(int locationId, long hourKey)
