@@ -109,7 +109,6 @@ namespace UnityEngine
         public Mesh mesh { get; set; } = new Mesh();
     }
 
-
     public class Renderer : Component
     {
         Material[] mats = { new Material((Shader)null) };
@@ -123,7 +122,6 @@ namespace UnityEngine
         public void SetPropertyBlock(MaterialPropertyBlock properties) { block.values.Clear(); foreach (var kv in properties.values) block.values[kv.Key] = kv.Value; }
     }
     public class MeshRenderer : Renderer { }
-
 
     /// Particles are not simulated; the system keeps whether it plays and its settings.
     public class ParticleSystem : Component

@@ -141,7 +141,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") { return values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
     }
 
-
     /// Writes to standard error; exceptions are also kept in Scene.Errors.
     public static class Debug
     {
