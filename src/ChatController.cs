@@ -795,11 +795,17 @@ public class ChatController : MonoBehaviour, IModalWindow
     yield return 0;
 
     ModalController mc = UIController.GetInstance().GetCurrentModalView();
+    ChatContextMenu menu = FindObjectOfType<ChatContextMenu>();
     // Hides the top modal only if it is still the context menu, so a modal opened meanwhile, such
-    // as the profile, stays.
-    if (mc != null && mc.name == "CHAT_CONTEXT_MENU")
+    // as the profile or a message box, stays; the menu under it is made inactive, which closes it
+    // together with that modal.
+    if (mc != null && mc.name.StartsWith("CHAT_CONTEXT_MENU("))
     {
       UIController.GetInstance().HideModal();
+    }
+    else if (menu != null)
+    {
+      menu.gameObject.SetActive(false);
     }
 
     contextMenuItem = null;

@@ -23,6 +23,7 @@ public class ClubController : MonoBehaviour, IModalWindow
 	public ColorButton btnLeave;
 	public ColorButton btnFound;
 	public ColorButton btnClose;
+	public RanksList ranksList;
 	public UIInput inputName;
 	public UIInput inputDescription;
 	public string emblem = "emblem_1";
@@ -81,6 +82,21 @@ public class ClubController : MonoBehaviour, IModalWindow
 		mc.Activate();
 	}
 
+	/// <summary>
+	/// Lists the club mates with a button each; the one picked is president when the player leaves.
+	/// </summary>
+	public void PickSuccessor()
+	{
+		panelHome.SetActive(false);
+		ranksList.gameObject.SetActive(true);
+		ranksList.buttonListener = (PlayerInRanking successor) => {
+			_interface.LeaveClub(successor.id, (ClubMembership[] memberships) => {
+				UIController.GetInstance().HideModal();
+			});
+		};
+		ranksList.Load(mc, RanksList.MODE_CLUBMATES_PRESIDENT, RanksList.THIS_WEEK, 0, true, false);
+	}
+
 	void LoadClub(int clubId)
 	{
 		SetView(View.HOME);
@@ -96,7 +112,7 @@ public class ClubController : MonoBehaviour, IModalWindow
 			string s = string.Empty;
 			foreach (ClubRank r in ranks)
 			{
-				s += r.rank + ". " + r.score.ToString("N0", MonoSingleton<ConfigController>.GetInstance().cultureInfo) + "\n";
+				s += r.rank + ". " + MonoSingleton<ConfigController>.GetInstance().GetLocalWeightG(r.score) + "\n";
 			}
 			lblRanks.text = s;
 			Player p = _interface.player;
@@ -126,10 +142,9 @@ public class ClubController : MonoBehaviour, IModalWindow
 		}
 		else if (cb == btnLeave)
 		{
-			isLoading = true;
-			mc.Deactivate();
+			// The window stays free: a president with other members is refused (SUCCESSORREQUIRED),
+			// which opens the pick of a successor.
 			_interface.LeaveClub(0, (ClubMembership[] memberships) => {
-				isLoading = false;
 				UIController.GetInstance().HideModal();
 			});
 		}

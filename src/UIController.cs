@@ -1077,6 +1077,9 @@ public class UIController : MonoBehaviour
 				ClubController cc = FindObjectOfType(typeof(ClubController)) as ClubController;
 				cc.ResetLoading();
 			}
+			else if(error.type == GameError.Type.SUCCESSORREQUIRED){
+				(FindObjectOfType(typeof(ClubController)) as ClubController).PickSuccessor();
+			}
 		}
 	}
 

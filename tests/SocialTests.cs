@@ -55,7 +55,7 @@ public class SocialTests
         anna.Send(catches, null, "pike", 3200, 1);
         Program.Wait(1);
         Assert.Equal(2, ChatLines().Length);
-        Assert.StartsWith("Anna: ", ChatLines()[1]);
+        Assert.StartsWith("Anna: caught a [208020]", ChatLines()[1]);
 
         // own text, typed on the keyboard that the chat field opens, goes out through the queue
         TestGame.Do("click", "CHAT/Input");
@@ -72,6 +72,12 @@ public class SocialTests
         Assert.Equal("SHOP_INVENTORY(Clone)", Open());
         UIController.GetInstance().HideModal();
         Program.Wait(1);
+        // the in-game menu's open and close bring the closed chat back
+        TestGame.Do("click", "OpenCloseMenu");
+        Program.Wait(1);
+        TestGame.Do("click", "OpenCloseMenu");
+        Program.Wait(1);
+        Assert.Equal(1f, ChatController.GetInstance().GetComponent<UIPanel>().alpha);
 
         // the context menu of Anna's line ignores her
         ChatMessageItem line = Object.FindObjectsOfType<ChatMessageItem>().First(i => i.Message.playerId == 2);
@@ -83,6 +89,7 @@ public class SocialTests
         Assert.True(chat.IsIgnored(2));
         TestGame.Do("click", "MESSAGEBOX(Clone)/buttonGrid/Button_0");
         Program.Wait(0.5f);
+        Assert.Null(Open()); // the context menu closed with its choice
         anna.Send(global, "can you hear me", null, 0, 0);
         Program.Wait(1);
         Assert.DoesNotContain("Anna: can you hear me", ChatLines());
@@ -148,6 +155,11 @@ public class SocialTests
         Assert.Equal("Anna", Label("rankingGrid/0000000001/_name"));
         TestGame.Do("click", "tabHourlyContest");
         Program.Wait(1);
+        // without a club the club members list is empty, with no error
+        TestGame.Do("click", "tabClubMembers");
+        Program.Wait(1);
+        Assert.Equal("RANKING(Clone)", Open());
+        Assert.Empty(Object.FindObjectsOfType<RankingItem>());
         TestGame.Do("click", "tabClubs");
         Program.Wait(1);
         Assert.Equal("Pike Masters", Label("rankingGrid/0000000001/_name"));
@@ -437,6 +449,7 @@ public class SocialTests
         Program.Wait(1);
         Assert.Equal("Early Birds", Label("CLUB(Clone)/panelHome/lblName"));
         Assert.Equal("1/20", Label("CLUB(Clone)/panelHome/lblMembers"));
+        Assert.Matches("^\\d+\\. [\\d.]+ (lbs|oz)\n", Label("CLUB(Clone)/panelHome/lblRanks"));
         Assert.True(api.player.club_member);
         Assert.False(api.can_found_club);
         Assert.Empty(Scene.Errors);
@@ -492,15 +505,20 @@ public class SocialTests
         Assert.Equal(1, members);
         Assert.Equal("Dawn Anglers", club.name);
 
-        // the president may leave a club with members only by naming one of them
+        // the president may leave a club with members only by picking one of them in the club's window
         As("200002", "AcceptClubInvitation", "\"club_id\":" + club.id);
-        api.LeaveClub(0, m => { });
+        TestGame.CloseWindows();
+        TestGame.Do("click", "btnFishingClub");
+        Program.Wait(1);
+        TestGame.Do("click", "CLUB(Clone)/panelHome/btnLeave");
         Program.Wait(1);
         Assert.True(api.player.club_member);
         TestGame.Do("click", "MESSAGEBOX(Clone)/buttonGrid/Button_0");
-        api.LeaveClub(finn, m => { });
+        Program.Wait(1);
+        UICamera.Click(Object.FindObjectsOfType<RankingItem>().Single(i => i.currentPlayer.id == finn).btnPresident.gameObject);
         Program.Wait(1);
         Assert.False(api.player.club_member);
+        Assert.Null(Open());
         Assert.True(api.can_found_club);
     }
 

@@ -373,7 +373,8 @@ public class GameServer
             me.hc = I(n["wallet"][1]);
             foreach (JsonNode t in n["item_type_ids"].AsArray()) AddItem(I(t));
             foreach (JsonNode t in n["equipped"].AsArray()) me.equipped.Add(me.items.First(i => i.typeId == I(t)).id);
-            memberships.Add(new Membership { playerId = me.id, clubId = I(n["invited_by_club"]), status = "INVITED" });
+            if (me.clubId != I(n["invited_by_club"])) // a seed member of that club isn't invited to it
+                memberships.Add(new Membership { playerId = me.id, clubId = I(n["invited_by_club"]), status = "INVITED" });
         }
         JsonNode kept = KeptSettings()[me.facebookId ?? me.deviceId];
         if (kept != null) me.settings = (string)kept;
@@ -1172,8 +1173,9 @@ public class GameServer
         if (action == "RankingsClubMembers")
         {
             Club club = clubs.FirstOrDefault(c => c.id == I(q["club_id"]));
-            if (club == null) throw Invalid("club_id", I(q["club_id"]));
-            list = club.members.Select(FindPlayer).ToList();
+            // Club 0 is the client's word for no club: no club mates.
+            if (club == null && I(q["club_id"]) != 0) throw Invalid("club_id", I(q["club_id"]));
+            list = club == null ? new List<Player>() : club.members.Select(FindPlayer).ToList();
         }
         list = list.OrderByDescending(p => Score(p, location, scope)).ThenBy(p => p.id).ToList();
         Page(list, action == "RankingsFriends" ? list.Count : I(q["page_size"]), I(q["page"]), (bool?)q["around"] == true, r,
