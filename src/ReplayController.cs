@@ -8,7 +8,7 @@ public static class ReplayController
 {
     public static bool IsRecordingAvailable
     {
-        get { return ReplayRecorder.isSupported && !ReplayRecorder.isRecording && ReplayRecorder.recordedLength > 0f; }
+        get { return ReplayRecorder.isSupported && (ReplayRecorder.isRecording || ReplayRecorder.recordedLength > 0f); }
     }
 
     public static void StartRecording()

@@ -99,6 +99,10 @@ public class FishingTests
         // The player comes back with the answer, the catch's XP added (and any quest reward).
         Assert.True(api.player.experience.xp >= xp + api.lastCatchResult.xp.boosted_value);
         Assert.Equal("19", GameObject.Find("UIController(Clone)/ItemPanel/Slot3/pieces/text").GetComponent<UILabel>().text);
+        // With the video setting on (as it starts), the catch offers its video, whose share opens the replay's sharing.
+        Assert.True(WaitFor(() => Program.Find("FISH_CAUGHT(Clone)/btnShareVideo")?.GetComponent<UIButton>().isEnabled == true, 5));
+        TestGame.Do("click", "FISH_CAUGHT(Clone)/btnShareVideo");
+        Assert.Contains(AnalyticsSink.events, e => e.name == "ShareVideo");
         TestGame.Do("click", "FISH_CAUGHT(Clone)/btnContinue");
         Program.Wait(1);
         while (Open() != null) { UIController.GetInstance().HideModal(); Program.Wait(1); }

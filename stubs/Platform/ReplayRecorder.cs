@@ -32,9 +32,10 @@ public static class ReplayRecorder
         recordedLength = keep ? Time.time - startedAt : 0f;
     }
 
-    /// The share sheet: it closes at once.
+    /// The share sheet: it says which recording it shares and closes at once.
     public static void ShowSharing(Action onClosed)
     {
+        Debug.Log("Share sheet: the " + recordedLength.ToString("F1") + " s recording");
         onClosed();
     }
 }
