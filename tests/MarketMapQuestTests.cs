@@ -186,13 +186,13 @@ public class MarketMapQuestTests
         Assert.Equal("QUESTS(Clone)", Open());
         Assert.Equal("First Bite", Text("QUESTS(Clone)/questName"));
         Assert.Equal("quest_UC 1/2", Text("QUESTS(Clone)/questIndex"));
-        Assert.False(Enabled("QUESTS(Clone)/btnNavigateLeft"));
+        Assert.False(Enabled("QUESTS(Clone)/navigation/btnNavigateLeft"));
         Assert.Null(Program.Find("QUESTS(Clone)/btnSkip"));
-        TestGame.Do("click", "QUESTS(Clone)/btnNavigateRight");
+        TestGame.Do("click", "QUESTS(Clone)/navigation/btnNavigateRight");
         Program.Wait(1);
         Assert.Equal("Roach Season", Text("QUESTS(Clone)/questName"));
         Assert.Equal("quest_UC 2/2", Text("QUESTS(Clone)/questIndex"));
-        Assert.False(Enabled("QUESTS(Clone)/btnNavigateRight"));
+        Assert.False(Enabled("QUESTS(Clone)/navigation/btnNavigateRight"));
 
         int cash = Cash;
         TestGame.Do("click", "QUESTS(Clone)/btnSkip");
@@ -213,9 +213,15 @@ public class MarketMapQuestTests
         Program.Wait(1);
         for (int i = 0; i < 10 && Open() != "QUESTS(Clone)"; i++) { UIController.GetInstance().HideModal(); Program.Wait(1); }
         Assert.Equal("First Bite", Text("QUESTS(Clone)/questName"));
-        Assert.True(Program.Find("QUESTS(Clone)/btnShare").activeInHierarchy);
         Assert.Equal("100", Text("QUESTS(Clone)/rewardGrid/re0/quantity"));
-        TestGame.Do("click", "QUESTS(Clone)/btnClose");
+        // Shared, and the snapshot closed, the window stays usable with no arrows for its one quest.
+        Assert.StartsWith("clicked", TestGame.Do("click", "QUESTS(Clone)/btnShare"));
+        Program.Wait(1);
+        Assert.StartsWith("clicked", TestGame.Do("click", "SNAPSHOT(Clone)/btnShare"));
+        Program.Wait(1);
+        Assert.Equal("QUESTS(Clone)", Open());
+        Assert.Null(Program.Find("btnNavigateRight"));
+        Assert.StartsWith("clicked", TestGame.Do("click", "QUESTS(Clone)/btnClose"));
         Program.Wait(1);
         for (int i = 0; i < 10 && (Open() != "QUESTS(Clone)" || Text("QUESTS(Clone)/questName") == "First Bite"); i++) { UIController.GetInstance().HideModal(); Program.Wait(1); }
         Assert.Equal("Perch Hunter", Text("QUESTS(Clone)/questName"));
