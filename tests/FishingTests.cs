@@ -213,6 +213,7 @@ public class FishingTests
         Assert.Equal("DANGER(Clone)", Open());
         DangerController danger = UnityEngine.Object.FindObjectOfType<DangerController>();
         Assert.True(WaitFor(() => danger.panelRepair.activeSelf, 3));
+        Assert.Equal("1 USES LEFT", danger.usesLeft.text);
         Assert.False(danger.panelBuy.activeSelf);
         TestGame.Do("click", "DANGER(Clone)/panelRepair/cbRepair");
         Assert.True(WaitFor(() => Open() == null, 3));
