@@ -25,7 +25,7 @@ public class SocialTests
         return id;
     }
 
-    static void Land() { TestGame.Land(); }
+    static void Land(string kind = null) { TestGame.Land(kind); }
 
     static void MainMenu()
     {
@@ -176,23 +176,28 @@ public class SocialTests
     }
 
     [Fact]
-    public void TheHourlyContestAfterAllTimeRanksTheHeaviestFishOfTheHoursKindAsTheTournamentDoes()
+    public void TheHourlyContestAfterAllTimeCountsTheFishOfTheHoursKindAsTheTournamentDoes()
     {
         TestGame.Start();
         FishingClubInterface api = FishingClubInterface.GetInstance();
-        Land();
-        Land();
+        GameService.GameServer server = GameService.GameServer.GetInstance();
+        HourlyTournamentRank Lake() { api.HourlyTournaments(() => { }); Program.Wait(1); return api.hourly_tournaments.hourly_tournament_ranks.First(r => r.hourly_tournament.location_id == 1); }
+        // whatever the hour now, the server's clock moves on to 5 minutes into the lake's next perch hour
+        System.DateTime now = System.DateTime.UtcNow + server.Later;
+        server.Later += now.Date.AddHours(now.Hour + 1).AddMinutes(5) - now;
+        while (Lake().hourly_tournament.fish_type.type != "perch") server.Later += System.TimeSpan.FromHours(1);
+        Land("perch");
+        Land("perch");
         TestGame.CloseWindows();
         UIController.GetInstance().ShowModal("RANKING");
         Program.Wait(1);
         TestGame.Do("click", "tabAllTime");
         Program.Wait(1);
         TestGame.Do("click", "tabHourlyContest");
-        api.HourlyTournaments(() => { });
         Program.Wait(1);
         RankingItem mine = Object.FindObjectsOfType<RankingItem>().First(i => i.currentPlayer.id == api.player.id);
-        long score = api.hourly_tournaments.hourly_tournament_ranks.First(r => r.hourly_tournament.location_id == 1).player_rank.score;
-        Assert.Equal(score.ToString("N0", ConfigController.GetInstance().cultureInfo), mine.score.text);
+        Assert.Equal("2", mine.score.text);
+        Assert.Equal(2, Lake().player_rank.score);
         Assert.Empty(Scene.Errors);
     }
 

@@ -47,17 +47,18 @@ static class TestGame
         return closed;
     }
 
-    /// Lands a spawned fish of the spot through the game's server client, as a catch does.
-    public static void Land()
+    /// Lands a spawned fish of the spot (of the kind named, if one is) through the game's server client, as a catch does.
+    public static void Land(string kind = null)
     {
         FishingClubInterface api = FishingClubInterface.GetInstance();
         Fish[] fish = null;
-        while (fish == null || !fish.Any(f => f.spawned))
+        System.Func<Fish, bool> fits = f => f.spawned && (kind == null || f.fish_type.type == kind);
+        while (fish == null || !fish.Any(fits))
         {
             api.Fish(0, new ArrayList(api.fishAreaInfos.Select(a => (object)a.id).ToList()), (t, f) => fish = f);
             Program.Wait(1);
         }
-        api.CaughtFish(ConfigController.GetInstance().CurrentSpot, fish.First(f => f.spawned), 10f, new ArrayList(), 0, (f, p) => { });
+        api.CaughtFish(ConfigController.GetInstance().CurrentSpot, fish.First(fits), 10f, new ArrayList(), 0, (f, p) => { });
         Program.Wait(1);
     }
 }

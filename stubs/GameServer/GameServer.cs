@@ -1122,9 +1122,9 @@ public class GameServer
         DateTime now = Now, week = WeekStart(), hour = now.Date.AddHours(now.Hour);
         DateTime from = scope == "this_week" ? week : scope == "last_week" ? week.AddDays(-7) : scope == "this_hour" ? hour : scope == "last_hour" ? hour.AddHours(-1) : DateTime.MinValue;
         DateTime to = scope == "last_week" ? week : scope == "last_hour" ? hour : DateTime.MaxValue;
-        // An hour ranks as its tournaments do: the heaviest fish of the hour's kind at its location.
+        // An hour ranks as its tournaments do: the fish of the hour's kind caught at its location.
         if (scope.EndsWith("_hour"))
-            return (locationId > 0 ? new[] { locationId } : Arr("locations").Select(l => I(l["id"]))).Max(l => (long)HourBest(p, l, from.Ticks / TimeSpan.TicksPerHour));
+            return (locationId > 0 ? new[] { locationId } : Arr("locations").Select(l => I(l["id"]))).Max(l => (long)HourCount(p, l, from.Ticks / TimeSpan.TicksPerHour));
         return p.catches.Where(c => (locationId <= 0 || c.locationId == locationId) && c.at >= from && c.at < to).Sum(c => (long)c.weight);
     }
 
@@ -1210,17 +1210,21 @@ public class GameServer
         return new JsonObject { ["location_id"] = locationId, ["started_at"] = Iso(new DateTime(hourKey * TimeSpan.TicksPerHour, DateTimeKind.Utc)), ["fish_type_id"] = kinds[(int)(hourKey % kinds.Count)], ["or_better"] = false };
     }
 
-    /// The player's heaviest fish of the hour's kind at the location, 0 for none.
-    int HourBest(Player p, int locationId, long hourKey)
+    static readonly string[] Rarities = { "COMMON", "UNCOMMON", "RARE", "LEGENDARY", "EPIC" };
+    int Rarity(int typeId) { return Array.IndexOf(Rarities, (string)FishType(typeId)["rarity"]); }
+
+    /// How many fish of the hour's kind (or rarer, where the tournament says or_better) the player caught at the location in that hour.
+    int HourCount(Player p, int locationId, long hourKey)
     {
-        int kind = I(Tournament(locationId, hourKey)["fish_type_id"]);
-        return p.catches.Where(c => c.locationId == locationId && c.typeId == kind && c.at.Ticks / TimeSpan.TicksPerHour == hourKey).Select(c => c.weight).DefaultIfEmpty(0).Max();
+        JsonObject t = Tournament(locationId, hourKey);
+        int kind = I(t["fish_type_id"]);
+        return p.catches.Count(c => c.locationId == locationId && c.at.Ticks / TimeSpan.TicksPerHour == hourKey && (c.typeId == kind || (bool)t["or_better"] && Rarity(c.typeId) >= Rarity(kind)));
     }
 
-    /// The players' heaviest fish of the hour's kind at the location, best first.
+    /// The players by the fish of the hour's kind they caught at the location, most first.
     List<KeyValuePair<Player, int>> TournamentRanks(JsonObject t, long hourKey)
     {
-        return players.Select(p => new KeyValuePair<Player, int>(p, HourBest(p, I(t["location_id"]), hourKey))).Where(kv => kv.Value > 0).OrderByDescending(kv => kv.Value).ToList();
+        return players.Select(p => new KeyValuePair<Player, int>(p, HourCount(p, I(t["location_id"]), hourKey))).Where(kv => kv.Value > 0).OrderByDescending(kv => kv.Value).ToList();
     }
 
     JsonObject TournamentRank(int locationId, long hourKey)
