@@ -89,12 +89,19 @@ public class ClubController : MonoBehaviour, IModalWindow
 	{
 		panelHome.SetActive(false);
 		ranksList.gameObject.SetActive(true);
-		ranksList.buttonListener = (PlayerInRanking successor) => {
-			_interface.LeaveClub(successor.id, (ClubMembership[] memberships) => {
-				UIController.GetInstance().HideModal();
-			});
-		};
+		ranksList.buttonListener = (PlayerInRanking successor) => Leave(successor.id);
 		ranksList.Load(mc, RanksList.MODE_CLUBMATES_PRESIDENT, RanksList.THIS_WEEK, 0, true, false);
+	}
+
+	/// <summary>
+	/// The window stays free: a president with other members who names no successor is refused
+	/// (SUCCESSORREQUIRED), which opens the pick of a successor.
+	/// </summary>
+	void Leave(int successorId)
+	{
+		_interface.LeaveClub(successorId, (ClubMembership[] memberships) => {
+			UIController.GetInstance().HideModal();
+		});
 	}
 
 	void LoadClub(int clubId)
@@ -142,11 +149,7 @@ public class ClubController : MonoBehaviour, IModalWindow
 		}
 		else if (cb == btnLeave)
 		{
-			// The window stays free: a president with other members is refused (SUCCESSORREQUIRED),
-			// which opens the pick of a successor.
-			_interface.LeaveClub(0, (ClubMembership[] memberships) => {
-				UIController.GetInstance().HideModal();
-			});
+			Leave(0);
 		}
 		else if (cb == btnFound && inputName.value.Trim().Length > 0)
 		{
