@@ -1212,15 +1212,11 @@ public class GameServer
         return new JsonObject { ["location_id"] = locationId, ["started_at"] = Iso(new DateTime(hourKey * TimeSpan.TicksPerHour, DateTimeKind.Utc)), ["fish_type_id"] = kinds[(int)(hourKey % kinds.Count)], ["or_better"] = false };
     }
 
-    static readonly string[] Rarities = { "COMMON", "UNCOMMON", "RARE", "LEGENDARY", "EPIC" };
-    int Rarity(int typeId) { return Array.IndexOf(Rarities, (string)FishType(typeId)["rarity"]); }
-
-    /// How many fish of the hour's kind (or rarer, where the tournament says or_better) the player caught at the location in that hour.
+    /// How many fish of the hour's kind the player caught at the location in that hour (the tournaments here are never or_better).
     int HourCount(Player p, int locationId, long hourKey)
     {
-        JsonObject t = Tournament(locationId, hourKey);
-        int kind = I(t["fish_type_id"]);
-        return p.catches.Count(c => c.locationId == locationId && c.at.Ticks / TimeSpan.TicksPerHour == hourKey && (c.typeId == kind || (bool)t["or_better"] && Rarity(c.typeId) >= Rarity(kind)));
+        int kind = I(Tournament(locationId, hourKey)["fish_type_id"]);
+        return p.catches.Count(c => c.locationId == locationId && c.typeId == kind && c.at.Ticks / TimeSpan.TicksPerHour == hourKey);
     }
 
     /// The players by the fish of the hour's kind they caught at the location, most first.
