@@ -370,6 +370,30 @@ public class SocialTests
         Program.Wait(1);
         Assert.Null(Open());
         Assert.Null(Program.Find("btnFacebookConnect"));
+        // Local Angler, now with Carla's login, is not his own friend.
+        TestGame.Do("click", "btnFishingClub");
+        Program.Wait(1);
+        Assert.Equal(new[] { "Anna" }, Object.FindObjectOfType<FriendSelector>().friendItems.Where(f => f.gameObject.activeSelf).Select(f => f._name.text));
+        TestGame.Do("click", "SOCIAL(Clone)/btnClose");
+        Program.Wait(1);
+        // Anna, picked through her login before her first sign-in, starts the game with the starting kit.
+        Facebook.Unity.FB.LogOut();
+        Facebook.Unity.FB.LocalUserId = "100002";
+        Program.Wait(0.5f);
+        TestGame.Do("click", "btnFacebookConnect");
+        Program.Wait(0.5f);
+        TestGame.Do("click", "btnConnect");
+        Program.Wait(1);
+        TestGame.Do("click", "profile1/btnSelect");
+        TestGame.Do("click", "btnYes");
+        Program.Wait(1);
+        Assert.Equal("Anna", api.player.name);
+        TestGame.Do("click", "CONNECT_PROFILE(Clone)/btnClose");
+        Program.Wait(1);
+        TestGame.Do("click", "btnStart");
+        Program.Wait(8);
+        foreach (ItemType.Type t in new[] { ItemType.Type.ROD, ItemType.Type.LINE, ItemType.Type.HOOK, ItemType.Type.BAIT })
+            Assert.Contains(api.equipped_items, i => i.item_type.type == t);
         Assert.Empty(Scene.Errors);
     }
 

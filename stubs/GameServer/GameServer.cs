@@ -313,7 +313,7 @@ public class GameServer
             }
             break;
         case "GetFacebookFriends":
-            r["facebook_friends"] = new JsonArray((me.facebookId != null ? Arr("facebook_friends") : new JsonArray()).Select(f =>
+            r["facebook_friends"] = new JsonArray((me.facebookId != null ? Arr("facebook_friends") : new JsonArray()).Where(f => (string)f != me.facebookId).Select(f =>
             {
                 Player p = players.FirstOrDefault(x => x.facebookId == (string)f);
                 return (JsonNode)new JsonObject { ["identifier"] = (string)f, ["name"] = p != null ? p.name : (string)f };
@@ -366,22 +366,26 @@ public class GameServer
             me = new Player { id = id, name = "Angler " + id, facebookId = facebookId, deviceId = deviceId };
             players.Add(me);
         }
-        if (me.items.Count == 0) // a new player, or a player of the seed signing in first, gets the starting kit
-        {
-            JsonNode n = seed["new_player"];
-            me.sc = I(n["wallet"][0]);
-            me.hc = I(n["wallet"][1]);
-            foreach (JsonNode t in n["item_type_ids"].AsArray()) AddItem(I(t));
-            foreach (JsonNode t in n["equipped"].AsArray()) me.equipped.Add(me.items.First(i => i.typeId == I(t)).id);
-            if (me.clubId != I(n["invited_by_club"])) // a seed member of that club isn't invited to it
-                memberships.Add(new Membership { playerId = me.id, clubId = I(n["invited_by_club"]), status = "INVITED" });
-        }
+        StartingKit();
         JsonNode kept = KeptSettings()[me.facebookId ?? me.deviceId];
         if (kept != null) me.settings = (string)kept;
         string token = Guid.NewGuid().ToString("N");
         sessions[token] = me.id;
         r["api_token"] = token;
         r["player"] = PlayerJson(me, true);
+    }
+
+    /// A new player, or a player of the seed signed in or picked for the first time, gets the starting kit.
+    void StartingKit()
+    {
+        if (me.items.Count > 0) return;
+        JsonNode n = seed["new_player"];
+        me.sc = I(n["wallet"][0]);
+        me.hc = I(n["wallet"][1]);
+        foreach (JsonNode t in n["item_type_ids"].AsArray()) AddItem(I(t));
+        foreach (JsonNode t in n["equipped"].AsArray()) me.equipped.Add(me.items.First(i => i.typeId == I(t)).id);
+        if (me.clubId != I(n["invited_by_club"])) // a seed member of that club isn't invited to it
+            memberships.Add(new Membership { playerId = me.id, clubId = I(n["invited_by_club"]), status = "INVITED" });
     }
 
     /// The client settings kept in SettingsFile by Facebook user or device: none without the file.
@@ -412,6 +416,7 @@ public class GameServer
             other.facebookId = null;
             me = FindPlayer(chosen);
             sessions[token] = me.id;
+            StartingKit();
         }
         me.facebookId = fb;
         r["success"] = true;
