@@ -795,7 +795,6 @@ public class ChatController : MonoBehaviour, IModalWindow
     yield return 0;
 
     ModalController mc = UIController.GetInstance().GetCurrentModalView();
-    ChatContextMenu menu = FindObjectOfType<ChatContextMenu>();
     // Hides the top modal only if it is still the context menu, so a modal opened meanwhile, such
     // as the profile or a message box, stays; the menu under it is made inactive, which closes it
     // together with that modal.
@@ -803,9 +802,9 @@ public class ChatController : MonoBehaviour, IModalWindow
     {
       UIController.GetInstance().HideModal();
     }
-    else if (menu != null)
+    else if (contextMenu != null)
     {
-      menu.gameObject.SetActive(false);
+      contextMenu.gameObject.SetActive(false);
     }
 
     contextMenuItem = null;
