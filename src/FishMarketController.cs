@@ -111,7 +111,7 @@ public class FishMarketController : MonoBehaviour, IModalWindow {
 		
 		// The short-circuit order keeps deals from being indexed during a load. deals is set only
 		// when the first response arrives.
-		btnMakeDeal.SetEnabled( _mc.isActive && !isLoading && _index != -1 && deals[_index].can_close );
+		btnMakeDeal.SetEnabled( _mc.isActive && !isLoading && _index < deals.Length && deals[_index].can_close );
 		btnClose.isEnabled = _mc.isActive && !isLoading;
 
 		if ( !isLoading && !loadContent ) {
@@ -158,7 +158,7 @@ public class FishMarketController : MonoBehaviour, IModalWindow {
 				_tutC.ShowEvent(TutorialEvent.TEvent.MT_CLOSE_MARKET);
 				t.SetFinger( TutorialHand.State.TAP, btnClose.transform.position, 315 );
 			}
-			else if ( t.GetCurrentEvent() == TutorialEvent.TEvent.NONE && _tutC.IsEventActive(TutorialEvent.TEvent.MT_MARKET_BUTTON2) && deals != null && deals[_index].can_close && !UIController.GetInstance().IsMessageBoxVisible() ) {
+			else if ( t.GetCurrentEvent() == TutorialEvent.TEvent.NONE && _tutC.IsEventActive(TutorialEvent.TEvent.MT_MARKET_BUTTON2) && deals != null && _index < deals.Length && deals[_index].can_close && !UIController.GetInstance().IsMessageBoxVisible() ) {
 				_tutC.ShowEvent(TutorialEvent.TEvent.MT_CLOSE_DEAL);
 				t.SetFinger( TutorialHand.State.TAP, btnMakeDeal.transform.position, 0 );
 			}
@@ -289,7 +289,7 @@ public class FishMarketController : MonoBehaviour, IModalWindow {
 		} else if ( btn == btnMakeDeal ) {
 			TutorialController.GetInstance().ConfirmMakeDealChain();
 			// The window stays inactive until the reload started by the callback reactivates it in
-			// Update.
+			// Update, or until no catches are found to close the deal.
 			_mc.Deactivate();
 
 			DealPicker picker = new DealPicker();
@@ -308,6 +308,8 @@ public class FishMarketController : MonoBehaviour, IModalWindow {
 						isLoading = false;
                     }
  				);
+			} else {
+				_mc.Activate();
 			}
 		}
 	}

@@ -713,7 +713,7 @@ public class ItemCard : UIComponent, IModalSubController
                 // BYCATCH is the default passed to the listener, unless the offer is a single LINE
                 // or ROD position.
                 ItemType.Type type = ItemType.Type.BYCATCH;
-                if (_offer.positions.Length == 1)
+                if (_offer.positions.Length == 1 && _offer.positions[0].type == Amount.Type.ITEM)
                 {
                     if (_offer.positions[0].item_type.type == ItemType.Type.LINE ||
                         _offer.positions[0].item_type.type == ItemType.Type.ROD)
@@ -1299,7 +1299,7 @@ public class ItemCard : UIComponent, IModalSubController
         {
             // toggling did on. if this shop item is coupled with an image, reload image
             // on shop view re-enter.
-            this.offerImage.Retry(_item.item_type.image_url);
+            this.offerImage.Retry(mode == Mode.SHOP ? _offer.image_url : _item.item_type.image_url);
         }
     }
 

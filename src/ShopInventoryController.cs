@@ -936,7 +936,11 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 			SetPage(Page.SOFTCURRENCY);
 			break;
 		}
-		lastOpenedShop = index;
+		if(mode == Mode.INVENTORY) {
+			lastOpenedInventory = index;
+		} else {
+			lastOpenedShop = index;
+		}
 		if(mode == Mode.SHOP) {
 			ShowHelp(index);
 		}

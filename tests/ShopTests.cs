@@ -50,6 +50,12 @@ public class ShopTests
         Assert.Equal(460, Fc.player.wallet.soft_currency);
         Assert.Equal(2, Fc.inventory.Count(i => i.item_type_id == 3));
         Assert.NotEqual(oldHook, Equipped(ItemType.Type.HOOK).id);
+        // a cash pack for gold, whose position is no item
+        Click("SHOP_INVENTORY(Clone)/btnBack");
+        Click("SHOP_INVENTORY(Clone)/categorySelection/Cash");
+        ClickCard("Cash Bag");
+        Click("MESSAGEBOX(Clone)/buttonGrid/Button_0");    // yes
+        Assert.Equal(1460, Fc.player.wallet.soft_currency);
         Click("SHOP_INVENTORY(Clone)/btnClose");
         Assert.Null(Open());
         Assert.Equal(GameController.State.Targeting, GameController.GetInstance().state);
