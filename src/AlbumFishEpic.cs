@@ -37,6 +37,10 @@ public class AlbumFishEpic : MonoBehaviour
         }
         else
         {
+            // Drops a request still pending for the previous fish, so its photo never comes back.
+            spinner.Hide();
+            loadImage = false;
+            lastImage = null;
             fishName.text = "?";
             data.text = "---";
             story.text = string.Empty;

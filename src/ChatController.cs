@@ -933,7 +933,7 @@ public class ChatController : MonoBehaviour, IModalWindow
 
   public void OnHide()
   {
-    HideChat();
+    CloseChat();
   }
 
   public void SetData(TFCGameObject data)
@@ -979,15 +979,15 @@ public class ChatController : MonoBehaviour, IModalWindow
     if (chat == null)
       return;
 
-    // The connection is closed only if it was open; the flag is never cleared, so every later
-    // resume reconnects.
+    // The connection is closed only if it was open; only the resume after that reconnects.
     if (paused && chat.IsConnected)
     {
       chat.Dispose();
       disconnectInBackground = true;
     }
-    else if (disconnectInBackground)
+    else if (!paused && disconnectInBackground)
     {
+      disconnectInBackground = false;
       chat.Reconnect();
     }
   }

@@ -348,13 +348,12 @@ public class ConfigController : MonoSingleton<ConfigController>
         
         int numByte = LoadInt("CC_SHARECATCHES", 2);
         isShareCatchSet = (numByte!=2);
-        // Goes through the property, so SetShareCatches runs. A value of 1 also turns shareQuests
-        // on if that was not chosen yet.
-        shareCatches = (numByte == 1);
+        // Set on the field, not the property, so a never-chosen option (2) stays unchosen.
+        _shareCatches = (numByte == 1);
         
         numByte = LoadInt("CC_SHAREQUESTS", 2);
         isShareQuestSet = (numByte!=2);
-        shareQuests = (numByte == 1);
+        _shareQuests = (numByte == 1);
         
         _canVibrate = LoadInt("CC_CANVIBRATE", 1) == 1;
         _recordCatchVideo = LoadInt("CC_RECORDCATCHVIDEO", 1) == 1;

@@ -116,11 +116,12 @@ public class FriendSelector : MonoBehaviour {
 		_interface.GetFacebookFriends ( delegate( FacebookFriend[] fr ) {
 			if ( fr != null ) {
 				SetFriends ( fr );
-				mc.Activate();
-				needsRefresh = false;
-				// A null result leaves isLoading set, so Update does not request again.
-				isLoading = false;
 			}
+			// A null result (the error itself goes to the interface's error listener) unlocks the
+			// window too, and Update does not request again.
+			mc.Activate();
+			needsRefresh = false;
+			isLoading = false;
 		});
 	}
 

@@ -91,6 +91,7 @@ public class ModalController : MonoBehaviour
 
     public void Show()
     {
+        showTimer = SHOW_TIME;
         gameObject.SetActive(true);
     }
 

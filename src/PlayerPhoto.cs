@@ -49,6 +49,8 @@ public class PlayerPhoto : UIComponent
 	/// </summary>
 	private void ShowBusy()
 	{
+		// A load other than a chat message's keeps no earlier message filter.
+		chatMessage = null;
 		tex.alpha = 0f;
 		spinner.Show();
 		SetEnabled(false);

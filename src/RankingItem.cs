@@ -170,6 +170,7 @@ public class RankingItem : MonoBehaviour, IModalSubController
 			sclub = sclub.Substring(0, maxNameChars) + "...";
 		_name.text = sclub;
 		_score = cr.score;
+		_showUnit = true;
 		score.text = cc.GetLocalWeightG(cr.score);
 		
 		if (badge1 != null)

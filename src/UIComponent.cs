@@ -9,7 +9,7 @@ public class UIComponent : MonoBehaviour
 	protected FishingClubInterface _interface;
 	protected ConfigController _config;
 	
-	private bool _enabled;
+	private bool _enabled = true;
 	protected UIController controller;
 	
 	ArrayList alWidgets = new ArrayList();
@@ -23,9 +23,6 @@ public class UIComponent : MonoBehaviour
 		_interface = FishingClubInterface.GetInstance();
 		_config = MonoSingleton<ConfigController>.GetInstance();
 		controller = UIController.GetInstance();
-		// Only set here, so a SetEnabled call made earlier is overwritten, and GetEnabled returns
-		// false until Start runs.
-		_enabled = true;
 	}
 	
 	///////////////////////////////////////////////////////////////
@@ -111,9 +108,9 @@ public class UIComponent : MonoBehaviour
 		Transform start = t;
 		Vector2 v = t.localPosition;
 		
-		// Sums local positions up to the nearest ancestor with a UIAnchor, ignoring scale and
-		// rotation; with no such ancestor, start becomes null and this throws.
-		while((((Transform)start).GetComponent(typeof(UIAnchor)) as UIAnchor) == null){
+		// Sums local positions up to the nearest ancestor with a UIAnchor, or up to the root when
+		// there is none, ignoring scale and rotation.
+		while(start.parent != null && (((Transform)start).GetComponent(typeof(UIAnchor)) as UIAnchor) == null){
 			start = start.parent;
 			v.x += start.localPosition.x;
 			v.y += start.localPosition.y;

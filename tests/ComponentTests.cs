@@ -119,4 +119,18 @@ public class ComponentTests
         Assert.Equal(0, outer.colorClicks);
         Assert.Empty(Scene.Errors);
     }
+
+    [Fact]
+    public void ScreenDimensionsOfWidgetsUnderNoAnchorSumPositionsUpToTheRoot()
+    {
+        GameObject root = new GameObject("panel");
+        UIWidget widget = new GameObject("widget").AddComponent<UIWidget>();
+        widget.transform.parent = root.transform;
+        root.transform.localPosition = new Vector3(10f, 20f, 0f);
+        widget.width = 100;
+        widget.height = 40;
+        Rect r = root.AddComponent<UIComponent>().GetScreenDimensions();
+        Assert.Equal((100f, 40f), (r.width, r.height));
+        Assert.Equal(Mathf.Round(widget.pivotOffset.x * 100 + 10 + Screen.width / 2), r.x);
+    }
 }

@@ -72,6 +72,14 @@ public class SocialTests
         Assert.Equal("SHOP_INVENTORY(Clone)", Open());
         UIController.GetInstance().HideModal();
         Program.Wait(1);
+        // the chat opened as a window and closed counts the lines that come in on its badge
+        UIController.GetInstance().ShowModal("CHAT");
+        Program.Wait(0.5f);
+        TestGame.Do("click", "CHAT/btnClose");
+        Program.Wait(0.5f);
+        anna.Send(global, "still there?", null, 0, 0);
+        Program.Wait(1);
+        Assert.Equal("1", Label("CHAT/badgeLabel"));
         // the in-game menu's open and close bring the closed chat back
         TestGame.Do("click", "OpenCloseMenu");
         Program.Wait(1);
