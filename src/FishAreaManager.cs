@@ -177,8 +177,8 @@ public class FishAreaManager : MonoSingleton<FishAreaManager>
 
     private IEnumerator PrepareFishAssetsAndStart(Fish[] fish, Action startRound)
     {
-        // Prefabs must be loaded first, because CreateNewFish indexes fishPrefabs directly and
-        // would throw on a missing key.
+        // Prefabs must be loaded first, because CreateNewFish spawns only the fish whose prefab
+        // is loaded; a kind without an asset config entry is left out.
         yield return StartCoroutine(LoadFishPrefabs(fish));
         
         // Remove any fish that aren't in our new fish list.
@@ -290,6 +290,7 @@ public class FishAreaManager : MonoSingleton<FishAreaManager>
             if (asset_info == null)
             {
                 Debug.LogError("No Asset info found for " + fTypeKey);
+                continue;
             }
 
             string asset_name = (string)asset_info["path"];
@@ -335,9 +336,10 @@ public class FishAreaManager : MonoSingleton<FishAreaManager>
         for (int i = 0; i < newFish.Length; i++)
         {
             Fish fish = newFish[i];
-            // Fish already spawned by id are kept as they are. The area lookup throws if the
-            // server returns a fish for an area that was not built.
-            if (Array.IndexOf(currentIds, fish.id) == -1)
+            // Fish already spawned by id are kept as they are, and a fish whose prefab didn't load
+            // is skipped. The area lookup throws if the server returns a fish for an area that was
+            // not built.
+            if (Array.IndexOf(currentIds, fish.id) == -1 && fishPrefabs.ContainsKey(fish.fish_type.type + "_" + fish.fish_type.rarity))
             {
                 FishArea fa = fishAreas[fish.fish_area_id];
                 allFishes.Add(fa.SpawnFish(fish, GetPrefabFor(fish)));

@@ -1228,6 +1228,9 @@ public class GameController : MonoBehaviour {
 			image.ReadPixels(new Rect(0, 0, rt.width, rt.height), 0, 0);
 			image.Apply();
 			
+			if (LastCatchSnapshot != null) {
+				Destroy(LastCatchSnapshot);
+			}
 			LastCatchSnapshot = image;
 			
 			RenderTexture.active = old_rt;

@@ -38,14 +38,14 @@ public class Item : TFCGameObjectWithId
     }
 
     /// <summary>
-    /// Without a GameController instance, only the condition decides.
+    /// Without a GameController instance, only the condition decides, and a gadget can't be used.
     /// </summary>
     public bool CanUse()
     {
         GameController game = GameController.GetInstance();
 
-        return (condition.CanUse() && ((game == null)
-                    || game.CanUseItem(this)));
+        return (condition.CanUse() && ((game == null) ? item_type.type != ItemType.Type.GADGET
+                    : game.CanUseItem(this)));
     }
 
     /// <summary>

@@ -185,8 +185,8 @@ public class ItemPanel : UIComponent
 	// Token: 0x06003A58 RID: 14936 RVA: 0x0012E0EA File Offset: 0x0012C2EA
 	private void OnShowRepair(bool b, GameObject _gameObject)
 	{
-		this.repairCursor.cachedGameObject.SetActive(false);
-		this.showRepair = false;
+		this.repairCursor.cachedGameObject.SetActive(b);
+		this.showRepair = b;
 	}
 
 	// Token: 0x04003816 RID: 14358

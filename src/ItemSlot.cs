@@ -192,8 +192,10 @@ public class ItemSlot : UIComponent
 				this.currentItem = null;
 				this.itemName = null;
 				this.item.mainTexture = null;
+				this.imageUrl = null;
 				this.pieces.SetActive(false);
 				this.conditionBar.SetVisible(false);
+				this.SetWatermark(true);
 			}
 			else if (num != -1)
 			{
@@ -326,12 +328,18 @@ public class ItemSlot : UIComponent
 		// The old texture is cleared and the spinner runs until OnImageLoaded.
 		this.item.mainTexture = null;
 		this.spinner.Show();
+		this.imageUrl = url;
 		ImageProxy.GetImage(url, new delOnImageLoaded(this.OnImageLoaded));
 	}
 
 	// Token: 0x06003A6A RID: 14954 RVA: 0x0012F444 File Offset: 0x0012D644
 	private void OnImageLoaded(Texture t, string url)
 	{
+		// A picture asked for an item the slot no longer shows is dropped.
+		if (url != this.imageUrl)
+		{
+			return;
+		}
 		t.filterMode = FilterMode.Trilinear;
 		this.item.mainTexture = t;
 		this.spinner.Hide();
@@ -648,6 +656,9 @@ public class ItemSlot : UIComponent
 
 	// Token: 0x0400383D RID: 14397
 	private string itemName;
+
+	// The url of the picture asked for the item shown; null while the slot is empty.
+	private string imageUrl;
 
 	// Token: 0x0400383E RID: 14398
 	private Item currentItem;

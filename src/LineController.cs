@@ -216,11 +216,11 @@ public class LineController : MonoBehaviour
 	        {
 	            node.onSpool = false;
 
-	            // t runs from rod noose to hook. The sag term 0.25 - (t - 0.5)^2 is zero at both
-	            // ends and 0.25 in the middle. It is scaled by how far tension falls short of
-	            // criticalMinTensionPoint, so the sag vanishes once tension reaches that point. At
-	            // t = 0.5 with zero tension the drop is 0.375.
-	            float t = ( pos + stepSize ) / ( currentLength - stepSize );
+	            // t runs from rod noose to hook, capped at 1 for the last nodes. The sag term 0.25 -
+	            // (t - 0.5)^2 is zero at both ends and 0.25 in the middle. It is scaled by how far
+	            // tension falls short of criticalMinTensionPoint, so the sag vanishes once tension
+	            // reaches that point. At t = 0.5 with zero tension the drop is 0.375.
+	            float t = Mathf.Min(1f, ( pos + stepSize ) / ( currentLength - stepSize ));
 		        float reelInPull = gc.tension;
 	            node.pos = node.lastPos = Vector3.Lerp( rodNooses[0].position, hook.position, t ) + Vector3.down * ( 0.25f - ( t - 0.5f ) * ( t - 0.5f ) ) * 1.5f  * (Mathf.Max(0, gc.criticalMinTensionPoint-reelInPull))/gc.criticalMinTensionPoint; 
 	            if( node.pos.y <= 0 && !wroteSurfaceCrossing )

@@ -206,11 +206,11 @@ public class SpotController : MonoBehaviour {
         Vector3 dir1 = Quaternion.AngleAxis(majorAngle, Vector3.up) * us.forward;
 
         // The magnitude of the cross product with a unit direction is the distance from the centre
-        // to the sector's edge line. The area must overlap both edge lines to count as reachable.
+        // to the sector's edge line. The area counts as reachable if it overlaps either edge line.
         distToLine = Vector3.Cross(dir1, position - us.position).magnitude;
 
-        if (distToLine > radius)
-            return (false);
+        if (distToLine <= radius)
+            return (true);
 
         // Right
 

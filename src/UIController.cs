@@ -439,7 +439,7 @@ public class UIController : MonoBehaviour
 					ShowModal("GEAR_BROKEN", null).SetData(_event);
 				} else if (_event.item.item_type.type != ItemType.Type.GADGET || _event.item.item_type.gadget_type == ItemType.GadgetType.BOATHIRE) {
 					if (_event.item.item_type.gadget_type == ItemType.GadgetType.BOATHIRE) {
-						GetInstance ().ShowMessageBox (MessageBoxController.Type.INFORMATION, Localization.Get ("boatTicketExpired"), new int[]{0}, new MessageBoxController.ButtonType[]{MessageBoxController.ButtonType.GREEN}, new string[]{"ok_UC"}, null);
+						GetInstance ().ShowMessageBox (MessageBoxController.Type.INFORMATION, Localization.Get ("boatTicketExpired"), new int[]{0}, new MessageBoxController.ButtonType[]{MessageBoxController.ButtonType.GREEN}, new string[]{Localization.Get("ok_UC")}, null);
 					} else {
 						// The note appears at most once, and only if an item of the destroyed
 						// item's type is equipped.
@@ -1128,7 +1128,7 @@ public class UIController : MonoBehaviour
 			r = rd;
 		}
 		Texture2D tex = new Texture2D((int)r.width, (int)r.height, TextureFormat.RGB24, true);
-		Rect rTest = new Rect(r.x,r.y,Screen.width,Screen.height);
+		Rect rTest = new Rect(r.x,r.y,r.width,r.height);
 		tex.ReadPixels( rTest, 0, 0 );
 		tex.Apply();
 		goInvisible.SetActive(true);

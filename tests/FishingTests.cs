@@ -77,6 +77,16 @@ public class FishingTests
         Assert.False(Game.CanStrike());
         TestGame.Do("click", Action);
         Assert.Equal(GameController.State.Attracting, Game.state);
+        // Fish of a kind and rarity that the asset config lacks are left out; the others load and spawn.
+        FishAreaManager areas = MonoSingleton<FishAreaManager>.GetInstance();
+        Fish[] fish = UnityEngine.Object.FindObjectsOfType<FishController>().Select(f => f.fish).ToArray();
+        FishType odd = fish[0].fish_type;
+        odd.FromJsonWithTemplate(new System.Collections.Hashtable { { "rarity", "RARE" } }, new System.Collections.Hashtable { { "name", odd.name } });
+        areas.RemoveOldFish(null);
+        areas.StartCoroutine(areas.LoadFishPrefabs(fish));
+        Program.Wait(1);
+        areas.CreateNewFish(fish);
+        Assert.Equal(fish.Count(f => f.fish_type != odd), UnityEngine.Object.FindObjectsOfType<FishController>().Length);
         Assert.Empty(Scene.Errors);
     }
 
@@ -88,6 +98,11 @@ public class FishingTests
         int xp = api.player.experience.xp;
         StrikeWhenPrompted();
         Assert.Equal(GameController.State.ReelIn, Game.state);
+        // Reeled in to 10 m and let go, the line goes slack: it sags between rod and hook and ends at the hook, not above it.
+        Assert.True(WaitFor(() => { TestGame.Do(Game.tension < 0.75f && Game.lineController.currentLength > 10 ? "press" : "release", Action); return Game.tension < 0.1f; }, 60));
+        Vector3[] v = Game.lineController.GetComponent<MeshFilter>().mesh.vertices;
+        Vector3 end = Game.lineController.transform.TransformPoint((v[v.Length - 1] + v[v.Length - 2]) / 2);
+        Assert.InRange(end.y - UnityEngine.Object.FindObjectOfType<BillboardHook>().transform.position.y, -0.0005f, 0.0005f);
         float rod = Game.currentRod.condition.durability_left, line = Game.currentLine.condition.durability_left;
         Fight(0.75f, 90);
         Assert.True(Game.currentRod.condition.durability_left < rod && Game.currentLine.condition.durability_left < line);
@@ -165,6 +180,8 @@ public class FishingTests
         Assert.Null(Open());
         Assert.Equal(GameController.State.EquipmentMissing, Game.state);
         Assert.Equal("equipMissing_line", Notification());
+        // The emptied line slot shows its watermark again.
+        Assert.NotNull(Program.Find("UIController(Clone)/ItemPanel/Slot1/watermark_line"));
         Assert.Equal(50, Soft());
         Assert.Empty(Scene.Errors);
     }
