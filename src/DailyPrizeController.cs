@@ -35,7 +35,7 @@ public class DailyPrizeController : MonoBehaviour, IModalWindow
                 {
                     var hasJustRewarded = false;
                     // Slot 0 is kept for today's rewarded prize, and the other prizes fill slots
-                    // from 1 in order. Prizes past prizeItems.Length are ignored.
+                    // from 1 in order. Prizes past the last slot are ignored.
                     var currentIndex = 1;
                     for (var i = 0; i < prizes.Length; i++)
                     {
@@ -46,7 +46,7 @@ public class DailyPrizeController : MonoBehaviour, IModalWindow
                                 prizeItems[0].SetData(prizes[i]);
                                 TrackPrize(prizes[i]);
                             }
-                            else
+                            else if (currentIndex < prizeItems.Length)
                             {
                                 prizeItems[currentIndex++].SetData(prizes[i]);
 

@@ -108,7 +108,7 @@ public class FlagPole : MonoBehaviour
         {
             for (int i = 0; i < renderTextures.Length; ++i)
             {
-                if (renderTextures[i] != null) renderTextures[i].Release();
+                if (renderTextures[i] != null) { renderTextures[i].Release(); Destroy(renderTextures[i]); }
             }
         }
     }

@@ -289,13 +289,14 @@ public class MapNeedle : UIComponent
 		if(needle != null)
 			needle.cachedGameObject.SetActive(false);
 
-		// If neither branch matches, needle and isLocked keep their previous values.
+		// If neither branch matches, needle and isLocked keep their previous values; a pin that has
+		// no needle yet takes the locked one.
 		if (s.can_enter)
 		{
 			needle = needleUnlocked;
 			isLocked = false;
 		}
-		else if (!s.requirements_met)
+		else if (!s.requirements_met || needle == null)
 		{
 			needle = needleLocked;
 			isLocked = true;
@@ -417,14 +418,13 @@ public class MapNeedle : UIComponent
 		if (l.can_enter)
 		{
 			needle = forceRed ? needleLocked : needleUnlocked;
+			isLocked = false;
 		}
-		else if (!l.requirements_met)
+		else if (!l.requirements_met || needle == null)
 		{
 			needle = needleLocked;
 			isLocked = true;
 		}
-
-		isCurrent = false;
 
 		_location = l;
 		_spot = null;

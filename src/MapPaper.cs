@@ -187,6 +187,9 @@ public class MapPaper : MonoBehaviour {
 			if(requirement_XP != null)
 				requirement_XP.SetText(aux);	
 
+			if(requirement_XP != null)
+				requirement_XP.SetActive(true);
+
 			if(levelOverwrite != -1 && FishingClubInterface.GetInstance().player != null &&
 			   FishingClubInterface.GetInstance().player.experience != null && 
 			   levelOverwrite > FishingClubInterface.GetInstance().player.experience.level)

@@ -78,6 +78,11 @@ public class NewsController : MonoBehaviour, IModalWindow
 
 	private void OnImageLoaded(Texture tex, string url)
 	{
+		// An image that arrives after the page was turned belongs to an earlier page.
+		if (url != ((NewsPage)actualNews[index]).image_url)
+		{
+			return;
+		}
 		spinner.Hide();
 		image.mainTexture = tex;
 		image.mainTexture.filterMode = FilterMode.Point;

@@ -313,7 +313,8 @@ public class QuestController : UnityEngine.MonoBehaviour, IModalWindow
                 tReq = UnityEngine.Mathf.Max(0f, tReq - UnityEngine.Time.deltaTime);
                 // Slot of the elapsed time; for example, 0.6 s into 1.5 s gives step 1. SetQuest
                 // sets lastStep to -1, so step 0 shows on the first frame.
-                var step = UnityEngine.Mathf.FloorToInt((reqTime - tReq) / FADE_REQUIRE);
+                var step = UnityEngine.Mathf.Min(UnityEngine.Mathf.FloorToInt((reqTime - tReq) / FADE_REQUIRE),
+                    quests[currentIndex].quest_requirements.Length - 1);
                 if (step != lastStep)
                 {
                     questItems[step].Show(viewType);
@@ -563,7 +564,7 @@ public class QuestController : UnityEngine.MonoBehaviour, IModalWindow
 
             for (int i = 0; i < rewardItems.Length; i++)
             {
-                questItems[i].gameObject.SetActive(false);
+                rewardItems[i].gameObject.SetActive(false);
             }
 
             for (int i = 0; i < NUM_REQUIREMENTS; i++)

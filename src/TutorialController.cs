@@ -192,11 +192,8 @@ public class TutorialController : MonoBehaviour {
 				ShowEvent( TutorialEvent.TEvent.MT_MOVE_CAMERA );
 				Transform tx = _gameController.GetCursorTransform();
 				cursorPos = tx.position;
+				// SetFingerScreenPos takes the cursor's own screen pixels.
 				Vector3 pos = Camera.main.WorldToScreenPoint( tx.position );
-				// The screen position is scaled against a 1136-pixel reference height. At 568
-				// pixels high, x doubles and y halves.
-				pos.x = pos.x * ( 1136.0f/Screen.height );
-				pos.y = pos.y * ( Screen.height/1136.0f );
 				
 				_tutorial.SetFinger( TutorialHand.State.SWIPE_ALL, pos, 0.0f );
 				_tutorial.SetFingerScreenPos( pos );
@@ -436,11 +433,12 @@ public class TutorialController : MonoBehaviour {
 	}
 		
 	public void RemoveRunningQuest(int index) {
-		// The quest is recorded as completed even if it was never running. Only the completed list
-		// is written to config here.
+		// The quest is recorded as completed even if it was never running. A running one also
+		// leaves the running list saved in config.
 		AddCompletedQuest(index);
 		if (runningQuests.Contains(index)) {
 			runningQuests.Remove(index);
+			MonoSingleton<ConfigController>.GetInstance().SaveString("CC_RUNNING_QUESTS", string.Join(";", runningQuests));
 		}
 				
 		return;

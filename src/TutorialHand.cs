@@ -205,13 +205,14 @@ public class TutorialHand : MonoBehaviour
 			tapCircle.cachedTransform.localScale = Vector3.one * 
 				(Mathf.Sin(animTimer * Mathf.PI * 2) * 0.1f + 1);
 		}
-		// Four directional swipe
-		else if(currentState == State.SWIPE_ALL)
+		// Four directional swipe, or two for the horizontal and vertical swipes
+		else if(currentState == State.SWIPE_ALL || currentState == State.SWIPE_HORIZONTAL || currentState == State.SWIPE_VERTICAL)
 		{
 			tapCircle.alpha = 0;
 			// Picks one of four one-second slots, in the order left, right, up, down; index stays
-			// within 0 to 3.
-			int index = Mathf.FloorToInt(Mathf.Repeat(animTimer, 4*TIME_SWIPE) / TIME_SWIPE);
+			// within 0 to 3. The horizontal swipe cycles left and right, the vertical one up and down.
+			int slots = (currentState == State.SWIPE_ALL) ? 4 : 2;
+			int index = Mathf.FloorToInt(Mathf.Repeat(animTimer, slots*TIME_SWIPE) / TIME_SWIPE) + ((currentState == State.SWIPE_VERTICAL) ? 2 : 0);
 			
 			Vector3 swipeDir = Vector3.left;
 			if(index == 1)

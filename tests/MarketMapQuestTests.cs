@@ -134,6 +134,28 @@ public class MarketMapQuestTests
         Program.Wait(5);
         Assert.Equal(UILauncher.State.GAME, UIController.GetInstance().GetState());
         Assert.Equal("Spot_2", GameController.GetInstance().CurrentSpotTransform.name);
+
+        // On the world map the player's lake rings orange and the river is locked; at level 3 it opens.
+        TestGame.Do("click", "btnMap");
+        Program.Wait(3);
+        TestGame.Do("click", "btnBack");
+        Program.Wait(2);
+        Assert.Equal(new Color32(233, 131, 56, 255), (Color32)Program.Find("location1/MapNeedle(Clone)/ring").GetComponent<UISprite>().color);
+        TestGame.Do("click", "location1/MapNeedle(Clone)");
+        TestGame.Do("click", "location1/MapNeedle(Clone)");
+        Program.Wait(3);
+        TestGame.Do("click", "spot2/MapNeedle(Clone)");
+        TestGame.Do("click", "spot2/MapNeedle(Clone)");
+        Program.Wait(5);
+        for (int i = 0; i < 30 && Api.player.experience.level < 3; i++) { TestGame.Land(); TestGame.CloseWindows(); }
+        TestGame.Do("click", "btnMap");
+        Program.Wait(3);
+        TestGame.Do("click", "btnBack");
+        Program.Wait(2);
+        TestGame.Do("click", "location2/MapNeedle(Clone)");
+        TestGame.Do("click", "location2/MapNeedle(Clone)");
+        Program.Wait(3);
+        Assert.Equal(2, MapTable.GetInstance().GetCurrentMap().locationId);
         Assert.Empty(Scene.Errors);
     }
 
@@ -227,6 +249,9 @@ public class MarketMapQuestTests
         Assert.Equal("Perch Hunter", Text("QUESTS(Clone)/questName"));
         Assert.True(Program.Find("QUESTS(Clone)/newBadge").activeSelf);
         Assert.Null(Program.Find("QUESTS(Clone)/btnShare"));
+        // The perch landed already finish it; closed, it leaves the running quests kept for the next start.
+        for (int i = 0; i < 10 && (Open() != "QUESTS(Clone)" || Text("QUESTS(Clone)/questName") != "Big Pike"); i++) { TestGame.Do("click", Open() + "/btnClose"); Program.Wait(1); }
+        Assert.Equal("", ConfigController.GetInstance().LoadString("CC_RUNNING_QUESTS", null));
         Assert.Empty(Scene.Errors);
     }
 

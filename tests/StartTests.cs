@@ -15,6 +15,17 @@ public class StartTests
         Assert.Equal(UILauncher.State.GAME, UIController.GetInstance().GetState());
         Assert.Equal(GameController.State.Targeting, GameController.GetInstance().state);
         Assert.Equal("Spot_1", GameController.GetInstance().CurrentSpotTransform.name);
+        // Past the earlier hints, the camera hint's hand swipes about the cursor's place on the screen.
+        TutorialController tc = TutorialController.GetInstance();
+        tc.ConfirmEvent(TutorialEvent.TEvent.MT_LEARN_CAST);
+        tc.ConfirmInventoryChain();
+        tc.ConfirmClubMessageChain();
+        Tutorial.GetInstance().HideEvent();
+        Program.Wait(0.1f);
+        Assert.Equal(TutorialEvent.TEvent.MT_MOVE_CAMERA, Tutorial.GetInstance().GetCurrentEvent());
+        Transform hand = Object.FindObjectOfType<TutorialHand>().transform;
+        Vector2 at = NGUITools.FindCameraForLayer(hand.gameObject.layer).WorldToScreenPoint(hand.position);
+        Assert.InRange(Vector2.Distance(at, Camera.main.WorldToScreenPoint(GameController.GetInstance().GetCursorTransform().position)), 0f, 50f);
         Assert.Empty(Scene.Errors);
     }
 
