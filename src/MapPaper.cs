@@ -185,10 +185,10 @@ public class MapPaper : MonoBehaviour {
 			aux = aux.Replace("%", levelOverwrite == -1 ? "1" : string.Empty + levelOverwrite);
 
 			if(requirement_XP != null)
-				requirement_XP.SetText(aux);	
-
-			if(requirement_XP != null)
+			{
+				requirement_XP.SetText(aux);
 				requirement_XP.SetActive(true);
+			}
 
 			if(levelOverwrite != -1 && FishingClubInterface.GetInstance().player != null &&
 			   FishingClubInterface.GetInstance().player.experience != null && 
