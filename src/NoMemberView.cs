@@ -24,7 +24,7 @@ public class NoMemberView : MonoBehaviour
 		{
 			UIController.GetInstance().ShowModal("RANKING", new int[1]
 			{
-				2
+				RanksList.MODE_CLUBS
 			});
 		}
 		else if (cb == createClub)
