@@ -109,8 +109,7 @@ public class RanksList : MonoBehaviour
 			if (isLoading)
 				isLoading = needsLoading = false;
 		}
-		float EPSILON = 0f;
-		EPSILON = 0.001f;
+		float EPSILON = 0.001f;
 		if (!isScrollEnabled) return;
 		// A load needs more than one move away from the ends first, so a scrollbar landing at 0 or
 		// 1 after a reset or reposition does not page by itself.
@@ -302,8 +301,8 @@ public class RanksList : MonoBehaviour
 			rankingGrid.Reposition();
 			// E.g. ranks 21..80 of 100 loaded, lastScrollRank 50: range 60 - 11 = 49, sPos 30,
 			// scrollbar 30 / 49, about 0.61, keeping the same row in view.
-			float range = (float) (Mathf.Min(currentMaxPos, totalCount) - currentMinPos - ITEMS_VISIBLE);
-			float sPos = (float) (lastScrollRank - currentMinPos);
+			float range = Mathf.Min(currentMaxPos, totalCount) - currentMinPos - ITEMS_VISIBLE;
+			float sPos = lastScrollRank - currentMinPos;
 			UIController.GetInstance().RegisterNewComponents();
 			needsReposition = false;
 			forceScrollbarSetting = (range != 0f? sPos / range : 0f);
@@ -377,9 +376,9 @@ public class RanksList : MonoBehaviour
 		return r.ToString("D10").Replace(".", string.Empty).Replace(",", string.Empty);
 	}
 	
-	private void DeleteRanks(int fr) {
+	private void DeleteRanks(int firstRank) {
 		for (int i = 0; i < PAGE_SIZE; i++) {
-			GameObject go = GameObject.Find(GetRankName(fr + i));
+			GameObject go = GameObject.Find(GetRankName(firstRank + i));
 			if (go != null) {
 				DestroyImmediate(go);
 				needsReposition = true;
@@ -392,7 +391,7 @@ public class RanksList : MonoBehaviour
 		dragPanel.ResetPosition();
 		// Child count is taken first; child 0 is destroyed each pass because DestroyImmediate
 		// detaches it at once.
-		for (int i = rankingGrid.transform.childCount, j = 0; j < i; j++) {
+		for (int childCount = rankingGrid.transform.childCount, j = 0; j < childCount; j++) {
 			DestroyImmediate(rankingGrid.transform.GetChild(0).gameObject);
 		}
 		scrollBar.value = 0f;
@@ -447,15 +446,15 @@ public class RanksList : MonoBehaviour
 	private RankingItem[] CreateItems(int count) {
 		RankingItem[] items = new RankingItem[count];
 		for (int i = 0; i < count; i++) {
-			GameObject iObj = GameObject.Instantiate(rankItem) as GameObject;
+			GameObject iObj = GameObject.Instantiate(rankItem);
 			UIWidget widget = iObj.GetComponent<UIWidget>();
 			widget.leftAnchor = clipPanel.leftAnchor;
 			widget.rightAnchor = clipPanel.rightAnchor;
-			Vector3 v3 = iObj.transform.localScale;
+			Vector3 scale = iObj.transform.localScale;
 			iObj.transform.parent = rankingGrid.transform;
 			// Reparenting keeps world scale, which would change the local scale; restoring it
 			// keeps the prefab's size.
-			iObj.transform.localScale = v3;		// Preserve original scale
+			iObj.transform.localScale = scale;		// Preserve original scale
 			iObj.transform.localPosition = new Vector3(iObj.transform.localPosition.x, iObj.transform.localPosition.y, -6f);
 			items[i] = iObj.GetComponent(typeof(RankingItem)) as RankingItem;
 			items[i].listener = OnItemClick;
@@ -467,9 +466,8 @@ public class RanksList : MonoBehaviour
 		UIRect.AnchorPoint rightAnchor = grid.rightAnchor;
 		UIRect.AnchorPoint bottomAnchor = grid.bottomAnchor;
 		UIRect.AnchorPoint topAnchor = grid.topAnchor;
-		Transform t = null;
 		topAnchor.target = null;
-		leftAnchor.target = rightAnchor.target = bottomAnchor.target = t;
+		leftAnchor.target = rightAnchor.target = bottomAnchor.target = null;
 		return items;
 	}
 	
