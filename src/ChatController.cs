@@ -160,14 +160,14 @@ public class ChatController : MonoBehaviour, IModalWindow
     CHAT_CATCHES_LOCALIZED_REDUCED = new List<string>();
     for (int i = 0; i < CHAT_CATCHES.Count; i++)
     {
-      string text = Localization.Get(CHAT_CATCHES[i]);
+      string label = Localization.Get(CHAT_CATCHES[i]);
 
       if (i < CHAT_CATCHES.Count - 1)
-        text = string.Format(Localization.Get("chat_catch_rarity"), text);
+        label = string.Format(Localization.Get("chat_catch_rarity"), label);
 
-      CHAT_CATCHES_LOCALIZED.Add(text);
+      CHAT_CATCHES_LOCALIZED.Add(label);
       if (i >= minRarityForGlobalCatchMessage)
-        CHAT_CATCHES_LOCALIZED_REDUCED.Add(text);
+        CHAT_CATCHES_LOCALIZED_REDUCED.Add(label);
     }
 
     listCatchesGlobal.items = CHAT_CATCHES_LOCALIZED_REDUCED;
@@ -196,8 +196,7 @@ public class ChatController : MonoBehaviour, IModalWindow
     {
       if (queue.Count > 0)
       {
-        QueuedMessage msg = queue.Dequeue();
-        SendMessage(msg);
+        SendMessage(queue.Dequeue());
       }
 
       timer = 0.3f;
@@ -241,7 +240,7 @@ public class ChatController : MonoBehaviour, IModalWindow
     float height = messagesContainer.CalculateHeight();
     // Measured before the item is added: true when the list was scrolled to its end, within 5
     // units, so the new line is kept in view.
-    bool resize = messagesContainer.transform.localPosition.y >= -dragPanelMessages.panel.finalClipRegion.w + height - 5;
+    bool scrolledToEnd = messagesContainer.transform.localPosition.y >= -dragPanelMessages.panel.finalClipRegion.w + height - 5;
 
     Transform item = Instantiate(prefabChatMessage);
     ChatMessageItem listItem = item.GetComponent<ChatMessageItem>();
@@ -252,12 +251,11 @@ public class ChatController : MonoBehaviour, IModalWindow
     item.localScale = Vector3.one;
     item.localPosition = new Vector3(10, -height, 0);
 
-    ResizeToBounds rtb = listItem.GetComponent<ResizeToBounds>();
-    rtb.RecalculateBounds();
+    listItem.GetComponent<ResizeToBounds>().RecalculateBounds();
 
     height = messagesContainer.CalculateHeight();
 
-    if (resize)
+    if (scrolledToEnd)
     {
       messagesContainer.transform.localPosition = new Vector3(0, -dragPanelMessages.panel.finalClipRegion.w + height + 6, 0);
     }
@@ -285,8 +283,7 @@ public class ChatController : MonoBehaviour, IModalWindow
     Transform item = Instantiate(prefabIgnoredPlayer);
     IgnoredPlayerListItem listItem = item.GetComponent<IgnoredPlayerListItem>();
     listItem.Message = msg;
-    ResizeToBounds rtb = listItem.GetComponent<ResizeToBounds>();
-    rtb.RecalculateBounds();
+    listItem.GetComponent<ResizeToBounds>().RecalculateBounds();
     listItem.SetContainer(ignoredPlayersContainer.transform);
     item.localScale = Vector3.one;
     item.localPosition = new Vector3(0, 0, 0);
@@ -336,7 +333,7 @@ public class ChatController : MonoBehaviour, IModalWindow
       return;
     }
 
-    DateTime ct = DateTime.Now;
+    DateTime now = DateTime.Now;
 
     if (msg.type == ChatMessage.Type.CATCH)
     {
@@ -361,7 +358,7 @@ public class ChatController : MonoBehaviour, IModalWindow
       }
       else
       {
-        TimeSpan diff = msg.muted_until.Subtract(ct);
+        TimeSpan diff = msg.muted_until.Subtract(now);
         string mode;
 
         // Under 24 hours away only the time is shown, otherwise the full date and time.
@@ -489,8 +486,7 @@ public class ChatController : MonoBehaviour, IModalWindow
     // The club room is joined only for a player who has a club.
     if (fci.player != null && fci.player.club != null)
     {
-      string clubRoom = Chat.GetClubRoom(fci.player.club);
-      chat.JoinRoom(clubRoom);
+      chat.JoinRoom(Chat.GetClubRoom(fci.player.club));
     }
 
     chat.JoinRoom("catches");
@@ -576,7 +572,7 @@ public class ChatController : MonoBehaviour, IModalWindow
       dragPanelMessages.gameObject.SetActive(true);
       dragPanelMessages.verticalScrollBar.gameObject.SetActive(true);
       // The catch room, slot 2, gets no input field.
-      inputArea.gameObject.SetActive(index < 2);
+      inputArea.gameObject.SetActive(index < (int)ChatTabButton.Type.OPERATOR);
       settings.SetActive(false);
     }
     else
@@ -678,15 +674,15 @@ public class ChatController : MonoBehaviour, IModalWindow
     // Any room name that is neither a language room nor "catches" is taken as the club room.
     if (room.StartsWith("global_"))
     {
-      rooms[0] = ea.RoomId;
+      rooms[(int)ChatTabButton.Type.GLOBAL] = ea.RoomId;
     }
     else if (room == "catches")
     {
-      rooms[2] = ea.RoomId;
+      rooms[(int)ChatTabButton.Type.OPERATOR] = ea.RoomId;
     }
     else
     {
-      rooms[1] = ea.RoomId; // club
+      rooms[(int)ChatTabButton.Type.CLUB] = ea.RoomId; // club
     }
 
     // A rejoined room starts with an empty history.
@@ -695,7 +691,7 @@ public class ChatController : MonoBehaviour, IModalWindow
     if (currentRoomId == -1)
     {
       currentRoomId = ea.RoomId;
-      SelectRoom(0); // avoid displaying ignored users
+      SelectRoom((int)ChatTabButton.Type.GLOBAL); // avoid displaying ignored users
     }
     else
     {
@@ -716,7 +712,7 @@ public class ChatController : MonoBehaviour, IModalWindow
     // afterwards.
     if (idx == (int)ChatTabButton.Type.CLUB)
     {
-      SelectRoom(0);
+      SelectRoom((int)ChatTabButton.Type.GLOBAL);
     }
     messages.Remove(ea.RoomId);
 
@@ -725,8 +721,7 @@ public class ChatController : MonoBehaviour, IModalWindow
 
   private void HandleNewChatMessage(object sender, EventArgs e)
   {
-    ChatMessage msg = ((ChatEventArgs)e).Message;
-    NewMessage(msg);
+    NewMessage(((ChatEventArgs)e).Message);
   }
 
   public void OpenContextMenu(ChatMessageItem item)
@@ -876,9 +871,9 @@ public class ChatController : MonoBehaviour, IModalWindow
     MonoSingleton<ConfigController>.GetInstance().SaveString(ConfigController.SETTING_CHAT_GLOBAL_ROOM, newLanguage);
 
     // When the language room isn't joined, the choice is only saved and used on the next connect.
-    if (rooms[0] > 0)
+    if (rooms[(int)ChatTabButton.Type.GLOBAL] > 0)
     {
-      chat.LeaveRoom(rooms[0]);
+      chat.LeaveRoom(rooms[(int)ChatTabButton.Type.GLOBAL]);
       chat.JoinRoom(newLanguage);
     }
   }
