@@ -116,12 +116,12 @@ public class ClubController : MonoBehaviour, IModalWindow
 			lblDescription.text = c.description;
 			lblLevel.text = c.experience.level.ToString();
 			lblMembers.text = members + "/" + maxMembers;
-			string s = string.Empty;
+			string ranksText = string.Empty;
 			foreach (ClubRank r in ranks)
 			{
-				s += r.rank + ". " + MonoSingleton<ConfigController>.GetInstance().GetLocalWeightG(r.score) + "\n";
+				ranksText += r.rank + ". " + MonoSingleton<ConfigController>.GetInstance().GetLocalWeightG(r.score) + "\n";
 			}
-			lblRanks.text = s;
+			lblRanks.text = ranksText;
 			Player p = _interface.player;
 			bool isOwnClub = p.club_member && p.club != null && p.club.id == c.id;
 			btnJoin.gameObject.SetActive(!p.club_member);
