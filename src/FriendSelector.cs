@@ -155,15 +155,15 @@ public class FriendSelector : MonoBehaviour {
 	/// <summary>
 	/// Filters the friends.
 	/// </summary>
-	/// <param name='t'>
-	/// T.
+	/// <param name='prefix'>
+	/// Prefix.
 	/// </param>
-	private void FilterFriends( string t ) {
+	private void FilterFriends( string prefix ) {
 		alFriends.Clear();
 		pos = 0;
 		foreach ( FacebookFriend fbf in friends ) {
 			// Case-insensitive prefix match. An empty filter keeps everyone.
-			if ( string.IsNullOrEmpty(t) || fbf.name.ToLower().StartsWith(t.ToLower()) ) {
+			if ( string.IsNullOrEmpty(prefix) || fbf.name.ToLower().StartsWith(prefix.ToLower()) ) {
 				alFriends.Add(fbf);
 			} else {
 				// Friends hidden by the filter lose their selection, so narrowing the search
