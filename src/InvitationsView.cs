@@ -16,8 +16,7 @@ public class InvitationsView : MonoBehaviour
 	void Update ()
 	{
 		// Checked every frame, so this overrides whatever enabled state Start left on the button.
-		int s = selector.GetSelectedCount();
-		btnInvite.SetEnabled(s > 0);
+		btnInvite.SetEnabled(selector.GetSelectedCount() > 0);
 	}
 
 	private void OnColorButtonClick (ColorButton cb) {
