@@ -62,7 +62,7 @@ public class MessagesView : MonoBehaviour
 
             foreach (ClubMembership cm in messages)
             {
-                GameObject go = (GameObject)Instantiate(messageItem);
+                GameObject go = Instantiate(messageItem);
 
                 // Setting transform.parent keeps world scale and changes localScale. Restoring it
                 // keeps the prefab's own scale inside the grid.
