@@ -95,18 +95,18 @@ public class MessageItem : MonoBehaviour, IModalSubController
         int i = 0;
         while (i < alButtons.Count)
         {
-            UIButton ib = (UIButton)alButtons[i];
+            UIButton button = (UIButton)alButtons[i];
 
-            if (ib != null)
+            if (button != null)
             {
-                ColorButton cb = ib.GetComponent<ColorButton>();
+                ColorButton cb = button.GetComponent<ColorButton>();
                 if (cb != null)
                 {
                     cb.SetEnabled(b);
                 }
                 else
                 {
-                    ib.isEnabled = b;
+                    button.isEnabled = b;
                 }
                 ++i;
             }
