@@ -164,11 +164,11 @@ public class RankingItem : MonoBehaviour, IModalSubController
 			if (isOwn)
 				back.color = COLOR_GREEN;
 		}
-		string sclub = cr.club.name;
+		string clubName = cr.club.name;
 		// maxNameChars 0 means no limit; with 10, "Deep Sea Anglers" becomes "Deep Sea A...".
-		if (maxNameChars > 0 && sclub.Length > maxNameChars)
-			sclub = sclub.Substring(0, maxNameChars) + "...";
-		_name.text = sclub;
+		if (maxNameChars > 0 && clubName.Length > maxNameChars)
+			clubName = clubName.Substring(0, maxNameChars) + "...";
+		_name.text = clubName;
 		_score = cr.score;
 		_showUnit = true;
 		score.text = cc.GetLocalWeightG(cr.score);
