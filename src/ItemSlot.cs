@@ -149,30 +149,30 @@ public class ItemSlot : UIComponent
 		}
 		if (this._interface.equipped_items != null)
 		{
-			int num = -1;
-			int num2 = 0;
-			string text = null;
+			int foundTypeId = -1;
+			int typeIndex = 0;
+			string foundName = null;
 			Item item = null;
-			bool flag = false;
+			bool itemChanged = false;
 			for (int i = 0; i < this._interface.equipped_items.Length; i++)
 			{
-				Item item2 = this._interface.equipped_items[i];
+				Item equipped = this._interface.equipped_items[i];
 				// The slot shows the itemIndex-th equipped item of its type. Permanent gadgets are
 				// skipped because ItemPanel lists them in its grid.
-				if (item2.item_type.type == this.itemType && (item2.item_type.type != ItemType.Type.GADGET || !Gadget.IsPermanent(item2.item_type.gadget_type)))
+				if (equipped.item_type.type == this.itemType && (equipped.item_type.type != ItemType.Type.GADGET || !Gadget.IsPermanent(equipped.item_type.gadget_type)))
 				{
-					if (num2 == this.itemIndex)
+					if (typeIndex == this.itemIndex)
 					{
-						if ((this.currentItem != null && this.currentItem.id != item2.id) || this.currentItem == null)
+						if ((this.currentItem != null && this.currentItem.id != equipped.id) || this.currentItem == null)
 						{
-							flag = true;
+							itemChanged = true;
 						}
-						item = item2;
-						num = item2.item_type_id;
-						text = item2.item_type.name;
+						item = equipped;
+						foundTypeId = equipped.item_type_id;
+						foundName = equipped.item_type.name;
 						break;
 					}
-					num2++;
+					typeIndex++;
 				}
 			}
 			// Only non-permanent gadgets count. The count decides whether the second gadget slot
@@ -180,13 +180,13 @@ public class ItemSlot : UIComponent
 			this.equippedGadgets = 0;
 			for (int j = 0; j < this._interface.equipped_items.Length; j++)
 			{
-				Item item3 = this._interface.equipped_items[j];
-				if (item3.item_type.type == ItemType.Type.GADGET && !Gadget.IsPermanent(item3.item_type.gadget_type))
+				Item equipped = this._interface.equipped_items[j];
+				if (equipped.item_type.type == ItemType.Type.GADGET && !Gadget.IsPermanent(equipped.item_type.gadget_type))
 				{
 					this.equippedGadgets++;
 				}
 			}
-			if (num == -1 && this.currentItem != null)
+			if (foundTypeId == -1 && this.currentItem != null)
 			{
 				this.spinner.Hide();
 				this.currentItem = null;
@@ -197,7 +197,7 @@ public class ItemSlot : UIComponent
 				this.conditionBar.SetVisible(false);
 				this.SetWatermark(true);
 			}
-			else if (num != -1)
+			else if (foundTypeId != -1)
 			{
 				// Everything below compares against currentItem, which still holds the previous
 				// frame's item until the end of this block.
@@ -212,7 +212,7 @@ public class ItemSlot : UIComponent
 						this.item.mainTexture = null;
 					}
 				}
-				this.itemName = text;
+				this.itemName = foundName;
 				if (item.condition.type == Condition.Type.DURABILITY)
 				{
 					this.pieces.SetActive(false);
@@ -249,9 +249,9 @@ public class ItemSlot : UIComponent
 							{
 								// Above a minute, hours and minutes are shown: 5400 s gives 90
 								// min, read "01:30".
-								int num3 = Mathf.FloorToInt(this.secondsLeft / 60f);
-								int num4 = Mathf.FloorToInt((float)num3 / 60f);
-								this.pieces.SetText(num4.ToString("D2") + ":" + (num3 % 60).ToString("D2") + Localization.Get("abbrHour"));
+								int minutesLeft = Mathf.FloorToInt(this.secondsLeft / 60f);
+								int hoursLeft = Mathf.FloorToInt(minutesLeft / 60f);
+								this.pieces.SetText(hoursLeft.ToString("D2") + ":" + (minutesLeft % 60).ToString("D2") + Localization.Get("abbrHour"));
 							}
 							else
 							{
@@ -279,8 +279,8 @@ public class ItemSlot : UIComponent
 			if (this.currentItem != null && this.lastItemId == this.currentItem.item_type_id && this.currentItem.condition.type == Condition.Type.USES && this.currentItem.condition.uses_left > this.lastUses && this.delta != null)
 			{
 				this.tDelta = 2f;
-				int num5 = this.currentItem.condition.uses_left - this.lastUses;
-				this.delta.text = "+" + num5.ToString("N0", MonoSingleton<ConfigController>.GetInstance().cultureInfo);
+				int usesGained = this.currentItem.condition.uses_left - this.lastUses;
+				this.delta.text = "+" + usesGained.ToString("N0", MonoSingleton<ConfigController>.GetInstance().cultureInfo);
 				this.delta.alpha = 0f;
 			}
 			if (this.currentItem != null)
@@ -294,14 +294,14 @@ public class ItemSlot : UIComponent
 				this.lastUses = -1;
 				this.lastItemId = -1;
 			}
-			this.currentItemId = num;
+			this.currentItemId = foundTypeId;
 			if (this.currentItemId != this.lastItemId)
 			{
 				this.SetWatermark(this.currentItemId == -1);
 				if (this.currentItemId != -1)
 				{
 					// Any change to a filled slot restarts the 3 s flash (FLASH_TIME).
-					this.tFlash = 3f;
+					this.tFlash = ItemSlot.FLASH_TIME;
 				}
 			}
 			if (item != null && item != this.currentItem)
@@ -429,24 +429,24 @@ public class ItemSlot : UIComponent
 	// Token: 0x06003A6D RID: 14957 RVA: 0x0012F660 File Offset: 0x0012D860
 	private void OpenShopInventory()
 	{
-		int num = 0;
+		int tabIndex = 0;
 		if (this.itemType == ItemType.Type.LINE)
 		{
-			num = 1;
+			tabIndex = 1;
 		}
 		else if (this.itemType == ItemType.Type.HOOK)
 		{
-			num = 2;
+			tabIndex = 2;
 		}
 		else if (this.itemType == ItemType.Type.BAIT)
 		{
-			num = 3;
+			tabIndex = 3;
 		}
 		else if (this.itemType == ItemType.Type.GADGET)
 		{
-			num = 4;
+			tabIndex = 4;
 		}
-		UIController.GetInstance().ShowModal("SHOP_INVENTORY", new int[] { 0, num });
+		UIController.GetInstance().ShowModal("SHOP_INVENTORY", new int[] { (int)ShopInventoryController.Mode.INVENTORY, tabIndex });
 	}
 
 	// Token: 0x06003A6E RID: 14958 RVA: 0x0012F6B8 File Offset: 0x0012D8B8
@@ -500,40 +500,40 @@ public class ItemSlot : UIComponent
 	// Token: 0x06003A70 RID: 14960 RVA: 0x0012F7B0 File Offset: 0x0012D9B0
 	private void SwitchInventory()
 	{
-		int num = -1;
-		int num2 = -1;
+		int inventoryIndex = -1;
+		int equippedIndex = -1;
 		for (int i = 0; i < this._interface.inventory.Length; i++)
 		{
 			if (this._interface.inventory[i].id == this.currentItem.id)
 			{
-				num = i;
+				inventoryIndex = i;
 				break;
 			}
 		}
-		if (num != -1)
+		if (inventoryIndex != -1)
 		{
 			for (int j = 0; j < this._interface.equipped_items.Length; j++)
 			{
 				if (this._interface.equipped_items[j].id == this.currentItem.id)
 				{
-					num2 = j;
+					equippedIndex = j;
 					break;
 				}
 			}
 			for (int k = 0; k < this._interface.inventory.Length - 1; k++)
 			{
-				num++;
-				Item item = this._interface.inventory[num % this._interface.inventory.Length];
+				inventoryIndex++;
+				Item item = this._interface.inventory[inventoryIndex % this._interface.inventory.Length];
 				if (item.id != this.currentItem.id && item.item_type.type == this.currentItem.item_type.type && item.can_equip && !this.CheckEquipped(item))
 				{
-					ArrayList arrayList = new ArrayList();
-					foreach (Item item2 in this._interface.equipped_items)
+					ArrayList equipment = new ArrayList();
+					foreach (Item equipped in this._interface.equipped_items)
 					{
-						arrayList.Add(item2);
+						equipment.Add(equipped);
 					}
-					Item item3 = (Item)arrayList[num2];
-					arrayList[num2] = item;
-					this._interface.Equip(MonoSingleton<ConfigController>.GetInstance().CurrentSpot, arrayList, delegate(Item[] items)
+					Item replaced = (Item)equipment[equippedIndex];
+					equipment[equippedIndex] = item;
+					this._interface.Equip(MonoSingleton<ConfigController>.GetInstance().CurrentSpot, equipment, delegate(Item[] items)
 					{
 						base.StartCoroutine(GameController.GetInstance().EquipItem(item));
 					});
@@ -601,7 +601,7 @@ public class ItemSlot : UIComponent
 	// Token: 0x06003A75 RID: 14965 RVA: 0x0012FB3C File Offset: 0x0012DD3C
 	private void SetClickable()
 	{
-		bool flag = false;
+		bool canClick = false;
 		if (GameController.GetInstance() == null)
 		{
 			return;
@@ -612,20 +612,20 @@ public class ItemSlot : UIComponent
 		{
 			if (ItemSlot.CanOpenShop())
 			{
-				flag = true;
+				canClick = true;
 			}
 		}
 		else
 		{
-			flag = this.currentItem != null && Gadget.IsUsable(this.currentItem.item_type.gadget_type) && this.currentItem.CanUse();
+			canClick = this.currentItem != null && Gadget.IsUsable(this.currentItem.item_type.gadget_type) && this.currentItem.CanUse();
 		}
-		if (!flag)
+		if (!canClick)
 		{
 			// Losing clickability drops any hover state so the tint resets.
 			this.isHover = false;
 		}
 		// The parent's blockDuringRepair and an inactive view override everything above.
-		this.isClickable = flag && this._parent != null && !this._parent.blockDuringRepair && this.ui.isViewActive;
+		this.isClickable = canClick && this._parent != null && !this._parent.blockDuringRepair && this.ui.isViewActive;
 		this.click.isEnabled = this.isClickable;
 	}
 
