@@ -63,7 +63,7 @@ public class ItemPanel : UIComponent
 			// alPerma mirrors exactly the gadgets placed in the grid: permanent, USES-type, with
 			// uses left.
 			this.alPerma.Clear();
-			int num = 0;
+			int gadgetNumber = 0;
 			foreach (Item item in this._interface.equipped_items)
 			{
 				if (item.item_type.type == ItemType.Type.GADGET && Gadget.IsPermanent(item.item_type.gadget_type))
@@ -73,18 +73,18 @@ public class ItemPanel : UIComponent
 						if (item.condition.uses_left > 0)
 						{
 							this.alPerma.Add(item.id);
-							GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.permaGadget);
+							GameObject gadgetObject = UnityEngine.Object.Instantiate<GameObject>(this.permaGadget);
 							// Names are numbered in equipped order: "0_pg", "1_pg", ...
-							gameObject.name = num++ + "_pg";
-							Transform transform = gameObject.transform;
-							PermaGadget component = gameObject.GetComponent<PermaGadget>();
-							// Reparenting through transform.parent keeps world scale, which
+							gadgetObject.name = gadgetNumber++ + "_pg";
+							Transform gadgetTransform = gadgetObject.transform;
+							PermaGadget gadget = gadgetObject.GetComponent<PermaGadget>();
+							// Reparenting through gadgetTransform.parent keeps world scale, which
 							// changes localScale. Restoring it keeps the prefab's own scale under
 							// the grid.
-							Vector3 localScale = transform.localScale;
-							transform.parent = this.gadgetGrid.transform;
-							transform.localScale = localScale;
-							component.SetData(item, this);
+							Vector3 localScale = gadgetTransform.localScale;
+							gadgetTransform.parent = this.gadgetGrid.transform;
+							gadgetTransform.localScale = localScale;
+							gadget.SetData(item, this);
 						}
 					}
 				}
@@ -124,8 +124,8 @@ public class ItemPanel : UIComponent
 			}
 			return;
 		}
-		int num = 0;
-		bool flag = true;
+		int permanentCount = 0;
+		bool allListed = true;
 		for (int i = 0; i < this._interface.equipped_items.Length; i++)
 		{
 			Item item = this._interface.equipped_items[i];
@@ -133,21 +133,21 @@ public class ItemPanel : UIComponent
 			{
 				if (Gadget.IsPermanent(item.item_type.gadget_type))
 				{
-					// Counts permanent gadgets still in use. flag goes false as soon as one of
+					// Counts permanent gadgets still in use. allListed goes false as soon as one of
 					// them is missing from alPerma.
 					if (item.condition.type != Condition.Type.USES || item.condition.uses_left != 0)
 					{
-						num++;
-						flag = false;
+						permanentCount++;
+						allListed = false;
 						for (int j = 0; j < this.alPerma.Count; j++)
 						{
 							if (this.alPerma[j] == item.id)
 							{
-								flag = true;
+								allListed = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!allListed)
 						{
 							break;
 						}
@@ -155,26 +155,26 @@ public class ItemPanel : UIComponent
 				}
 			}
 		}
-		bool flag2 = false;
-		foreach (Item item2 in this._interface.equipped_items)
+		bool listedRanOut = false;
+		foreach (Item equipped in this._interface.equipped_items)
 		{
 			// Catches a listed gadget whose uses have reached 0 so the grid drops it.
-			if (item2.item_type.type == ItemType.Type.GADGET && item2.condition.type == Condition.Type.USES && item2.condition.uses_left == 0 && this.alPerma.IndexOf(item2.id) != -1)
+			if (equipped.item_type.type == ItemType.Type.GADGET && equipped.condition.type == Condition.Type.USES && equipped.condition.uses_left == 0 && this.alPerma.IndexOf(equipped.id) != -1)
 			{
-				flag2 = true;
+				listedRanOut = true;
 				break;
 			}
 		}
 		// The grid is rebuilt on a run-out, a new gadget or a count mismatch; otherwise it is left
 		// alone.
-		if (flag2 || !flag || num != this.alPerma.Count)
+		if (listedRanOut || !allListed || permanentCount != this.alPerma.Count)
 		{
 			this.SetPermaGadgets();
 		}
 		if (this.showRepair)
 		{
-			Vector3 vector = Input.mousePosition;
-			this.repairCursor.cachedTransform.localPosition = new Vector3(vector.x + 10f, vector.y + 20f, this.repairCursor.cachedTransform.localPosition.z);
+			Vector3 mousePosition = Input.mousePosition;
+			this.repairCursor.cachedTransform.localPosition = new Vector3(mousePosition.x + 10f, mousePosition.y + 20f, this.repairCursor.cachedTransform.localPosition.z);
 		}
 		else
 		{
