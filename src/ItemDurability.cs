@@ -8,8 +8,7 @@ public class ItemDurability : MonoBehaviour
 	{
 		// Captures the full-bar width before any Update shrinks the sprite. Every later width is a
 		// fraction of this value.
-		UISprite uisprite = this.progressSprite;
-		this.w = (float)uisprite.width;
+		this.fullWidth = this.progressSprite.width;
 	}
 
 	// Token: 0x06003A35 RID: 14901 RVA: 0x0012D730 File Offset: 0x0012B930
@@ -28,7 +27,7 @@ public class ItemDurability : MonoBehaviour
 			{
 				this.progressSprite.color = Color32.Lerp(this.cYellow, this.cGreen, (this.val - 0.5f) / 0.5f);
 			}
-			this.progressSprite.width = (int)(this.val * this.w);
+			this.progressSprite.width = (int)(this.val * this.fullWidth);
 			// Floored, so 0.999 shows "99%". Only exactly 1 shows "100%".
 			this.progress.text = Mathf.Floor(this.val * 100f) + "%";
 			this.adjustValue = false;
@@ -58,7 +57,7 @@ public class ItemDurability : MonoBehaviour
 	public UILabel progress;
 
 	// Token: 0x04003804 RID: 14340
-	private float w;
+	private float fullWidth;
 
 	// Token: 0x04003805 RID: 14341
 	private bool adjustValue;
