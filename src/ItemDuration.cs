@@ -8,8 +8,7 @@ public class ItemDuration : MonoBehaviour
 	{
 		// Full width is stored once. Inactive items draw at this width, active ones at a fraction
 		// of it.
-		UISprite uisprite = this.progressSprite;
-		this.w = (float)uisprite.width;
+		this.fullWidth = this.progressSprite.width;
 	}
 
 	// Token: 0x06003A39 RID: 14905 RVA: 0x0012D834 File Offset: 0x0012BA34
@@ -18,35 +17,35 @@ public class ItemDuration : MonoBehaviour
 		if (this.adjustValue)
 		{
 			// Both durations are reduced to seconds. Example: 0 d 2 h 0 m 0 s gives 7200.
-			float num = this.condition.duration.days * 24 * 60 * 60 + this.condition.duration.hours * 60 * 60 + this.condition.duration.minutes * 60 + this.condition.duration.seconds;
-			float num2 = this.condition.duration_left.days * 24 * 60 * 60 + this.condition.duration_left.hours * 60 * 60 + this.condition.duration_left.minutes * 60 + this.condition.duration_left.seconds;
+			float totalSeconds = this.condition.duration.days * 24 * 60 * 60 + this.condition.duration.hours * 60 * 60 + this.condition.duration.minutes * 60 + this.condition.duration.seconds;
+			float secondsLeft = this.condition.duration_left.days * 24 * 60 * 60 + this.condition.duration_left.hours * 60 * 60 + this.condition.duration_left.minutes * 60 + this.condition.duration_left.seconds;
 			if (this.condition.active)
 			{
 				// Capped at 1 so a remaining time above the total never overdraws the bar. 1800 s
 				// left of 7200 gives 0.25, a red-to-yellow shade.
-				float num3 = Mathf.Min(1f, num2 / num);
-				if (num3 < 0.5f)
+				float fractionLeft = Mathf.Min(1f, secondsLeft / totalSeconds);
+				if (fractionLeft < 0.5f)
 				{
-					this.progressSprite.color = Color32.Lerp(this.cRed, this.cYellow, num3 / 0.5f);
+					this.progressSprite.color = Color32.Lerp(this.cRed, this.cYellow, fractionLeft / 0.5f);
 				}
 				else
 				{
-					this.progressSprite.color = Color32.Lerp(this.cYellow, this.cGreen, (num3 - 0.5f) / 0.5f);
+					this.progressSprite.color = Color32.Lerp(this.cYellow, this.cGreen, (fractionLeft - 0.5f) / 0.5f);
 				}
-				this.progressSprite.width = (int)(num3 * this.w);
+				this.progressSprite.width = (int)(fractionLeft * this.fullWidth);
 			}
 			else
 			{
 				this.progressSprite.color = Color.white;
-				this.progressSprite.width = (int)this.w;
+				this.progressSprite.width = (int)this.fullWidth;
 			}
 			// An active item shows time left; an unused one shows its full duration.
 			DHMS duration = ((!this.condition.active) ? this.condition.duration : this.condition.duration_left);
 			// Only hours and minutes appear, so days are not shown. 1 d 3 h 5 m reads "03:05" plus
 			// the hour suffix.
-			string text = duration.hours.ToString("D2") + ":" + duration.minutes.ToString("D2") + Localization.Get("abbrHour");
-			this.duration_active.text = text;
-			this.duration_unused.text = text;
+			string timeText = duration.hours.ToString("D2") + ":" + duration.minutes.ToString("D2") + Localization.Get("abbrHour");
+			this.duration_active.text = timeText;
+			this.duration_unused.text = timeText;
 			this.adjustValue = false;
 		}
 	}
@@ -80,7 +79,7 @@ public class ItemDuration : MonoBehaviour
 	public UILabel duration_active;
 
 	// Token: 0x0400380D RID: 14349
-	private float w;
+	private float fullWidth;
 
 	// Token: 0x0400380E RID: 14350
 	private bool adjustValue;
