@@ -174,15 +174,15 @@ public class PermaGadget : UIComponent
 					{
 						// Example: 5 to 3 shows a red "-2" with a sound, and 3 to 8 shows a green
 						// "+5".
-						int num = currentUses - lastUses;
+						int change = currentUses - lastUses;
 						if (delta != null)
 						{
-							delta.text = ((num > 0) ? "+" : string.Empty) + num.ToString("N0", MonoSingleton<ConfigController>.GetInstance().cultureInfo);
-							tDelta = 2f;
+							delta.text = ((change > 0) ? "+" : string.Empty) + change.ToString("N0", MonoSingleton<ConfigController>.GetInstance().cultureInfo);
+							tDelta = DELTA_TIME;
 							delta.cachedTransform.localPosition = deltaPos;
 							delta.alpha = 1f;
-							delta.color = ((num > 0) ? colPositive : colNegative);
-							if (num < 0)
+							delta.color = ((change > 0) ? colPositive : colNegative);
+							if (change < 0)
 							{
 								StartCoroutine(PlaySound("SoundBundleIngame/use_gadget.wav"));
 							}
@@ -206,7 +206,7 @@ public class PermaGadget : UIComponent
 		{
 			tDelta = Mathf.Max(0f, tDelta - Time.deltaTime);
 			// Rises 40 units over the 2 seconds, so at tDelta 1 it is 20 units up.
-			delta.cachedTransform.localPosition = new Vector3(deltaPos.x, deltaPos.y + 40f * (1f - tDelta / 2f), 0f);
+			delta.cachedTransform.localPosition = new Vector3(deltaPos.x, deltaPos.y + DELTA_DISTANCE * (1f - tDelta / DELTA_TIME), 0f);
 			if (tDelta < 1f)
 			{
 				// Fades out over the final second.
@@ -292,7 +292,7 @@ public class PermaGadget : UIComponent
 		{
 			UIController.GetInstance().ShowModal("SHOP_INVENTORY", new int[2]
 			{
-				0,
+				(int)ShopInventoryController.Mode.INVENTORY,
 				4
 			});
 		}
@@ -313,19 +313,18 @@ public class PermaGadget : UIComponent
 		// remaining items.
 		base.gameObject.transform.localScale = 0.0001f * Vector3.one;
 		UIController.GetInstance().ActivateView(false, true);
-		System.Collections.ArrayList arrayList = new System.Collections.ArrayList();
-		Item[] equipped_items = _interface.equipped_items;
-		foreach (Item item in equipped_items)
+		System.Collections.ArrayList keptItems = new System.Collections.ArrayList();
+		foreach (Item item in _interface.equipped_items)
 		{
 			// Removes every equipped item of this type, not just this instance.
 			if (item.item_type_id != currentItemId)
 			{
-				arrayList.Add(item);
+				keptItems.Add(item);
 			}
 		}
 		Tooltip.Hide();
 		StartCoroutine(PlaySound("CommonSoundBundle/ausruesten.wav"));
-		_interface.Equip(MonoSingleton<ConfigController>.GetInstance().CurrentSpot, arrayList, delegate(Item[] items)
+		_interface.Equip(MonoSingleton<ConfigController>.GetInstance().CurrentSpot, keptItems, delegate(Item[] items)
 		{
 			GameController.GetInstance().EquipItemsAndStart(items, delegate
 			{
