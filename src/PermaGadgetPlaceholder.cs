@@ -29,7 +29,7 @@ public class PermaGadgetPlaceholder : MonoBehaviour
 		{
 			UIController.GetInstance().ShowModal("SHOP_INVENTORY", new int[2]
 			{
-				0,
+				(int)ShopInventoryController.Mode.INVENTORY,
 				4
 			});
 		}
