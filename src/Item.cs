@@ -32,9 +32,9 @@ public class Item : TFCGameObjectWithId
     /// </summary>
     public Hashtable GetUsage()
     {
-        Hashtable obj = condition.GetUsage();
-        obj["item_id"] = id;
-        return obj;
+        Hashtable usage = condition.GetUsage();
+        usage["item_id"] = id;
+        return usage;
     }
 
     /// <summary>
