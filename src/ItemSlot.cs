@@ -104,7 +104,7 @@ public class ItemSlot : UIComponent
 		{
 			this.item.alpha = 1f;
 		}
-		GameController instance = GameController.GetInstance();
+		GameController game = GameController.GetInstance();
 		this.tBlink += Time.deltaTime;
 		if (this.currentItem == null)
 		{
@@ -122,7 +122,7 @@ public class ItemSlot : UIComponent
 			{
 				// Empty gadget slots only show in Targeting or EquipmentMissing. clickHere shows
 				// only when the slot is fully opaque.
-				this.widget.alpha = ((instance.state == GameController.State.Targeting || instance.state == GameController.State.EquipmentMissing) ? this.widget.alpha : 0f);
+				this.widget.alpha = ((game.state == GameController.State.Targeting || game.state == GameController.State.EquipmentMissing) ? this.widget.alpha : 0f);
 				this.clickHere.cachedGameObject.SetActive(this.widget.alpha == 1f);
 			}
 		}
