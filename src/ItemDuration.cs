@@ -1,9 +1,7 @@
 using UnityEngine;
 
-// Token: 0x020006F5 RID: 1781
 public class ItemDuration : MonoBehaviour
 {
-	// Token: 0x06003A38 RID: 14904 RVA: 0x0012D819 File Offset: 0x0012BA19
 	private void Awake()
 	{
 		// Full width is stored once. Inactive items draw at this width, active ones at a fraction
@@ -11,7 +9,6 @@ public class ItemDuration : MonoBehaviour
 		this.fullWidth = this.progressSprite.width;
 	}
 
-	// Token: 0x06003A39 RID: 14905 RVA: 0x0012D834 File Offset: 0x0012BA34
 	private void Update()
 	{
 		if (this.adjustValue)
@@ -50,7 +47,6 @@ public class ItemDuration : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06003A3A RID: 14906 RVA: 0x0012DAA4 File Offset: 0x0012BCA4
 	public void SetCondition(Condition c)
 	{
 		this.condition = c;
@@ -60,30 +56,21 @@ public class ItemDuration : MonoBehaviour
 		this.duration_unused.cachedGameObject.SetActive(!c.active);
 	}
 
-	// Token: 0x04003807 RID: 14343
 	private Color32 cRed = new Color32(192, 36, 40, byte.MaxValue);
 
-	// Token: 0x04003808 RID: 14344
 	private Color32 cYellow = new Color32(245, 221, 0, byte.MaxValue);
 
-	// Token: 0x04003809 RID: 14345
 	private Color32 cGreen = new Color32(135, 197, 51, byte.MaxValue);
 
-	// Token: 0x0400380A RID: 14346
 	public UISprite progressSprite;
 
-	// Token: 0x0400380B RID: 14347
 	public UILabel duration_unused;
 
-	// Token: 0x0400380C RID: 14348
 	public UILabel duration_active;
 
-	// Token: 0x0400380D RID: 14349
 	private float fullWidth;
 
-	// Token: 0x0400380E RID: 14350
 	private bool adjustValue;
 
-	// Token: 0x0400380F RID: 14351
 	private Condition condition;
 }

@@ -2,21 +2,15 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-// Token: 0x020006F9 RID: 1785
 public class ItemPanel : UIComponent
 {
-	// Token: 0x17000C84 RID: 3204
-	// (get) Token: 0x06003A50 RID: 14928 RVA: 0x0012DC2E File Offset: 0x0012BE2E
-	// (set) Token: 0x06003A51 RID: 14929 RVA: 0x0012DC36 File Offset: 0x0012BE36
 	public bool blockDuringRepair { get; set; }
 
-	// Token: 0x06003A52 RID: 14930 RVA: 0x0012DC3F File Offset: 0x0012BE3F
 	private void Awake()
 	{
 		this.wasSignSet = false;
 	}
 
-	// Token: 0x06003A53 RID: 14931 RVA: 0x0012DC48 File Offset: 0x0012BE48
 	public void OnTweenFinished()
 	{
 		// Called when the show/hide tween ends. ItemSlot only runs its "+N" rise animation while
@@ -24,13 +18,11 @@ public class ItemPanel : UIComponent
 		this.isFullyVisible = this.isVisible;
 	}
 
-	// Token: 0x06003A54 RID: 14932 RVA: 0x0012DC56 File Offset: 0x0012BE56
 	public bool IsFullyVisible()
 	{
 		return this.isFullyVisible;
 	}
 
-	// Token: 0x06003A55 RID: 14933 RVA: 0x0012DC60 File Offset: 0x0012BE60
 	private void Start()
 	{
 		base.Start();
@@ -49,7 +41,6 @@ public class ItemPanel : UIComponent
 		this.SetPermaGadgets();
 	}
 
-	// Token: 0x06003A56 RID: 14934 RVA: 0x0012DCEC File Offset: 0x0012BEEC
 	private void SetPermaGadgets()
 	{
 		// DestroyImmediate is required here. Destroy only takes effect at frame end, so childCount
@@ -93,7 +84,6 @@ public class ItemPanel : UIComponent
 		}
 	}
 
-	// Token: 0x06003A57 RID: 14935 RVA: 0x0012DE7C File Offset: 0x0012C07C
 	private void Update()
 	{
 		// The sign is set once, on the first Update, not in Start.
@@ -182,46 +172,33 @@ public class ItemPanel : UIComponent
 		}
 	}
 
-	// Token: 0x06003A58 RID: 14936 RVA: 0x0012E0EA File Offset: 0x0012C2EA
 	private void OnShowRepair(bool b, GameObject _gameObject)
 	{
 		this.repairCursor.cachedGameObject.SetActive(b);
 		this.showRepair = b;
 	}
 
-	// Token: 0x04003816 RID: 14358
 	private bool isFullyVisible = true;
 
-	// Token: 0x04003817 RID: 14359
 	public UISprite repairCursor;
 
-	// Token: 0x04003818 RID: 14360
 	private bool needsLoading;
 
-	// Token: 0x04003819 RID: 14361
 	private bool isLoading;
 
-	// Token: 0x0400381A RID: 14362
 	public GameObject permaGadget;
 
-	// Token: 0x0400381B RID: 14363
 	public UIGrid gadgetGrid;
 
-	// Token: 0x0400381C RID: 14364
 	private bool showRepair;
 
-	// Token: 0x0400381D RID: 14365
 	public ItemSlot[] itemSlots;
 
-	// Token: 0x0400381E RID: 14366
 	private List<int> alPerma;
 
-	// Token: 0x0400381F RID: 14367
 	private bool isVisible;
 
-	// Token: 0x04003820 RID: 14368
 	private bool wasSignSet;
 
-	// Token: 0x04003821 RID: 14369
 	private GameController.State lastState;
 }

@@ -3,15 +3,10 @@ using System.Collections;
 using TheFishingClub.Analytics;
 using UnityEngine;
 
-// Token: 0x020006FB RID: 1787
 public class ItemSlot : UIComponent
 {
-	// Token: 0x17000C85 RID: 3205
-	// (get) Token: 0x06003A61 RID: 14945 RVA: 0x0012E77C File Offset: 0x0012C97C
-	// (set) Token: 0x06003A62 RID: 14946 RVA: 0x0012E784 File Offset: 0x0012C984
 	public delOnShowRepair repairListener { get; set; }
 
-	// Token: 0x06003A63 RID: 14947 RVA: 0x0012E7A9 File Offset: 0x0012C9A9
 	public void SetParent(ItemPanel _p)
 	{
 		// Required before Update runs the "+N" animation, which calls _parent.IsFullyVisible.
@@ -19,7 +14,6 @@ public class ItemSlot : UIComponent
 		this._parent = _p;
 	}
 
-	// Token: 0x06003A64 RID: 14948 RVA: 0x0012E7B2 File Offset: 0x0012C9B2
 	private void Awake()
 	{
 		this.ui = UIController.GetInstance();
@@ -32,7 +26,6 @@ public class ItemSlot : UIComponent
 		}
 	}
 
-	// Token: 0x06003A65 RID: 14949 RVA: 0x0012E7F0 File Offset: 0x0012C9F0
 	private void Start()
 	{
 		base.Start();
@@ -47,7 +40,6 @@ public class ItemSlot : UIComponent
 		this.widget = base.GetComponent<UIWidget>();
 	}
 
-	// Token: 0x06003A66 RID: 14950 RVA: 0x0012E864 File Offset: 0x0012CA64
 	private void SetWatermark(bool activate)
 	{
 		// Every watermark is hidden first, so at most the one for itemType is shown. clickHere
@@ -81,7 +73,6 @@ public class ItemSlot : UIComponent
 		this.clickHere.cachedGameObject.SetActive(activate);
 	}
 
-	// Token: 0x06003A67 RID: 14951 RVA: 0x0012E94F File Offset: 0x0012CB4F
 	private void OnEnable()
 	{
 		// -1 means an empty slot. currentItemId starts at -2, so enabling before the first Update
@@ -90,7 +81,6 @@ public class ItemSlot : UIComponent
 		this.spinner.Hide();
 	}
 
-	// Token: 0x06003A68 RID: 14952 RVA: 0x0012E970 File Offset: 0x0012CB70
 	private void Update()
 	{
 		if (this.item.mainTexture != null && this.tFlash > 0f && !UIController.GetInstance().IsModalViewVisible())
@@ -322,7 +312,6 @@ public class ItemSlot : UIComponent
 		}
 	}
 
-	// Token: 0x06003A69 RID: 14953 RVA: 0x0012F417 File Offset: 0x0012D617
 	private void LoadImage(string url)
 	{
 		// The old texture is cleared and the spinner runs until OnImageLoaded.
@@ -332,7 +321,6 @@ public class ItemSlot : UIComponent
 		ImageProxy.GetImage(url, new delOnImageLoaded(this.OnImageLoaded));
 	}
 
-	// Token: 0x06003A6A RID: 14954 RVA: 0x0012F444 File Offset: 0x0012D644
 	private void OnImageLoaded(Texture t, string url)
 	{
 		// A picture asked for an item the slot no longer shows is dropped.
@@ -345,14 +333,12 @@ public class ItemSlot : UIComponent
 		this.spinner.Hide();
 	}
 
-	// Token: 0x06003A6B RID: 14955 RVA: 0x0012F464 File Offset: 0x0012D664
 	public void SetCondition(Item item)
 	{
 		this._condition = item.condition.durability_left;
 		this.conditionBar.SetValue(this._condition);
 	}
 
-	// Token: 0x06003A6C RID: 14956 RVA: 0x0012F488 File Offset: 0x0012D688
 	private void UpdateColor(Item _item)
 	{
 		// Outside an active view the slot is drawn plain white at the shared 0.33 alpha.
@@ -426,7 +412,6 @@ public class ItemSlot : UIComponent
 		this.background.alpha = this.alpha;
 	}
 
-	// Token: 0x06003A6D RID: 14957 RVA: 0x0012F660 File Offset: 0x0012D860
 	private void OpenShopInventory()
 	{
 		int tabIndex = 0;
@@ -449,7 +434,6 @@ public class ItemSlot : UIComponent
 		UIController.GetInstance().ShowModal("SHOP_INVENTORY", new int[] { (int)ShopInventoryController.Mode.INVENTORY, tabIndex });
 	}
 
-	// Token: 0x06003A6E RID: 14958 RVA: 0x0012F6B8 File Offset: 0x0012D8B8
 	private void OnClick()
 	{
 		if (this._interface == null)
@@ -484,7 +468,6 @@ public class ItemSlot : UIComponent
 		}
 	}
 
-	// Token: 0x06003A6F RID: 14959 RVA: 0x0012F76C File Offset: 0x0012D96C
 	private bool CheckEquipped(Item it)
 	{
 		foreach (Item item in this._interface.equipped_items)
@@ -497,7 +480,6 @@ public class ItemSlot : UIComponent
 		return false;
 	}
 
-	// Token: 0x06003A70 RID: 14960 RVA: 0x0012F7B0 File Offset: 0x0012D9B0
 	private void SwitchInventory()
 	{
 		int inventoryIndex = -1;
@@ -543,7 +525,6 @@ public class ItemSlot : UIComponent
 		}
 	}
 
-	// Token: 0x06003A71 RID: 14961 RVA: 0x0012F970 File Offset: 0x0012DB70
 	private void OnHover(bool b)
 	{
 		// Non-clickable slots keep isHover false, which SetClickable also enforces.
@@ -560,7 +541,6 @@ public class ItemSlot : UIComponent
 		}
 	}
 
-	// Token: 0x06003A72 RID: 14962 RVA: 0x0012F99C File Offset: 0x0012DB9C
 	private bool CheckRepair(Item item)
 	{
 		// Repair needs a durability item below 1 whose type is repairable and that has a repair
@@ -568,7 +548,6 @@ public class ItemSlot : UIComponent
 		return item != null && item.condition.type == Condition.Type.DURABILITY && item.condition.durability_left < 1f && item.item_type.repairable && item.repair_price != null;
 	}
 
-	// Token: 0x06003A73 RID: 14963 RVA: 0x0012F9F8 File Offset: 0x0012DBF8
 	protected override string GetTooltipText()
 	{
 		// Priority: repair price, then name and description, then the buy hint. Otherwise the
@@ -591,14 +570,12 @@ public class ItemSlot : UIComponent
 		return MonoSingleton<ConfigController>.GetInstance().FormatDescription(text.Replace("\\n", "\n"));
 	}
 
-	// Token: 0x06003A74 RID: 14964 RVA: 0x0012FB08 File Offset: 0x0012DD08
 	public static bool CanOpenShop()
 	{
 		GameController.State state = GameController.GetInstance().state;
 		return state == GameController.State.EquipmentMissing || state == GameController.State.Targeting || state == GameController.State.BoatTargeting;
 	}
 
-	// Token: 0x06003A75 RID: 14965 RVA: 0x0012FB3C File Offset: 0x0012DD3C
 	private void SetClickable()
 	{
 		bool canClick = false;
@@ -629,139 +606,95 @@ public class ItemSlot : UIComponent
 		this.click.isEnabled = this.isClickable;
 	}
 
-	// Token: 0x04003835 RID: 14389
 	private const float FLASH_TIME = 3f;
 
-	// Token: 0x04003836 RID: 14390
 	public ItemType.Type itemType;
 
-	// Token: 0x04003837 RID: 14391
 	public int itemIndex;
 
-	// Token: 0x04003838 RID: 14392
 	public ConditionBar conditionBar;
 
-	// Token: 0x04003839 RID: 14393
 	public BackgroundLabel pieces;
 
-	// Token: 0x0400383A RID: 14394
 	private float tDelta;
 
-	// Token: 0x0400383B RID: 14395
 	[SerializeField]
 	private UILabel delta;
 
-	// Token: 0x0400383C RID: 14396
 	private Vector3 deltaPos;
 
-	// Token: 0x0400383D RID: 14397
 	private string itemName;
 
 	// The url of the picture asked for the item shown; null while the slot is empty.
 	private string imageUrl;
 
-	// Token: 0x0400383E RID: 14398
 	private Item currentItem;
 
-	// Token: 0x0400383F RID: 14399
 	private float secondsLeft;
 
-	// Token: 0x04003840 RID: 14400
 	public UISprite background;
 
-	// Token: 0x04003841 RID: 14401
 	public UITexture item;
 
-	// Token: 0x04003842 RID: 14402
 	public Spinner spinner;
 
-	// Token: 0x04003843 RID: 14403
 	public UISprite watermark_rod;
 
-	// Token: 0x04003844 RID: 14404
 	public UISprite watermark_line;
 
-	// Token: 0x04003845 RID: 14405
 	public UISprite watermark_hook;
 
-	// Token: 0x04003846 RID: 14406
 	public UISprite watermark_bait;
 
-	// Token: 0x04003847 RID: 14407
 	public UISprite watermark_gadget;
 
-	// Token: 0x04003848 RID: 14408
 	public UISprite key;
 
-	// Token: 0x04003849 RID: 14409
 	public UILabel clickHere;
 
-	// Token: 0x0400384A RID: 14410
 	private bool isClickable;
 
-	// Token: 0x0400384B RID: 14411
 	private UIWidget widget;
 
-	// Token: 0x0400384C RID: 14412
 	private Color lastColor;
 
-	// Token: 0x0400384D RID: 14413
 	private float alpha = 0.33f;
 
-	// Token: 0x0400384E RID: 14414
 	private bool isHover;
 
-	// Token: 0x0400384F RID: 14415
 	private Collider _collider;
 
-	// Token: 0x04003850 RID: 14416
 	private ButtonClick click;
 
-	// Token: 0x04003851 RID: 14417
 	private float tBlink;
 
-	// Token: 0x04003852 RID: 14418
 	private float tFlash;
 
-	// Token: 0x04003853 RID: 14419
 	private ItemPanel _parent;
 
-	// Token: 0x04003854 RID: 14420
 	private UIController ui;
 
-	// Token: 0x04003855 RID: 14421
 	private Color hoverColor = Color.white;
 
-	// Token: 0x04003856 RID: 14422
 	private Color equippedColor = Color.white;
 
-	// Token: 0x04003857 RID: 14423
 	private Color repairColor = Color.white;
 
-	// Token: 0x04003858 RID: 14424
 	private Color activateColor = new Color(0.70980394f, 0.9607843f, 0.28235295f);
 
-	// Token: 0x04003859 RID: 14425
 	private Color clickHereColor = Color.white;
 
-	// Token: 0x0400385A RID: 14426
 	private int equippedGadgets;
 
-	// Token: 0x0400385B RID: 14427
 	private float _condition = 1f;
 
-	// Token: 0x0400385C RID: 14428
 	private int currentItemId = -2;
 
-	// Token: 0x0400385D RID: 14429
 	private int lastItemId = -1;
 
-	// Token: 0x0400385E RID: 14430
 	private int lastUses = -1;
 
-	// Token: 0x0400385F RID: 14431
 	private float lastDurability = -1f;
 
-	// Token: 0x04003860 RID: 14432
 	private float lastSecondsLeft = -1f;
 }
