@@ -308,11 +308,11 @@ public class ConfigController : MonoSingleton<ConfigController>
 
         // Share options are saved as tri-state values: 0 = off, 1 = on, 2 = never chosen. This
         // lets a later load tell a default apart from an explicit choice.
-        int numByte = isShareCatchSet ? (_shareCatches ? 1 : 0) : 2;
-        SaveInt("CC_SHARECATCHES", numByte);
+        int shareChoice = isShareCatchSet ? (_shareCatches ? 1 : 0) : 2;
+        SaveInt("CC_SHARECATCHES", shareChoice);
 
-        numByte = isShareQuestSet ? (_shareQuests ? 1 : 0) : 2;
-        SaveInt("CC_SHAREQUESTS", numByte);
+        shareChoice = isShareQuestSet ? (_shareQuests ? 1 : 0) : 2;
+        SaveInt("CC_SHAREQUESTS", shareChoice);
 
         SaveInt("CC_CANVIBRATE", _canVibrate ? 1 : 0);
         SaveInt("CC_RECORDCATCHVIDEO", _recordCatchVideo ? 1 : 0);
@@ -346,14 +346,14 @@ public class ConfigController : MonoSingleton<ConfigController>
         _showKOTSFlag = LoadInt("CC_SHOWKOTSFLAG", 1) == 1;
         _graphicsAuto = LoadInt("CC_GRAPHICSAUTO", 1) == 1;
         
-        int numByte = LoadInt("CC_SHARECATCHES", 2);
-        isShareCatchSet = (numByte!=2);
+        int shareChoice = LoadInt("CC_SHARECATCHES", 2);
+        isShareCatchSet = (shareChoice!=2);
         // Set on the field, not the property, so a never-chosen option (2) stays unchosen.
-        _shareCatches = (numByte == 1);
+        _shareCatches = (shareChoice == 1);
         
-        numByte = LoadInt("CC_SHAREQUESTS", 2);
-        isShareQuestSet = (numByte!=2);
-        _shareQuests = (numByte == 1);
+        shareChoice = LoadInt("CC_SHAREQUESTS", 2);
+        isShareQuestSet = (shareChoice!=2);
+        _shareQuests = (shareChoice == 1);
         
         _canVibrate = LoadInt("CC_CANVIBRATE", 1) == 1;
         _recordCatchVideo = LoadInt("CC_RECORDCATCHVIDEO", 1) == 1;
@@ -482,15 +482,15 @@ public class ConfigController : MonoSingleton<ConfigController>
                 string resultStr = string.Empty;
                 if (format == "WE")
                 {
-                    string percentStr = s.Substring(s.IndexOf("|", s.IndexOf("#"))+1, s.IndexOf("#",  s.IndexOf("|", s.IndexOf("#"))) - s.IndexOf("|", s.IndexOf("#"))-1);
-                    float val = float.Parse(percentStr);
+                    string weightStr = s.Substring(s.IndexOf("|", s.IndexOf("#"))+1, s.IndexOf("#",  s.IndexOf("|", s.IndexOf("#"))) - s.IndexOf("|", s.IndexOf("#"))-1);
+                    float val = float.Parse(weightStr);
 
                     resultStr = GetLocalWeightKg(val, 0);
                 }
                 else if (format == "HE")
                 {
-                    string percentStr = s.Substring(s.IndexOf("|", s.IndexOf("#"))+1, s.IndexOf("#",  s.IndexOf("|", s.IndexOf("#"))) - s.IndexOf("|", s.IndexOf("#"))-1);
-                    float val = float.Parse(percentStr);
+                    string heightStr = s.Substring(s.IndexOf("|", s.IndexOf("#"))+1, s.IndexOf("#",  s.IndexOf("|", s.IndexOf("#"))) - s.IndexOf("|", s.IndexOf("#"))-1);
+                    float val = float.Parse(heightStr);
 
                     resultStr = GetLocalHeight(val, 0);
                 }
