@@ -97,7 +97,7 @@ public class MessageBoxController : MonoBehaviour, IModalWindow
 		buttons = new ColorButton[btnIds.Length];
 		for (int i = 0; i < btnIds.Length; i++)
 		{
-			GameObject go = (GameObject)Instantiate(buttonTemplate.gameObject);
+			GameObject go = Instantiate(buttonTemplate.gameObject);
 			go.name = "Button_" + i;
 			go.transform.parent = buttonGrid.transform;
 			go.transform.localScale = Vector3.one;

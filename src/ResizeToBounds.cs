@@ -24,6 +24,6 @@ public class ResizeToBounds : MonoBehaviour
 	public void RecalculateBounds() {
 		if (widgetToResize == null)
 			return;
-		bounds = new Rect (0f, 0f, (float)widgetToResize.width, (float)widgetToResize.height);
+		bounds = new Rect (0f, 0f, widgetToResize.width, widgetToResize.height);
 	}
 }

@@ -110,7 +110,7 @@ public class UIComponent : MonoBehaviour
 		
 		// Sums local positions up to the nearest ancestor with a UIAnchor, or up to the root when
 		// there is none, ignoring scale and rotation.
-		while(start.parent != null && (((Transform)start).GetComponent(typeof(UIAnchor)) as UIAnchor) == null){
+		while(start.parent != null && (start.GetComponent(typeof(UIAnchor)) as UIAnchor) == null){
 			start = start.parent;
 			v.x += start.localPosition.x;
 			v.y += start.localPosition.y;

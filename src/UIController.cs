@@ -804,7 +804,7 @@ public class UIController : MonoBehaviour
 		}
 		else
 		{
-			window = (GameObject)Instantiate(dDialogPrefabs[id]);
+			window = Instantiate(dDialogPrefabs[id]);
 		
 			Transform tr = window.transform;
 			tr.parent = this.transform;

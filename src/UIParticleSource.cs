@@ -105,7 +105,7 @@ public class UIParticleSource : MonoBehaviour
 	{
 		float angle = Random.Range(0f, Mathf.PI * 2);
 		Vector3 dir = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0);
-		GameObject go = (GameObject)Instantiate(particle.cachedGameObject);
+		GameObject go = Instantiate(particle.cachedGameObject);
 		go.transform.parent = transform;
 		go.transform.localScale = Vector3.one;
 		go.transform.localPosition = new Vector3(dir.x * startRadius.x, dir.y * startRadius.y, 0);
