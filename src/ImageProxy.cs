@@ -11,7 +11,7 @@ public static class ImageProxy
 
     static readonly Dictionary<string, Texture> cache = new Dictionary<string, Texture>();
 
-    public static void GetImage(string url, delOnImageLoaded delOnImageLoaded)
+    public static void GetImage(string url, delOnImageLoaded callback)
     {
         // Without a url there is nothing to fetch, and the callback never comes.
         if (string.IsNullOrEmpty(url))
@@ -23,15 +23,15 @@ public static class ImageProxy
             tex = Download(url);
             cache[url] = tex;
         }
-        delOnImageLoaded(tex, url);
+        callback(tex, url);
     }
 
     /// <summary>
     /// The profile picture of a social network user.
     /// </summary>
-    public static void GetSocialImage(string id, delOnImageLoaded delOnImageLoaded)
+    public static void GetSocialImage(string id, delOnImageLoaded callback)
     {
-        GetImage(string.Format(SOCIAL_IMAGE_URL, id), delOnImageLoaded);
+        GetImage(string.Format(SOCIAL_IMAGE_URL, id), callback);
     }
 
     /// <summary>
