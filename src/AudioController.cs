@@ -55,8 +55,8 @@ public class AudioController : MonoBehaviour
     /// </summary>
     public void CacheSound(string path)
     {
-        StartCoroutine(AssetBundleController.GetInstance().LoadAsset(path, (Object obj) => {
-            cachedSounds[path] = (AudioClip)obj;
+        StartCoroutine(AssetBundleController.GetInstance().LoadAsset(path, (Object asset) => {
+            cachedSounds[path] = (AudioClip)asset;
         }));
     }
 

@@ -156,14 +156,14 @@ public abstract class FishingClubInterface : MonoBehaviour
         if (_instance == null)
         {
             // If the resource is missing, Load returns null and Instantiate throws.
-            GameObject obj = Instantiate(Resources.Load("FishingClubInterfaceServer")) as GameObject;
-            obj.name = "FishingClubInterface";
+            GameObject go = Instantiate(Resources.Load("FishingClubInterfaceServer")) as GameObject;
+            go.name = "FishingClubInterface";
 			// HideAndDontSave keeps the object out of the hierarchy and out of saved scenes.
 			// DontDestroyOnLoad keeps it alive across scene loads, so the cached state survives
 			// scene changes.
-			obj.hideFlags = HideFlags.HideAndDontSave;
-            DontDestroyOnLoad(obj);
-            _instance = obj.GetComponent<FishingClubInterface>();
+			go.hideFlags = HideFlags.HideAndDontSave;
+            DontDestroyOnLoad(go);
+            _instance = go.GetComponent<FishingClubInterface>();
         }
 
         return _instance;
@@ -381,10 +381,10 @@ public abstract class FishingClubInterface : MonoBehaviour
 	/// </summary>
 	public GameEvent findEvent(GameEvent.Type type, bool remove)
 	{
-		var ev = _events.Where(ev2 => ev2.type == type).DefaultIfEmpty(null).First();
+		var ev = _events.Where(e => e.type == type).DefaultIfEmpty(null).First();
 		if (ev != null) {
 			if (remove) {
-				var otherEvents = _events.Where(ev2 => ev2 != ev).ToList();
+				var otherEvents = _events.Where(e => e != ev).ToList();
 				_events.Clear();
 				foreach (var other in otherEvents)
 					_events.Enqueue(other);
@@ -399,7 +399,7 @@ public abstract class FishingClubInterface : MonoBehaviour
 	/// </summary>
 	public GameEvent[] findEvents(GameEvent.Type type)
 	{
-		return _events.Where(ev2 => ev2.type == type).ToArray();
+		return _events.Where(e => e.type == type).ToArray();
 	}
 	#endregion	
 

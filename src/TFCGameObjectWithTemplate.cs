@@ -22,9 +22,9 @@ public class TFCGameObjectWithTemplate : TFCGameObjectWithId
     public virtual void FromJsonWithTemplate(Hashtable data, Hashtable template)
     {
         GetTranslations(template);
-        TrySet(data, template, "id", (obj) =>
+        TrySet(data, template, "id", (value) =>
         {
-            id = JsonHelper.SafeInt(obj);
+            id = JsonHelper.SafeInt(value);
         });
     }
 

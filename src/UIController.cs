@@ -112,8 +112,8 @@ public class UIController : MonoBehaviour
 			}
 			else
 			{
-				GameObject obj = (GameObject) Instantiate( Resources.Load( "UIController" ) );
-				_instance = obj.GetComponent<UIController>();
+				GameObject go = (GameObject) Instantiate( Resources.Load( "UIController" ) );
+				_instance = go.GetComponent<UIController>();
 			}
 			
 			DontDestroyOnLoad( _instance.gameObject );
@@ -598,7 +598,7 @@ public class UIController : MonoBehaviour
 
 	IEnumerator PlaySound( string file )
 	{
-		yield return StartCoroutine(MonoSingleton<AssetBundleController>.GetInstance().LoadAsset(file, (UnityEngine.Object obj) => { AudioController.GetInstance().PlaySound((AudioClip)obj); }));	
+		yield return StartCoroutine(MonoSingleton<AssetBundleController>.GetInstance().LoadAsset(file, (UnityEngine.Object asset) => { AudioController.GetInstance().PlaySound((AudioClip)asset); }));	
 	}
 	
 	/// <summary>
@@ -868,7 +868,7 @@ public class UIController : MonoBehaviour
 		}
 		if( gameObject.activeInHierarchy )
 		{
-			StartCoroutine(MonoSingleton<AssetBundleController>.GetInstance().LoadAsset("CommonSoundBundle/open_dialogue.wav", (UnityEngine.Object obj) => { AudioController.GetInstance().PlaySound((AudioClip)obj); }));
+			StartCoroutine(MonoSingleton<AssetBundleController>.GetInstance().LoadAsset("CommonSoundBundle/open_dialogue.wav", (UnityEngine.Object asset) => { AudioController.GetInstance().PlaySound((AudioClip)asset); }));
 		}
 		// Fullscreen dialogs turn game rendering off.
 		for(int i = 0; i < FULLSCREEN.Length; i++){
