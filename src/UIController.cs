@@ -1128,8 +1128,7 @@ public class UIController : MonoBehaviour
 			r = rd;
 		}
 		Texture2D tex = new Texture2D((int)r.width, (int)r.height, TextureFormat.RGB24, true);
-		Rect rTest = new Rect(r.x,r.y,r.width,r.height);
-		tex.ReadPixels( rTest, 0, 0 );
+		tex.ReadPixels( r, 0, 0 );
 		tex.Apply();
 		goInvisible.SetActive(true);
 		listener(tex);
