@@ -24,7 +24,7 @@ public static class Scenes
     static GameObject Spawn(string json)
     {
         GameObject prefab = Serialization.BuildDefinition(json.Replace('\'', '"'));
-        GameObject go = (GameObject)Object.Instantiate(prefab);
+        GameObject go = Object.Instantiate(prefab);
         go.name = prefab.name;
         return go;
     }
