@@ -1150,16 +1150,16 @@ public class UIController : MonoBehaviour
 		
 		Bounds bnds = NGUIMath.CalculateAbsoluteWidgetBounds(t);
 		
-		Vector3 min = UICamera.currentCamera.WorldToScreenPoint(new Vector3(bnds.center.x - bnds.size.x/2, bnds.center.y + bnds.size.y/2, 0));
-		Vector3 max = UICamera.currentCamera.WorldToScreenPoint(new Vector3(bnds.center.x + bnds.size.x/2, bnds.center.y + bnds.size.y/2, 0));
-		Vector3 min2 = UICamera.currentCamera.WorldToScreenPoint(new Vector3(bnds.center.x - bnds.size.x/2, bnds.center.y - bnds.size.y/2, 0));
+		Vector3 topLeft = UICamera.currentCamera.WorldToScreenPoint(new Vector3(bnds.center.x - bnds.size.x/2, bnds.center.y + bnds.size.y/2, 0));
+		Vector3 topRight = UICamera.currentCamera.WorldToScreenPoint(new Vector3(bnds.center.x + bnds.size.x/2, bnds.center.y + bnds.size.y/2, 0));
+		Vector3 bottomLeft = UICamera.currentCamera.WorldToScreenPoint(new Vector3(bnds.center.x - bnds.size.x/2, bnds.center.y - bnds.size.y/2, 0));
 		
 		// Screen space has its origin at the bottom left, so x and y come from the bottom-left
 		// corner and height is top minus bottom.
-		float sX = min2.x;
-		float sY = min2.y;
-		float sW = max.x - min.x;
-		float sH = min.y - min2.y;
+		float sX = bottomLeft.x;
+		float sY = bottomLeft.y;
+		float sW = topRight.x - topLeft.x;
+		float sH = topLeft.y - bottomLeft.y;
 		
 		Rect rScreen = new Rect(sX,sY,sW,sH);
 
