@@ -157,11 +157,11 @@ public class OpenCloseMenu : UIComponent
 									break;
 								}
 							}
-							_interface.Inventory(MonoSingleton<ConfigController>.GetInstance().CurrentSpot, ItemType.Type.LINE, delegate(Item[] _items)
+							_interface.Inventory(MonoSingleton<ConfigController>.GetInstance().CurrentSpot, ItemType.Type.LINE, delegate(Item[] lineItems)
 							{
-								for (int i = 0; i < _items.Length; i++)
+								for (int i = 0; i < lineItems.Length; i++)
 								{
-									if (_items[i].item_type_id == 12)
+									if (lineItems[i].item_type_id == 12)
 									{
 										tc.isLineMissing = false;
 										break;
