@@ -105,12 +105,12 @@ public class ModalController : MonoBehaviour
 
         SetState(true);
 
-        IModalSubController iorc;
+        IModalSubController subController;
         foreach (object o in alSub)
         {
-            iorc = o as IModalSubController;
-            if (iorc != null)
-                iorc.Activate();
+            subController = o as IModalSubController;
+            if (subController != null)
+                subController.Activate();
         }
     }
 
@@ -129,11 +129,11 @@ public class ModalController : MonoBehaviour
         int i = 0;
         while (i < alSub.Count)
         {
-            IModalSubController iorc = (IModalSubController)alSub[i];
+            IModalSubController subController = (IModalSubController)alSub[i];
 
-            if (iorc != null)
+            if (subController != null)
             {
-                iorc.Deactivate();
+                subController.Deactivate();
                 ++i;
             }
             else
@@ -193,7 +193,7 @@ public class ModalController : MonoBehaviour
     /// </summary>
     public void AddComponent(GameObject go)
     {
-        IModalSubController iorc = go.GetComponent(typeof(IModalSubController)) as IModalSubController;
+        IModalSubController subController = go.GetComponent(typeof(IModalSubController)) as IModalSubController;
 
         BoxCollider[] bcs = go.GetComponentsInChildren<BoxCollider>();
         UIButton[] btns = go.GetComponentsInChildren<UIButton>();
@@ -207,11 +207,11 @@ public class ModalController : MonoBehaviour
                 alButtons.Remove(b);
 
         if (currentState)
-            iorc.Activate();
+            subController.Activate();
         else
-            iorc.Deactivate();
+            subController.Deactivate();
 
-        alSub.Add(iorc);
+        alSub.Add(subController);
     }
 
     /// <summary>
