@@ -112,8 +112,8 @@ public class UIController : MonoBehaviour
 			}
 			else
 			{
-				GameObject obj = (GameObject) Instantiate( Resources.Load( "UIController" ) );
-				_instance = obj.GetComponent<UIController>();
+				GameObject go = (GameObject) Instantiate( Resources.Load( "UIController" ) );
+				_instance = go.GetComponent<UIController>();
 			}
 			
 			DontDestroyOnLoad( _instance.gameObject );
@@ -598,7 +598,7 @@ public class UIController : MonoBehaviour
 
 	IEnumerator PlaySound( string file )
 	{
-		yield return StartCoroutine(MonoSingleton<AssetBundleController>.GetInstance().LoadAsset(file, (UnityEngine.Object obj) => { AudioController.GetInstance().PlaySound((AudioClip)obj); }));	
+		yield return StartCoroutine(MonoSingleton<AssetBundleController>.GetInstance().LoadAsset(file, (UnityEngine.Object asset) => { AudioController.GetInstance().PlaySound((AudioClip)asset); }));	
 	}
 	
 	/// <summary>
@@ -804,7 +804,7 @@ public class UIController : MonoBehaviour
 		}
 		else
 		{
-			window = (GameObject)Instantiate(dDialogPrefabs[id]);
+			window = Instantiate(dDialogPrefabs[id]);
 		
 			Transform tr = window.transform;
 			tr.parent = this.transform;
@@ -868,7 +868,7 @@ public class UIController : MonoBehaviour
 		}
 		if( gameObject.activeInHierarchy )
 		{
-			StartCoroutine(MonoSingleton<AssetBundleController>.GetInstance().LoadAsset("CommonSoundBundle/open_dialogue.wav", (UnityEngine.Object obj) => { AudioController.GetInstance().PlaySound((AudioClip)obj); }));
+			StartCoroutine(MonoSingleton<AssetBundleController>.GetInstance().LoadAsset("CommonSoundBundle/open_dialogue.wav", (UnityEngine.Object asset) => { AudioController.GetInstance().PlaySound((AudioClip)asset); }));
 		}
 		// Fullscreen dialogs turn game rendering off.
 		for(int i = 0; i < FULLSCREEN.Length; i++){
@@ -1128,8 +1128,7 @@ public class UIController : MonoBehaviour
 			r = rd;
 		}
 		Texture2D tex = new Texture2D((int)r.width, (int)r.height, TextureFormat.RGB24, true);
-		Rect rTest = new Rect(r.x,r.y,r.width,r.height);
-		tex.ReadPixels( rTest, 0, 0 );
+		tex.ReadPixels( r, 0, 0 );
 		tex.Apply();
 		goInvisible.SetActive(true);
 		listener(tex);
@@ -1151,16 +1150,16 @@ public class UIController : MonoBehaviour
 		
 		Bounds bnds = NGUIMath.CalculateAbsoluteWidgetBounds(t);
 		
-		Vector3 min = UICamera.currentCamera.WorldToScreenPoint(new Vector3(bnds.center.x - bnds.size.x/2, bnds.center.y + bnds.size.y/2, 0));
-		Vector3 max = UICamera.currentCamera.WorldToScreenPoint(new Vector3(bnds.center.x + bnds.size.x/2, bnds.center.y + bnds.size.y/2, 0));
-		Vector3 min2 = UICamera.currentCamera.WorldToScreenPoint(new Vector3(bnds.center.x - bnds.size.x/2, bnds.center.y - bnds.size.y/2, 0));
+		Vector3 topLeft = UICamera.currentCamera.WorldToScreenPoint(new Vector3(bnds.center.x - bnds.size.x/2, bnds.center.y + bnds.size.y/2, 0));
+		Vector3 topRight = UICamera.currentCamera.WorldToScreenPoint(new Vector3(bnds.center.x + bnds.size.x/2, bnds.center.y + bnds.size.y/2, 0));
+		Vector3 bottomLeft = UICamera.currentCamera.WorldToScreenPoint(new Vector3(bnds.center.x - bnds.size.x/2, bnds.center.y - bnds.size.y/2, 0));
 		
 		// Screen space has its origin at the bottom left, so x and y come from the bottom-left
 		// corner and height is top minus bottom.
-		float sX = min2.x;
-		float sY = min2.y;
-		float sW = max.x - min.x;
-		float sH = min.y - min2.y;
+		float sX = bottomLeft.x;
+		float sY = bottomLeft.y;
+		float sW = topRight.x - topLeft.x;
+		float sH = topLeft.y - bottomLeft.y;
 		
 		Rect rScreen = new Rect(sX,sY,sW,sH);
 
