@@ -21,7 +21,7 @@ public class NewsController : MonoBehaviour, IModalWindow
 
 	public ColorButton btnClose;
 
-	private int num;
+	private int pageCount;
 
 	private FishingClubInterface _interface;
 
@@ -64,7 +64,7 @@ public class NewsController : MonoBehaviour, IModalWindow
 				image.cachedGameObject.SetActive(false);
 				refresh = false;
 				spinner.Show();
-				// index stays within 0..num-1 because SetButtonStates disables the arrow at each
+				// index stays within 0..pageCount-1 because SetButtonStates disables the arrow at each
 				// end.
 				NewsPage newsPage = (NewsPage)actualNews[index];
 				ImageProxy.GetImage(newsPage.image_url, new delOnImageLoaded(OnImageLoaded));
@@ -144,7 +144,7 @@ public class NewsController : MonoBehaviour, IModalWindow
 		}
 		StartCoroutine(PlaySound());
 		base.transform.localScale = Vector3.one;
-		num = actualNews.Count;
+		pageCount = actualNews.Count;
 		index = 0;
 		SetButtonStates();
 		refresh = true;
@@ -182,8 +182,8 @@ public class NewsController : MonoBehaviour, IModalWindow
 		btnLeft.GetComponent<UIButton>().isEnabled = index > 0;
 		// Example: with 3 pages and index 2, only the left arrow is enabled and the label reads
 		// "3/3".
-		btnRight.GetComponent<UIButton>().isEnabled = index < num - 1;
-		newsIndex.text = new StringBuilder().Append(index + 1).Append("/").Append(num).ToString();
+		btnRight.GetComponent<UIButton>().isEnabled = index < pageCount - 1;
+		newsIndex.text = new StringBuilder().Append(index + 1).Append("/").Append(pageCount).ToString();
 	}
 
 	private IEnumerator PlaySound()
