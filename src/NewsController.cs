@@ -104,8 +104,7 @@ public class NewsController : MonoBehaviour, IModalWindow
 		bool result = false;
 		for (int i = 0; i < _interface.newsPages.Length; i++)
 		{
-			int num = _interface.newsPages[i].id;
-			if (MonoSingleton<ConfigController>.GetInstance().LoadInt(new StringBuilder().Append("NEWS_").Append(num).ToString(), -1) == -1)
+			if (MonoSingleton<ConfigController>.GetInstance().LoadInt(new StringBuilder().Append("NEWS_").Append(_interface.newsPages[i].id).ToString(), -1) == -1)
 			{
 				result = true;
 				break;
@@ -125,10 +124,9 @@ public class NewsController : MonoBehaviour, IModalWindow
 		{
 			for (int i = 0; i < _interface.newsPages.Length; i++)
 			{
-				int num = _interface.newsPages[i].id;
 				// A first parameter of 1 lists every page, including ones already seen. An empty
 				// array lists only unread pages.
-				if (MonoSingleton<ConfigController>.GetInstance().LoadInt(new StringBuilder().Append("NEWS_").Append(num).ToString(), -1) == -1 || (param.Length > 0 && param[0] == 1))
+				if (MonoSingleton<ConfigController>.GetInstance().LoadInt(new StringBuilder().Append("NEWS_").Append(_interface.newsPages[i].id).ToString(), -1) == -1 || (param.Length > 0 && param[0] == 1))
 				{
 					actualNews.Add(_interface.newsPages[i]);
 				}
