@@ -108,16 +108,16 @@ public class QuestController : UnityEngine.MonoBehaviour, IModalWindow
         rewardItems = new QuestRewardItem[NUM_REWARDS];
         for (var i = 0; i < NUM_REWARDS; i++)
         {
-            var obj = Instantiate(prefabQuestRewardItem);
-            var t = obj.transform;
+            var rewardObject = Instantiate(prefabQuestRewardItem);
+            var t = rewardObject.transform;
             // The scale is read before reparenting and written back afterwards, because assigning
             // transform.parent keeps the world scale and would otherwise rescale the item under
             // the grid.
             var scale = t.localScale;
             t.parent = rewardGrid.transform;
             t.localScale = scale;
-            rewardItems[i] = obj.GetComponent<QuestRewardItem>();
-            obj.name = "re" + i;
+            rewardItems[i] = rewardObject.GetComponent<QuestRewardItem>();
+            rewardObject.name = "re" + i;
         }
 
         rewardGrid.Reposition();
@@ -129,17 +129,17 @@ public class QuestController : UnityEngine.MonoBehaviour, IModalWindow
         questItems = new QuestItem[NUM_REQUIREMENTS];
         for (var i = 0; i < NUM_REQUIREMENTS; i++)
         {
-            var obj = Instantiate(prefabQuestItem);
-            var t = obj.transform;
+            var rowObject = Instantiate(prefabQuestItem);
+            var t = rowObject.transform;
             var scale = t.localScale;
             t.parent = requirementGrid.transform;
             t.localScale = scale;
-            questItems[i] = obj.GetComponent<QuestItem>();
+            questItems[i] = rowObject.GetComponent<QuestItem>();
             // QuestGrid.Reposition places children by matching "r0", "r1", …, so this name sets
             // the row's slot.
-            obj.name = "r" + i;
+            rowObject.name = "r" + i;
 
-            var widget = obj.GetComponent<UIWidget>();
+            var widget = rowObject.GetComponent<UIWidget>();
             // Both edges are anchored to the grid, so each requirement row stretches to the grid's
             // width.
             widget.leftAnchor = new UIRect.AnchorPoint {target = requirementGrid.transform};
