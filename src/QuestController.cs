@@ -259,8 +259,8 @@ public class QuestController : UnityEngine.MonoBehaviour, IModalWindow
                 {
                     // Reveal time is 0.1 s per space-separated word, capped at 2.5 s. For example,
                     // 12 words take 1.2 s and 40 words take 2.5 s.
-                    var l = questText.Split(new[] {' '}).Length;
-                    fadeText = tText = UnityEngine.Mathf.Min(MAX_FADE_TEXT, l * FADE_PER_WORD);
+                    var wordCount = questText.Split(new[] {' '}).Length;
+                    fadeText = tText = UnityEngine.Mathf.Min(MAX_FADE_TEXT, wordCount * FADE_PER_WORD);
                 }
             }
             
