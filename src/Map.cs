@@ -53,7 +53,7 @@ public class Map : UIComponent {
 		needles = new Dictionary<int, MapNeedle>();
 
 		foreach( var needlePlaceholder in mapNeedlePlaceholders ) {
-			GameObject go = Instantiate( mapNeedle ) as GameObject;
+			GameObject go = Instantiate( mapNeedle );
 			MapNeedle needle = go.GetComponent<MapNeedle>();
 			// Reparenting keeps world scale, so the prefab's local scale is saved first and
 			// restored after.
