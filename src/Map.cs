@@ -240,10 +240,10 @@ public class Map : UIComponent {
 			moveTime = MOVE_TIME;
 
 			if(dropNeedlesImmediately) { 
-				int newId = 0;
+				int dropIndex = 0;
 				foreach( MapNeedle needle in needles.Values ) {
 					// Each needle gets a running index in dictionary order.
-					needle.Drop(newId++);
+					needle.Drop(dropIndex++);
 				}
 			}
 			doMoveIn = false;
@@ -282,10 +282,10 @@ public class Map : UIComponent {
 	}
 
 	public void DropNeedles() {
-		int newId = 0;
+		int dropIndex = 0;
 		foreach( MapNeedle needle in needles.Values ) {
 			needle.ClearInfo();
-			needle.Drop(newId++);
+			needle.Drop(dropIndex++);
 		}
 
 		// When no spot can be entered, a tooltip goes on the needle with the lowest unlock level.
