@@ -417,9 +417,9 @@ public class TutorialController : MonoBehaviour {
 	/// Saved as ids joined by ';' in insertion order, e.g. 2 then 5 gives "2;5". Duplicates are
 	/// ignored.
 	/// </summary>
-	public void AddRunningQuest(int index) {
-		if (!runningQuests.Contains(index)) {
-			runningQuests.Add(index);
+	public void AddRunningQuest(int questId) {
+		if (!runningQuests.Contains(questId)) {
+			runningQuests.Add(questId);
 			string str = string.Empty;
 			
 			for (int i = 0; i < runningQuests.Count; i++) {
@@ -432,21 +432,21 @@ public class TutorialController : MonoBehaviour {
 		}
 	}
 		
-	public void RemoveRunningQuest(int index) {
+	public void RemoveRunningQuest(int questId) {
 		// The quest is recorded as completed even if it was never running. A running one also
 		// leaves the running list saved in config.
-		AddCompletedQuest(index);
-		if (runningQuests.Contains(index)) {
-			runningQuests.Remove(index);
+		AddCompletedQuest(questId);
+		if (runningQuests.Contains(questId)) {
+			runningQuests.Remove(questId);
 			MonoSingleton<ConfigController>.GetInstance().SaveString("CC_RUNNING_QUESTS", string.Join(";", runningQuests));
 		}
 				
 		return;
 	}
 		
-	void AddCompletedQuest(int index) {
-		if (!completedQuests.Contains(index)) {
-			completedQuests.Add(index);
+	void AddCompletedQuest(int questId) {
+		if (!completedQuests.Contains(questId)) {
+			completedQuests.Add(questId);
 			string str = string.Empty;
 					
 			for (int i = 0; i < completedQuests.Count; i++) {
@@ -459,16 +459,16 @@ public class TutorialController : MonoBehaviour {
 		}
 	}
 		
-	public bool IsQuestRunning(int index) {
-		return runningQuests.Contains(index);
+	public bool IsQuestRunning(int questId) {
+		return runningQuests.Contains(questId);
 	}
 		
-	public bool IsQuestCompleted(int index) {
-		return completedQuests.Contains(index);
+	public bool IsQuestCompleted(int questId) {
+		return completedQuests.Contains(questId);
 	}
 		
-	public bool WasQuestActivated(int index) {
-		return runningQuests.Contains(index) || completedQuests.Contains(index);
+	public bool WasQuestActivated(int questId) {
+		return runningQuests.Contains(questId) || completedQuests.Contains(questId);
 	}
 	
 	public bool IsShopTutActive() {
