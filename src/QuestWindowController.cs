@@ -1,4 +1,4 @@
 /// <summary>
-/// The quest is identified only by its int id, not by a quest object.
+/// The quest is identified only by its index in the quest list, not by a quest object.
 /// </summary>
-public delegate void delOnClickIcon(int qID);
+public delegate void delOnClickIcon(int questIndex);
