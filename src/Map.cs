@@ -53,7 +53,7 @@ public class Map : UIComponent {
 		needles = new Dictionary<int, MapNeedle>();
 
 		foreach( var needlePlaceholder in mapNeedlePlaceholders ) {
-			GameObject go = Instantiate( mapNeedle ) as GameObject;
+			GameObject go = Instantiate( mapNeedle );
 			MapNeedle needle = go.GetComponent<MapNeedle>();
 			// Reparenting keeps world scale, so the prefab's local scale is saved first and
 			// restored after.
@@ -240,10 +240,10 @@ public class Map : UIComponent {
 			moveTime = MOVE_TIME;
 
 			if(dropNeedlesImmediately) { 
-				int newId = 0;
+				int dropIndex = 0;
 				foreach( MapNeedle needle in needles.Values ) {
 					// Each needle gets a running index in dictionary order.
-					needle.Drop(newId++);
+					needle.Drop(dropIndex++);
 				}
 			}
 			doMoveIn = false;
@@ -282,10 +282,10 @@ public class Map : UIComponent {
 	}
 
 	public void DropNeedles() {
-		int newId = 0;
+		int dropIndex = 0;
 		foreach( MapNeedle needle in needles.Values ) {
 			needle.ClearInfo();
-			needle.Drop(newId++);
+			needle.Drop(dropIndex++);
 		}
 
 		// When no spot can be entered, a tooltip goes on the needle with the lowest unlock level.
