@@ -58,18 +58,18 @@ public class OutOfMoneyController : MonoBehaviour, IModalWindow
 			{
 				if ((i == 1 && currency_offer.positions[0].type == Amount.Type.SOFTCURRENCY) || (i == 0 && currency_offer.positions[0].type == Amount.Type.HARDCURRENCY))
 				{
-					bool flag = false;
+					bool inserted = false;
 					for (int j = 0; j < offers[i].Count; j++)
 					{
 						Offer offer = (Offer)offers[i][j];
 						if (currency_offer.pricing.prices[0].quantity < offer.pricing.prices[0].quantity)
 						{
 							offers[i].Insert(j, currency_offer);
-							flag = true;
+							inserted = true;
 							break;
 						}
 					}
-					if (!flag)
+					if (!inserted)
 					{
 						offers[i].Add(currency_offer);
 					}
@@ -104,7 +104,7 @@ public class OutOfMoneyController : MonoBehaviour, IModalWindow
 	public void OnShow(int[] param)
 	{
 		SortOffers();
-		Offer[] array = null;
+		Offer[] packs = null;
 		// param[1] is optional. Without it, neededAmount keeps the value from the previous show,
 		// starting at 0.
 		if (param.Length > 1)
@@ -116,19 +116,19 @@ public class OutOfMoneyController : MonoBehaviour, IModalWindow
 			mode = 0;
 			lblHeader.text = Localization.Get("noMoneyHeaderHard");
 			lblText.text = Localization.Get("noMoneyTextHard");
-			array = GetOffers(0);
+			packs = GetOffers(0);
 		}
 		else if (param[0] == 1)
 		{
 			mode = 1;
 			lblHeader.text = Localization.Get("noMoneyHeaderSoft");
 			lblText.text = Localization.Get("noMoneyTextSoft");
-			array = GetOffers(1);
+			packs = GetOffers(1);
 		}
-		for (int i = 0; i < Mathf.Min(array.Length, cashOffer.Length); i++)
+		for (int i = 0; i < Mathf.Min(packs.Length, cashOffer.Length); i++)
 		{
 			// The second argument flags the last card actually filled.
-			cashOffer[i].SetData(array[i], i == Mathf.Min(array.Length, cashOffer.Length) - 1);
+			cashOffer[i].SetData(packs[i], i == Mathf.Min(packs.Length, cashOffer.Length) - 1);
 			cashOffer[i].onPaymentComplete = OnPaymentComplete;
 		}
 		doClose = false;
@@ -153,42 +153,42 @@ public class OutOfMoneyController : MonoBehaviour, IModalWindow
 	/// </summary>
 	private Offer[] GetOffers(int _mode)
 	{
-		Offer offer = null;
-		Offer offer2 = null;
-		Offer offer3 = null;
+		Offer first = null;
+		Offer largest = null;
+		Offer second = null;
 		for (int i = 0; i < offers[_mode].Count; i++)
 		{
-			Offer offer4 = (Offer)offers[_mode][i];
-			if (offer4.positions[0].quantity + ((_mode != 1) ? _interface.player.wallet.hard_currency : _interface.player.wallet.soft_currency) >= neededAmount)
+			Offer candidate = (Offer)offers[_mode][i];
+			if (candidate.positions[0].quantity + ((_mode != 1) ? _interface.player.wallet.hard_currency : _interface.player.wallet.soft_currency) >= neededAmount)
 			{
-				int num = i;
+				int start = i;
 				if (i > offers[_mode].Count - 3)
 				{
-					num = offers[_mode].Count - 3;
+					start = offers[_mode].Count - 3;
 				}
-				offer = (Offer)offers[_mode][num];
-				offer3 = (Offer)offers[_mode][num + 1];
-				offer2 = (Offer)offers[_mode][offers[_mode].Count - 1];
+				first = (Offer)offers[_mode][start];
+				second = (Offer)offers[_mode][start + 1];
+				largest = (Offer)offers[_mode][offers[_mode].Count - 1];
 				break;
 			}
 		}
-		if (offer == null)
+		if (first == null)
 		{
-			offer = (Offer)offers[_mode][0];
+			first = (Offer)offers[_mode][0];
 		}
-		if (offer3 == null)
+		if (second == null)
 		{
-			offer3 = (Offer)offers[_mode][offers[_mode].Count / 2];
+			second = (Offer)offers[_mode][offers[_mode].Count / 2];
 		}
-		if (offer2 == null)
+		if (largest == null)
 		{
-			offer2 = (Offer)offers[_mode][offers[_mode].Count - 1];
+			largest = (Offer)offers[_mode][offers[_mode].Count - 1];
 		}
 		return new Offer[3]
 		{
-			offer,
-			offer3,
-			offer2
+			first,
+			second,
+			largest
 		};
 	}
 
