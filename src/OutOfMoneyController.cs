@@ -56,7 +56,7 @@ public class OutOfMoneyController : MonoBehaviour, IModalWindow
 			offers[i] = new System.Collections.ArrayList();
 			foreach (Offer currency_offer in _interface.currency_offers)
 			{
-				if ((i == 1 && currency_offer.positions[0].type == Amount.Type.SOFTCURRENCY) || (i == 0 && currency_offer.positions[0].type == Amount.Type.HARDCURRENCY))
+				if ((i == MODE_SOFT && currency_offer.positions[0].type == Amount.Type.SOFTCURRENCY) || (i == MODE_HARD && currency_offer.positions[0].type == Amount.Type.HARDCURRENCY))
 				{
 					bool inserted = false;
 					for (int j = 0; j < offers[i].Count; j++)
@@ -111,19 +111,19 @@ public class OutOfMoneyController : MonoBehaviour, IModalWindow
 		{
 			neededAmount = param[1];
 		}
-		if (param[0] == 0)
+		if (param[0] == MODE_HARD)
 		{
-			mode = 0;
+			mode = MODE_HARD;
 			lblHeader.text = Localization.Get("noMoneyHeaderHard");
 			lblText.text = Localization.Get("noMoneyTextHard");
-			packs = GetOffers(0);
+			packs = GetOffers(MODE_HARD);
 		}
-		else if (param[0] == 1)
+		else if (param[0] == MODE_SOFT)
 		{
-			mode = 1;
+			mode = MODE_SOFT;
 			lblHeader.text = Localization.Get("noMoneyHeaderSoft");
 			lblText.text = Localization.Get("noMoneyTextSoft");
-			packs = GetOffers(1);
+			packs = GetOffers(MODE_SOFT);
 		}
 		for (int i = 0; i < Mathf.Min(packs.Length, cashOffer.Length); i++)
 		{
@@ -159,12 +159,12 @@ public class OutOfMoneyController : MonoBehaviour, IModalWindow
 		for (int i = 0; i < offers[_mode].Count; i++)
 		{
 			Offer candidate = (Offer)offers[_mode][i];
-			if (candidate.positions[0].quantity + ((_mode != 1) ? _interface.player.wallet.hard_currency : _interface.player.wallet.soft_currency) >= neededAmount)
+			if (candidate.positions[0].quantity + ((_mode != MODE_SOFT) ? _interface.player.wallet.hard_currency : _interface.player.wallet.soft_currency) >= neededAmount)
 			{
 				int start = i;
-				if (i > offers[_mode].Count - 3)
+				if (i > offers[_mode].Count - VISIBLE_ITEMS)
 				{
-					start = offers[_mode].Count - 3;
+					start = offers[_mode].Count - VISIBLE_ITEMS;
 				}
 				first = (Offer)offers[_mode][start];
 				second = (Offer)offers[_mode][start + 1];
@@ -196,8 +196,8 @@ public class OutOfMoneyController : MonoBehaviour, IModalWindow
 	{
 		UIController.GetInstance().HideModal("SHOP_INVENTORY", new int[2]
 		{
-			1,
-			(mode != 0) ? 7 : 6
+			(int)ShopInventoryController.Mode.SHOP,
+			(mode != MODE_HARD) ? 7 : 6
 		});
 	}
 
