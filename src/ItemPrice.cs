@@ -10,15 +10,15 @@ public class ItemPrice : MonoBehaviour
 		if (this.discountNew != null)
 		{
 			// Base width for the discounted label. It is doubled when no old price is shown.
-			this.wi = this.discountNew.width;
+			this.discountWidth = this.discountNew.width;
 		}
 	}
 
 	// Token: 0x06003A5D RID: 14941 RVA: 0x0012E14C File Offset: 0x0012C34C
 	public void SetData(Offer offer)
 	{
-		bool flag = false;
-		ConfigController instance = MonoSingleton<ConfigController>.GetInstance();
+		bool isRealMoney = false;
+		ConfigController config = MonoSingleton<ConfigController>.GetInstance();
 		// SOFTCURRENCY shows the cash icon and HARDCURRENCY the goldfish icon. Any other type is treated
 		// as a localized real-money string.
 		if (offer.pricing.prices[0].type == Amount.Type.SOFTCURRENCY)
@@ -33,9 +33,9 @@ public class ItemPrice : MonoBehaviour
 		}
 		else
 		{
-			flag = true;
+			isRealMoney = true;
 		}
-		if (flag)
+		if (isRealMoney)
 		{
 			// With base_pricing present, the new price goes in discountNew and the old price in
 			// discountOld. The discount branch assumes those labels exist, unlike the branch
@@ -45,13 +45,13 @@ public class ItemPrice : MonoBehaviour
 				this.label.cachedGameObject.SetActive(false);
 				this.discountNew.text = offer.pricing.prices[0].localized;
 				this.discountNew.cachedGameObject.SetActive(true);
-				bool flag2 = this.CheckStrikeThroughCurrency(offer.pricing.prices[0]);
-				// IDR prices hide the old price and strike, and the new price takes 2 * wi. Other
-				// currencies keep 1 * wi beside the struck-out old price.
-				this.discountNew.width = ((!flag2) ? 2 : 1) * this.wi;
+				bool showOldPrice = this.CheckStrikeThroughCurrency(offer.pricing.prices[0]);
+				// IDR prices hide the old price and strike, and the new price takes 2 * discountWidth.
+				// Other currencies keep 1 * discountWidth beside the struck-out old price.
+				this.discountNew.width = ((!showOldPrice) ? 2 : 1) * this.discountWidth;
 				this.discountOld.text = offer.base_pricing.prices[0].localized;
-				this.discountOld.cachedGameObject.SetActive(flag2);
-				this.strike.cachedGameObject.SetActive(flag2);
+				this.discountOld.cachedGameObject.SetActive(showOldPrice);
+				this.strike.cachedGameObject.SetActive(showOldPrice);
 			}
 			else
 			{
@@ -75,7 +75,7 @@ public class ItemPrice : MonoBehaviour
 		else
 		{
 			// Grouped by the config culture, e.g. 12500 reads "12,500" in an English culture.
-			this.label.text = offer.pricing.prices[0].quantity.ToString("N0", instance.cultureInfo);
+			this.label.text = offer.pricing.prices[0].quantity.ToString("N0", config.cultureInfo);
 		}
 	}
 
@@ -88,22 +88,22 @@ public class ItemPrice : MonoBehaviour
 	// Token: 0x06003A5F RID: 14943 RVA: 0x0012E3F0 File Offset: 0x0012C5F0
 	private string GetOldText(Offer o)
 	{
-		float num = float.Parse(o.pricing.marker.Substring(o.pricing.marker.IndexOf("|") + 1));
+		float discountFactor = float.Parse(o.pricing.marker.Substring(o.pricing.marker.IndexOf("|") + 1));
 		string localized = o.pricing.prices[0].localized;
-		string text = localized.Replace(".", string.Empty).Replace(",", string.Empty).Replace("0", string.Empty).Replace("1", string.Empty).Replace("2", string.Empty)
+		string withoutLowDigits = localized.Replace(".", string.Empty).Replace(",", string.Empty).Replace("0", string.Empty).Replace("1", string.Empty).Replace("2", string.Empty)
 			.Replace("3", string.Empty)
 			.Replace("4", string.Empty);
-		string text2 = text.Replace("5", string.Empty).Replace("6", string.Empty).Replace("7", string.Empty).Replace("8", string.Empty).Replace("9", string.Empty);
-		string text3 = localized.Replace(".", string.Empty).Replace(",", string.Empty).Replace(text2, string.Empty).Replace(" ", string.Empty)
+		string currencySymbol = withoutLowDigits.Replace("5", string.Empty).Replace("6", string.Empty).Replace("7", string.Empty).Replace("8", string.Empty).Replace("9", string.Empty);
+		string priceDigits = localized.Replace(".", string.Empty).Replace(",", string.Empty).Replace(currencySymbol, string.Empty).Replace(" ", string.Empty)
 			.Trim();
-		float num2 = 0f;
-		float.TryParse(text3, out num2);
-		float num3 = Mathf.Ceil(num2 / num) / 100f;
-		if (localized.IndexOf(text2) != 0)
+		float newPriceCents = 0f;
+		float.TryParse(priceDigits, out newPriceCents);
+		float oldPrice = Mathf.Ceil(newPriceCents / discountFactor) / 100f;
+		if (localized.IndexOf(currencySymbol) != 0)
 		{
-			return num3.ToString("F2", MonoSingleton<ConfigController>.GetInstance().cultureInfo) + text2;
+			return oldPrice.ToString("F2", MonoSingleton<ConfigController>.GetInstance().cultureInfo) + currencySymbol;
 		}
-		return text2 + num3.ToString("F2", MonoSingleton<ConfigController>.GetInstance().cultureInfo);
+		return currencySymbol + oldPrice.ToString("F2", MonoSingleton<ConfigController>.GetInstance().cultureInfo);
 	}
 
 	// Token: 0x04003822 RID: 14370
@@ -125,5 +125,5 @@ public class ItemPrice : MonoBehaviour
 	public UISprite strike;
 
 	// Token: 0x04003828 RID: 14376
-	private int wi;
+	private int discountWidth;
 }
