@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
 
-// Token: 0x020006FA RID: 1786
 public class ItemPrice : MonoBehaviour
 {
-	// Token: 0x06003A5C RID: 14940 RVA: 0x0012E123 File Offset: 0x0012C323
 	private void Awake()
 	{
 		if (this.discountNew != null)
@@ -14,7 +12,6 @@ public class ItemPrice : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06003A5D RID: 14941 RVA: 0x0012E14C File Offset: 0x0012C34C
 	public void SetData(Offer offer)
 	{
 		bool isRealMoney = false;
@@ -79,13 +76,11 @@ public class ItemPrice : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06003A5E RID: 14942 RVA: 0x0012E3D8 File Offset: 0x0012C5D8
 	private bool CheckStrikeThroughCurrency(Amount a)
 	{
 		return !(a.currency == "IDR");
 	}
 
-	// Token: 0x06003A5F RID: 14943 RVA: 0x0012E3F0 File Offset: 0x0012C5F0
 	private string GetOldText(Offer o)
 	{
 		float discountFactor = float.Parse(o.pricing.marker.Substring(o.pricing.marker.IndexOf("|") + 1));
@@ -106,24 +101,17 @@ public class ItemPrice : MonoBehaviour
 		return currencySymbol + oldPrice.ToString("F2", MonoSingleton<ConfigController>.GetInstance().cultureInfo);
 	}
 
-	// Token: 0x04003822 RID: 14370
 	public UISprite iconCash;
 
-	// Token: 0x04003823 RID: 14371
 	public UISprite iconGoldfish;
 
-	// Token: 0x04003824 RID: 14372
 	public UILabel label;
 
-	// Token: 0x04003825 RID: 14373
 	public UILabel discountNew;
 
-	// Token: 0x04003826 RID: 14374
 	public UILabel discountOld;
 
-	// Token: 0x04003827 RID: 14375
 	public UISprite strike;
 
-	// Token: 0x04003828 RID: 14376
 	private int discountWidth;
 }
