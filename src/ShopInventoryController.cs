@@ -233,17 +233,17 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 				// The prefix groups cards: "a" is usable at the spot and equippable, "h" is usable
 				// but not equippable, "z" is not usable at the spot. The zero-padded counter keeps
 				// the order inside a group, e.g. "h007".
-				string name = "a";
+				string groupPrefix = "a";
 				if(item.item_type.usable_at_spot==false) {
-					name = "z";
+					groupPrefix = "z";
 					spotItems++;
 				} else if(item.can_equip == false) {
-					name = "h";
+					groupPrefix = "h";
 					inventoryItems++;
 				} else {
 					usableInvItems++;
 				}
-				card.gameObject.name = name + count.ToString("D3");
+				card.gameObject.name = groupPrefix + count.ToString("D3");
 
 				// Momentum grows by 50 per 8 cards: 9 cards give ceil(9 / 8) * 50 = 100.
 				scrollView.momentumAmount = Mathf.CeilToInt((float)count / 8) * 50;
@@ -254,9 +254,9 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 				if(columnIndex == 0) {
 					foreach(Item it in _interface.equipped_items) {
 						if(it.id == item.id) {
-							columnIndex = name == "a" ? usableInvItems : name == "h" ? inventoryItems : spotItems;
-							foundAtInventory = name == "h";
-							foundAtSpot = name == "z";
+							columnIndex = groupPrefix == "a" ? usableInvItems : groupPrefix == "h" ? inventoryItems : spotItems;
+							foundAtInventory = groupPrefix == "h";
+							foundAtSpot = groupPrefix == "z";
 							break;
 						}
 					}
@@ -265,9 +265,9 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 		}
 		// FilterEquippableItems overwrites columnIndex, so the value found above is saved and
 		// restored around the call.
-		int tmp = columnIndex;
+		int savedColumnIndex = columnIndex;
 		int equipCount = FilterEquippableItems(!showAll);
-		columnIndex = tmp;
+		columnIndex = savedColumnIndex;
 
 		// columnIndex holds the 1-based position inside the equipped item's group. Adding the
 		// sizes of the earlier groups assumes cards run "a", then "h", then "z". Example: 5 "a"
@@ -291,7 +291,7 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 		}
 
 		//full screen?
-		int halfCount = (int)(items.Length/2);
+		int halfCount = items.Length/2;
 		// Fewer than 8 entries in items keeps the view at column 0. The count includes nulls and
 		// items of other types.
 		if(halfCount < 4) {
@@ -322,15 +322,15 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 		offers = _offers;
 
 		if(!showAll) {
-			ArrayList al = new ArrayList();
+			ArrayList availableOffers = new ArrayList();
 			if(offers != null) {
 				foreach(Offer o in offers) {
 					if(o.available_at_spot) {
-						al.Add(o);
+						availableOffers.Add(o);
 					}
 				}
 			}
-			offers = (Offer[])al.ToArray(typeof(Offer));
+			offers = (Offer[])availableOffers.ToArray(typeof(Offer));
 		}
 		alItems.Clear();
 
@@ -443,7 +443,7 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 		}
 
 		//full screen?
-		int halfCount = (int)(offers.Length/2);
+		int halfCount = offers.Length/2;
 		// Fewer than 8 offers (halfCount below 4) count as fitting on screen, so the view stays at
 		// column 0. halfCount uses every offer left after the spot filter, including ones skipped
 		// above.
@@ -559,8 +559,8 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 						// When inventory is missing it is loaded first, so the owned-item check in
 						// SetShopPage has data.
 						if(_interface.inventory == null) {
-							_interface.Inventory(sp == null ? _interface.continents[0].locations[0].spots[0] : sp, currentItemType, delegate(Item[] _i) {
-								dictItems[currentItemType] = _i;
+							_interface.Inventory(sp == null ? _interface.continents[0].locations[0].spots[0] : sp, currentItemType, delegate(Item[] _items) {
+								dictItems[currentItemType] = _items;
 								loadContent = false;
 								ActivateControls();
 								SetShopPage(_offers, cbShowAll.value);
@@ -669,12 +669,12 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 	/// the tooltip shows on hover and hides while dragging.
 	/// </summary>
 	private ItemCard CreateCard() {
-		GameObject go = GameObject.Instantiate(itemCard) as GameObject;
+		GameObject go = GameObject.Instantiate(itemCard);
 		go.transform.parent = contentGrid.transform;
 		go.transform.localScale = Vector3.one;
 		go.transform.localPosition = Vector3.zero;
 
-		ItemCard c = go.GetComponent(typeof(ItemCard)) as ItemCard;
+		ItemCard card = go.GetComponent(typeof(ItemCard)) as ItemCard;
 
 		ClipRange[] clips = go.GetComponentsInChildren<ClipRange>();
 		foreach(ClipRange cr in clips) {
@@ -687,7 +687,7 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 		UIEventListener.Get(go).onDrag += OnDragCard;
 
 		GetComponent<ModalController>().AddComponent(go);
-		return c;
+		return card;
 	}
 
 	/// <summary>
@@ -900,8 +900,8 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 		foreach(ShopTab tab in tabs) {
 			// Each tab owns bit 2^tabIndex, matching the TAB_ constants. tabIndex 3 gives 8, which
 			// is TAB_BAIT.
-			int tabMask = (int)Mathf.Pow(2, tab.tabIndex);
-			tab.SetEnabled( (flags & tabMask) > 0);
+			int tabBit = (int)Mathf.Pow(2, tab.tabIndex);
+			tab.SetEnabled( (flags & tabBit) > 0);
 			if(tab.tabIndex == 9) {
 				tab.gameObject.SetActive(mode == Mode.SHOP);
 			}
@@ -1131,7 +1131,7 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 		// After buying a rod or line, the page is rebuilt once the inventory request returns, so
 		// the owned-offer check runs again.
 		if(it == ItemType.Type.ROD || it == ItemType.Type.LINE) {
-			_interface.Inventory(ConfigController.GetInstance().CurrentSpot, currentItemType, delegate(Item[] _ite) {
+			_interface.Inventory(ConfigController.GetInstance().CurrentSpot, currentItemType, delegate(Item[] _items) {
 				
 				loadPage = currentPage;
 				currentPage = Page.NONE;
@@ -1214,8 +1214,7 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 		}
 
 		lblCategory.SetActive(true);
-		string val = Localization.Get(title);
-		lblCategory.SetText(val);
+		lblCategory.SetText(Localization.Get(title));
 		loadPage = p;
 		// Resetting currentPage makes Update reload even when p is already the current page.
 		currentPage = Page.NONE;
@@ -1229,7 +1228,7 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 			ItemCard card = go.GetComponent<ItemCard>();
 			// Descriptions carry literal backslash-n sequences, which become real line breaks
 			// here.
-			string desc = ConfigController.GetInstance().FormatDescription( ((string)card.GetDescription()).Replace("\\n", "\n"));
+			string desc = ConfigController.GetInstance().FormatDescription( card.GetDescription().Replace("\\n", "\n"));
 			itemTooltip.Show(desc);
 		} else {
 			itemTooltip.Hide();
@@ -1264,13 +1263,13 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 	int FilterEquippableItems(bool hide) {
 		int visibleCount = 0;
 		int gotoIndex = -1;
-		ArrayList al = new ArrayList();
+		ArrayList visibleItems = new ArrayList();
 		foreach(ItemCard card in alItems) {
 			Item it = card.GetItem();
 			// With hide false every card shows. With hide true only items usable at the spot show.
-			bool isVisible = card.GetItem().item_type.usable_at_spot || !hide;
-			card.Show(isVisible);
-			if(isVisible) {
+			bool showCard = card.GetItem().item_type.usable_at_spot || !hide;
+			card.Show(showCard);
+			if(showCard) {
 				visibleCount++;
 				foreach(Item equipped in _interface.equipped_items) {
 					if(equipped.item_type_id == it.item_type_id && gotoIndex == -1) {
@@ -1280,7 +1279,7 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 						gotoIndex = (visibleCount) / 2;
 					}
 				}
-				al.Add(it);
+				visibleItems.Add(it);
 			}
 		}
 		if(gotoIndex == -1) {
@@ -1292,7 +1291,7 @@ public class ShopInventoryController : MonoBehaviour, IModalWindow {
 		needsReposition = true;
 
 		// The repair panel gets only the visible items.
-		repairPanel.SetData((Item[])al.ToArray(typeof (Item)));
+		repairPanel.SetData((Item[])visibleItems.ToArray(typeof (Item)));
 
 		emptyMessage.SetActive(mode == Mode.INVENTORY && visibleCount == 0);
 
