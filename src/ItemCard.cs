@@ -616,8 +616,8 @@ public class ItemCard : UIComponent, IModalSubController
         if (it.type != ItemType.Type.BAIT && it.type != ItemType.Type.GADGET && showWeight != false)
         {
 
-            string min_kg = ConfigController.GetInstance().GetLocalWeightKg((float)it.min_fish_weight / 1000f, 0);
-            string max_kg = ConfigController.GetInstance().GetLocalWeightKg((float)it.max_fish_weight / 1000f, 0, true);
+            string min_kg = ConfigController.GetInstance().GetLocalWeightKg(it.min_fish_weight / 1000f, 0);
+            string max_kg = ConfigController.GetInstance().GetLocalWeightKg(it.max_fish_weight / 1000f, 0, true);
             if (it.min_fish_weight > 0)
             {
                 weight.text = min_kg + "-" + max_kg;
@@ -822,10 +822,10 @@ public class ItemCard : UIComponent, IModalSubController
             int temporaryGadgets = 0;
             // Counts equipped gadgets that are not permanent. At 4 or more, the buy-and-equip
             // option is not offered.
-            foreach (Item itemy in _interface.equipped_items)
+            foreach (Item equippedItem in _interface.equipped_items)
             {
-                if (itemy.item_type.type == ItemType.Type.GADGET &&
-                    !Gadget.IsPermanent(itemy.item_type.gadget_type))
+                if (equippedItem.item_type.type == ItemType.Type.GADGET &&
+                    !Gadget.IsPermanent(equippedItem.item_type.gadget_type))
                 {
                     ++temporaryGadgets;
                 }
@@ -1008,8 +1008,7 @@ public class ItemCard : UIComponent, IModalSubController
                      */
                     mc.Deactivate();
 
-                    string reallyUnlock = Localization.Get("reallyUnlockItem").Replace("%", _item.item_type.name);
-                    string unlockText = reallyUnlock;
+                    string unlockText = Localization.Get("reallyUnlockItem").Replace("%", _item.item_type.name);
                     unlockText += "\n\n" + Localization.Get("price_colon") + " " + _item.item_type.unlock.unlock_price.prices[0].quantity + " " + (_item.item_type.unlock.unlock_price.prices[0].type == Amount.Type.HARDCURRENCY ? "(gold)" : "(cash)");
                     Tutorial.GetInstance().HideEvent();
                     UIController.GetInstance().ShowMessageBox(
@@ -1180,19 +1179,19 @@ public class ItemCard : UIComponent, IModalSubController
         mc = NGUITools.FindInParents<ModalController>(gameObject);
         mc.Deactivate();
 
-        ArrayList list = new ArrayList();
-        list.Add(_item);
+        ArrayList itemsToRepair = new ArrayList();
+        itemsToRepair.Add(_item);
 
-        _interface.Repair(ConfigController.GetInstance().CurrentSpot, list , (Wallet wallet) =>
+        _interface.Repair(ConfigController.GetInstance().CurrentSpot, itemsToRepair , (Wallet wallet) =>
         {
 			TutorialController.GetInstance().ConfirmEvent(TutorialEvent.TEvent.MT_REPAIR_GEAR);
             TheFishingClub.Analytics.Analytics.CustomEvent("Repair:Inventory:" + _item.item_type.type + ":" + _item.item_type_id.ToString("D3"), null);
 
-            foreach (Item a in _interface.inventory)
+            foreach (Item inventoryItem in _interface.inventory)
             {
-                if (a.id == _item.id)
+                if (inventoryItem.id == _item.id)
                 {
-                    Condition c = a.condition;
+                    Condition c = inventoryItem.condition;
                     // Writes full durability into both the inventory entry and the card's item.
                     // The card therefore redraws correctly whether or not they are the same
                     // object.
@@ -1291,11 +1290,11 @@ public class ItemCard : UIComponent, IModalSubController
 
     public void Show (bool b)
     {
-        bool a = gameObject.activeSelf;
+        bool wasShown = gameObject.activeSelf;
         gameObject.SetActive(b);
 
         // The image is reloaded only when the card goes from hidden to shown.
-        if (b && !a)
+        if (b && !wasShown)
         {
             // toggling did on. if this shop item is coupled with an image, reload image
             // on shop view re-enter.
