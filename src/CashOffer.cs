@@ -72,8 +72,8 @@ public class CashOffer : MonoBehaviour
 		}
 		else
 		{
-			// Too little of the paying currency: 0 asks for gold, 1 for cash.
-			UIController.GetInstance().ShowModal("OUT_OF_MONEY", new int[] { cost.type == Amount.Type.HARDCURRENCY ? 0 : 1, cost.quantity });
+			// Too little of the paying currency: MODE_HARD asks for gold, MODE_SOFT for cash.
+			UIController.GetInstance().ShowModal("OUT_OF_MONEY", new int[] { cost.type == Amount.Type.HARDCURRENCY ? OutOfMoneyController.MODE_HARD : OutOfMoneyController.MODE_SOFT, cost.quantity });
 		}
 	}
 }

@@ -730,8 +730,8 @@ public class ItemCard : UIComponent, IModalSubController
         }
         else if (id == BTN_UNLOCK_ITEM)
         {
-            // Funds are checked again when the unlock is confirmed. OUT_OF_MONEY gets 0 for gold
-            // or 1 otherwise, followed by the amount.
+            // Funds are checked again when the unlock is confirmed. OUT_OF_MONEY gets MODE_HARD for
+            // gold or MODE_SOFT otherwise, followed by the amount.
             if (CheckFunds(_item.item_type.unlock.unlock_price))
             {
                 _interface.InventoryBuyUnlock(ConfigController.GetInstance().CurrentSpot, _item.item_type.unlock, (Wallet wallet) =>
@@ -754,7 +754,7 @@ public class ItemCard : UIComponent, IModalSubController
             {
 				UIController.GetInstance().ShowModal(
 					"OUT_OF_MONEY",
-					new int[]{(_item.item_type.unlock.unlock_price.prices[0].type == Amount.Type.HARDCURRENCY) ? 0 : 1, _item.item_type.unlock.unlock_price.quantity});
+					new int[]{(_item.item_type.unlock.unlock_price.prices[0].type == Amount.Type.HARDCURRENCY) ? OutOfMoneyController.MODE_HARD : OutOfMoneyController.MODE_SOFT, _item.item_type.unlock.unlock_price.quantity});
             }
         }
     }
@@ -896,7 +896,7 @@ public class ItemCard : UIComponent, IModalSubController
                         TutorialController.GetInstance().ConfirmShopChain();
                         UIController.GetInstance().ShowModal(
                             "OUT_OF_MONEY",
-                            new int[]{(_offer.pricing.prices[0].type == Amount.Type.HARDCURRENCY) ? 0 : 1, _offer.pricing.prices[0].quantity});
+                            new int[]{(_offer.pricing.prices[0].type == Amount.Type.HARDCURRENCY) ? OutOfMoneyController.MODE_HARD : OutOfMoneyController.MODE_SOFT, _offer.pricing.prices[0].quantity});
                     }
                 }
                 else
@@ -966,7 +966,7 @@ public class ItemCard : UIComponent, IModalSubController
                         TutorialController.GetInstance().ConfirmShopChain();
                         UIController.GetInstance().ShowModal(
                             "OUT_OF_MONEY",
-                            new int[]{(_offer.pricing.prices[0].type == Amount.Type.HARDCURRENCY) ? 0 : 1, _offer.pricing.prices[0].quantity});
+                            new int[]{(_offer.pricing.prices[0].type == Amount.Type.HARDCURRENCY) ? OutOfMoneyController.MODE_HARD : OutOfMoneyController.MODE_SOFT, _offer.pricing.prices[0].quantity});
                     }
                 }
             }
@@ -1171,7 +1171,7 @@ public class ItemCard : UIComponent, IModalSubController
         {
 			UIController.GetInstance().ShowModal(
 				"OUT_OF_MONEY",
-				new int[]{(_item.repair_price.prices[0].type == Amount.Type.HARDCURRENCY) ? 0 : 1, _item.repair_price.quantity});
+				new int[]{(_item.repair_price.prices[0].type == Amount.Type.HARDCURRENCY) ? OutOfMoneyController.MODE_HARD : OutOfMoneyController.MODE_SOFT, _item.repair_price.quantity});
 
             return;
         }
