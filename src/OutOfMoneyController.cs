@@ -56,20 +56,20 @@ public class OutOfMoneyController : MonoBehaviour, IModalWindow
 			offers[i] = new System.Collections.ArrayList();
 			foreach (Offer currency_offer in _interface.currency_offers)
 			{
-				if ((i == 1 && currency_offer.positions[0].type == Amount.Type.SOFTCURRENCY) || (i == 0 && currency_offer.positions[0].type == Amount.Type.HARDCURRENCY))
+				if ((i == MODE_SOFT && currency_offer.positions[0].type == Amount.Type.SOFTCURRENCY) || (i == MODE_HARD && currency_offer.positions[0].type == Amount.Type.HARDCURRENCY))
 				{
-					bool flag = false;
+					bool inserted = false;
 					for (int j = 0; j < offers[i].Count; j++)
 					{
 						Offer offer = (Offer)offers[i][j];
 						if (currency_offer.pricing.prices[0].quantity < offer.pricing.prices[0].quantity)
 						{
 							offers[i].Insert(j, currency_offer);
-							flag = true;
+							inserted = true;
 							break;
 						}
 					}
-					if (!flag)
+					if (!inserted)
 					{
 						offers[i].Add(currency_offer);
 					}
@@ -104,31 +104,31 @@ public class OutOfMoneyController : MonoBehaviour, IModalWindow
 	public void OnShow(int[] param)
 	{
 		SortOffers();
-		Offer[] array = null;
+		Offer[] packs = null;
 		// param[1] is optional. Without it, neededAmount keeps the value from the previous show,
 		// starting at 0.
 		if (param.Length > 1)
 		{
 			neededAmount = param[1];
 		}
-		if (param[0] == 0)
+		if (param[0] == MODE_HARD)
 		{
-			mode = 0;
+			mode = MODE_HARD;
 			lblHeader.text = Localization.Get("noMoneyHeaderHard");
 			lblText.text = Localization.Get("noMoneyTextHard");
-			array = GetOffers(0);
+			packs = GetOffers(MODE_HARD);
 		}
-		else if (param[0] == 1)
+		else if (param[0] == MODE_SOFT)
 		{
-			mode = 1;
+			mode = MODE_SOFT;
 			lblHeader.text = Localization.Get("noMoneyHeaderSoft");
 			lblText.text = Localization.Get("noMoneyTextSoft");
-			array = GetOffers(1);
+			packs = GetOffers(MODE_SOFT);
 		}
-		for (int i = 0; i < Mathf.Min(array.Length, cashOffer.Length); i++)
+		for (int i = 0; i < Mathf.Min(packs.Length, cashOffer.Length); i++)
 		{
 			// The second argument flags the last card actually filled.
-			cashOffer[i].SetData(array[i], i == Mathf.Min(array.Length, cashOffer.Length) - 1);
+			cashOffer[i].SetData(packs[i], i == Mathf.Min(packs.Length, cashOffer.Length) - 1);
 			cashOffer[i].onPaymentComplete = OnPaymentComplete;
 		}
 		doClose = false;
@@ -153,42 +153,42 @@ public class OutOfMoneyController : MonoBehaviour, IModalWindow
 	/// </summary>
 	private Offer[] GetOffers(int _mode)
 	{
-		Offer offer = null;
-		Offer offer2 = null;
-		Offer offer3 = null;
+		Offer first = null;
+		Offer largest = null;
+		Offer second = null;
 		for (int i = 0; i < offers[_mode].Count; i++)
 		{
-			Offer offer4 = (Offer)offers[_mode][i];
-			if (offer4.positions[0].quantity + ((_mode != 1) ? _interface.player.wallet.hard_currency : _interface.player.wallet.soft_currency) >= neededAmount)
+			Offer candidate = (Offer)offers[_mode][i];
+			if (candidate.positions[0].quantity + ((_mode != MODE_SOFT) ? _interface.player.wallet.hard_currency : _interface.player.wallet.soft_currency) >= neededAmount)
 			{
-				int num = i;
-				if (i > offers[_mode].Count - 3)
+				int start = i;
+				if (i > offers[_mode].Count - VISIBLE_ITEMS)
 				{
-					num = offers[_mode].Count - 3;
+					start = offers[_mode].Count - VISIBLE_ITEMS;
 				}
-				offer = (Offer)offers[_mode][num];
-				offer3 = (Offer)offers[_mode][num + 1];
-				offer2 = (Offer)offers[_mode][offers[_mode].Count - 1];
+				first = (Offer)offers[_mode][start];
+				second = (Offer)offers[_mode][start + 1];
+				largest = (Offer)offers[_mode][offers[_mode].Count - 1];
 				break;
 			}
 		}
-		if (offer == null)
+		if (first == null)
 		{
-			offer = (Offer)offers[_mode][0];
+			first = (Offer)offers[_mode][0];
 		}
-		if (offer3 == null)
+		if (second == null)
 		{
-			offer3 = (Offer)offers[_mode][offers[_mode].Count / 2];
+			second = (Offer)offers[_mode][offers[_mode].Count / 2];
 		}
-		if (offer2 == null)
+		if (largest == null)
 		{
-			offer2 = (Offer)offers[_mode][offers[_mode].Count - 1];
+			largest = (Offer)offers[_mode][offers[_mode].Count - 1];
 		}
 		return new Offer[3]
 		{
-			offer,
-			offer3,
-			offer2
+			first,
+			second,
+			largest
 		};
 	}
 
@@ -196,8 +196,8 @@ public class OutOfMoneyController : MonoBehaviour, IModalWindow
 	{
 		UIController.GetInstance().HideModal("SHOP_INVENTORY", new int[2]
 		{
-			1,
-			(mode != 0) ? 7 : 6
+			(int)ShopInventoryController.Mode.SHOP,
+			(mode != MODE_HARD) ? 7 : 6
 		});
 	}
 
