@@ -123,8 +123,8 @@ public class FishAreaManager : MonoSingleton<FishAreaManager>
         if (!fishAreas.ContainsKey(faInfo.id))
         {
             // Create a new Fish Area for this area info
-            GameObject fishAreaPrefab = new GameObject("FishArea " + faInfo.id);
-            FishArea fa = fishAreaPrefab.AddComponent(typeof(FishArea)) as FishArea;
+            GameObject fishAreaObject = new GameObject("FishArea " + faInfo.id);
+            FishArea fa = fishAreaObject.AddComponent(typeof(FishArea)) as FishArea;
             fa.SetValuesFromInfo(faInfo);
             fishAreas[fa.areaId] = fa;
             newAreas.Add(fa);
@@ -501,10 +501,10 @@ public class FishAreaManager : MonoSingleton<FishAreaManager>
 
             Vector3 pos = fa.transform.position;
             fishAreaPositionsAndDelays[fa.areaId] = new PositionAndDelay(pos, fa.currentDelay);
-            writer.Write((float)pos.x);
-            writer.Write((float)pos.y);
-            writer.Write((float)pos.z);
-            writer.Write((float)fa.currentDelay);
+            writer.Write(pos.x);
+            writer.Write(pos.y);
+            writer.Write(pos.z);
+            writer.Write(fa.currentDelay);
         }
 
         byte[] data = stream.ToArray();
