@@ -292,7 +292,7 @@ public class GameController : MonoBehaviour {
 		api = FishingClubInterface.GetInstance();
         StartCoroutine(Initialize());
 
-		numSpotsAtLocation = (int)FindObjectsOfType(typeof(SpotController)).Length;
+		numSpotsAtLocation = FindObjectsOfType(typeof(SpotController)).Length;
 	}
 	
 	public void Shutdown() {
@@ -922,7 +922,7 @@ public class GameController : MonoBehaviour {
 			else {
 				// Only gadgets already counted in this round are swapped for the fresh instance.
 				// Unused equipped gadgets are never added to gadgetsUsed here.
-				Item gadget = gadgetsUsed.Where(item2 => item.id == item2.id).DefaultIfEmpty(null).First();
+				Item gadget = gadgetsUsed.Where(usedGadget => item.id == usedGadget.id).DefaultIfEmpty(null).First();
 				if (gadget != null) {
 					if (state == State.ReelIn) {
 						item.condition = gadget.condition;
@@ -1387,27 +1387,27 @@ public class GameController : MonoBehaviour {
 		SetState(state);
 	}
 	
-	void SetGearVisible(bool b) {
+	void SetGearVisible(bool visible) {
 		// This is one culling bit per layer. For layers 8 and 9 the mask is 0x300.
 		int layerMask = (1 << LayerMask.NameToLayer("Rod")) + (1 << LayerMask.NameToLayer("Line"));
-		if (b) {
+		if (visible) {
 			playerCamera.cullingMask |= layerMask;
 		} else {
 			playerCamera.cullingMask &= ~layerMask;
 		}
 
 		if (lineController != null) {
-			if (!b) {
+			if (!visible) {
 				lineController.SetStateUndefined();
 			} else {
 				lineController.SetupLineForIdle();
 			}
 		}
 		if (hookObject) {
-			hookObject.gameObject.SetActive(b);
+			hookObject.gameObject.SetActive(visible);
 		}
 		if (poseObject) {
-			poseObject.gameObject.SetActive(b);
+			poseObject.gameObject.SetActive(visible);
 		}
 	}
 
@@ -1491,9 +1491,9 @@ public class GameController : MonoBehaviour {
         bool notificationShown = false;
         while(!caughtFishResult.complete) {
             if(!notificationShown && Time.time >= t) {
-                TextNotification g = TextNotification.GetInstance();
-                if(g != null) {
-                    g.WeighFishMessage();
+                TextNotification notification = TextNotification.GetInstance();
+                if(notification != null) {
+                    notification.WeighFishMessage();
                 }
                 notificationShown = true;
             }
@@ -2201,12 +2201,12 @@ public class GameController : MonoBehaviour {
 		Vector3 targetPos = castingCursor.transform.position;
 		// The scan is centred at the pose depth below the cursor.
 		targetPos.y = -poseDistance;
-        FishController[] fishController = fishAreaManager.GetFishOnRadar(targetPos, poseDistance, radarScanDepth, radarRadius, radarFilterFish ? currentBait : null);
-		foreach (FishController fish in fishController) {
+        FishController[] fishOnRadar = fishAreaManager.GetFishOnRadar(targetPos, poseDistance, radarScanDepth, radarRadius, radarFilterFish ? currentBait : null);
+		foreach (FishController fish in fishOnRadar) {
 			CreateBlip(fish.fish.fish_type.type == "MINISUB" ? prefabRadarBlipMinisub : prefabRadarBlip, fish.ActualPosition, fish.fish.weight, fish.fish.fish_type.type);
 		}
 		// When any fish shows, the sonar pings every other tick, which is every 2 s.
-		if (fishController.Length > 0 && tickCount % 2 == 0) {
+		if (fishOnRadar.Length > 0 && tickCount % 2 == 0) {
 			AudioController.GetInstance().PlaySound(AudioController.Channel.SoundEffect, acSonarPing, false, 0.2f);
 		}
 	}
@@ -2609,15 +2609,15 @@ public class GameController : MonoBehaviour {
         }
 	}
 	
-	void SetFreeLookMode(bool m) {
-		freeLookMode = m;
-		cameraController.freeMove = m;
+	void SetFreeLookMode(bool freeLook) {
+		freeLookMode = freeLook;
+		cameraController.freeMove = freeLook;
 		if (uiRoot == null) {
 			uiRoot = ((UIRoot)FindObjectOfType(typeof(UIRoot))).gameObject;
 		}
-		uiRoot.GetComponentInChildren<Camera>().enabled = !m;
-		castingCursor.gameObject.SetActive(!m);
-		TextNotification.GetInstance().gameObject.SetActive(!m);
+		uiRoot.GetComponentInChildren<Camera>().enabled = !freeLook;
+		castingCursor.gameObject.SetActive(!freeLook);
+		TextNotification.GetInstance().gameObject.SetActive(!freeLook);
 	}
 	
 	
