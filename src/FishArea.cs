@@ -220,7 +220,7 @@ public class FishArea : MonoBehaviour
 
         GameObject go = new GameObject(string.Format("{0}gr {1} (ID {2})", fish.weight, fish.fish_type.name, fish.id));
 
-        FishController component = go.AddComponent<FishController>();
+        FishController fishController = go.AddComponent<FishController>();
         Transform t = go.transform;
         
         t.position = RandomPoint();
@@ -231,14 +231,14 @@ public class FishArea : MonoBehaviour
         go.layer = LayerMask.NameToLayer("NoReflection");
         go.transform.parent = rootTransform;
         
-        component.fishArea = this;
-        component.fish = fish;
-        component.visualPrefab = visualPrefab;
+        fishController.fishArea = this;
+        fishController.fish = fish;
+        fishController.visualPrefab = visualPrefab;
         
         // Counts spawned fish minus RemoveFish calls. HasFish() depends on this count.
         ++fishCount;
 
-        return component;
+        return fishController;
     }
 
     public void RemoveFish(FishController fc)
