@@ -120,9 +120,9 @@ public class FishType : TFCGameObjectWithTemplate {
 	/// </summary>
 	private static Color UIntToColor(uint color)
 	{
-		float r = (float)((byte)(color >> 16)) / 255.0f;
-		float g = (float)((byte)(color >> 8)) / 255.0f;
-		float b = (float)((byte)(color >> 0)) / 255.0f;
+		float r = (byte)(color >> 16) / 255.0f;
+		float g = (byte)(color >> 8) / 255.0f;
+		float b = (byte)(color >> 0) / 255.0f;
 		return new Color(r, g, b);
 	}
 
