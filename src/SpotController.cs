@@ -131,7 +131,7 @@ public class SpotController : MonoBehaviour {
 
     private void DisableComponent<T>(GameObject obj) where T : MonoBehaviour
     {
-        var comp = obj.GetComponent<T>() as MonoBehaviour;
+        var comp = obj.GetComponent<T>();
 
         if (comp)
             comp.enabled = false;
