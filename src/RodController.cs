@@ -147,7 +147,7 @@ public class RodController : MonoBehaviour {
 		castDistance = item.item_type.max_cast_distance;
 		_maxReelSpeed = item.item_type.reel_speed;
 		
-		ccConfig = FindObjectOfType<ConfigController> () as ConfigController;
+		ccConfig = FindObjectOfType<ConfigController> ();
 	}
 
 	public void SetLineColor( Color color )
@@ -208,7 +208,7 @@ public class RodController : MonoBehaviour {
 		aus.Stop ();
 	}
 
-	void SetBend(float b, bool bendDown = true)
+	void SetBend(float amount, bool bendDown = true)
 	{
 		// Sampling the clip at a normalized time and disabling it again applies a single pose
 		// without playing the animation. The sample is clamped to 0..1, but currentBend keeps the
@@ -220,11 +220,11 @@ public class RodController : MonoBehaviour {
 
 		bend.enabled = true;
 		bend.weight = 1f;
-		bend.normalizedTime = Mathf.Max(0, Mathf.Min(1, b));
+		bend.normalizedTime = Mathf.Max(0, Mathf.Min(1, amount));
 		animation.Sample();
 		bend.enabled = false;
 
-		currentBend = b;
+		currentBend = amount;
 	}
 
 	// Set our Y rotation axis to face towards a position
@@ -307,9 +307,9 @@ public class RodController : MonoBehaviour {
 		PlayReelSound (2f, 0.2f);
 	}
 
-	public void EnableRenderers(bool b) {
+	public void EnableRenderers(bool enable) {
 		foreach (Renderer r in this.GetComponentsInChildren<Renderer> ())
-			r.enabled = b;
+			r.enabled = enable;
 	}
 
 	public void SetState(State s)
@@ -490,13 +490,13 @@ public class RodController : MonoBehaviour {
 		}
 
 		// Play sound as per how fast we're moving
-		float reS = Mathf.Abs (reelSpeed);
+		float absReelSpeed = Mathf.Abs (reelSpeed);
 
 		// Example: speed 5 reeling in with no bend gives 0.5 + 0.2 + 0.2 = 0.9. Full bend lowers
 		// it by 0.5, and it never drops below 0.3.
-		float basePitch = Mathf.Max(0.3f, 0.5f + reS * 0.04f + (reelSpeed > 0 ? 0.2f : 0f) - targetBend * 0.5f);
+		float basePitch = Mathf.Max(0.3f, 0.5f + absReelSpeed * 0.04f + (reelSpeed > 0 ? 0.2f : 0f) - targetBend * 0.5f);
 
-		if (reS != 0f)
+		if (absReelSpeed != 0f)
 			PlayReelSound (basePitch, 0.2f);
 		else
 			StopReelSound ();
@@ -539,16 +539,16 @@ public class RodController : MonoBehaviour {
         }
 	}
 
-	void SetTargetBend(float f)
+	void SetTargetBend(float bend)
 	{
 		// The bend sound plays only when the bend crosses 0.25 upwards, not on every call above
 		// it.
-		if (f >= 0.25f && targetBend < 0.25f)
+		if (bend >= 0.25f && targetBend < 0.25f)
 			AudioController.GetInstance ().PlaySound (
 				acBend[Random.Range(0, acBend.Length)]
 			);
 		
-		targetBend = f;
+		targetBend = bend;
 	}
 
 	public float GetDistanceTo(Vector3 p)
@@ -575,8 +575,8 @@ public class RodController : MonoBehaviour {
 
             case State.Idle:
 
-                var intendedShipRot = yRotation * Quaternion.AngleAxis(idleAngle, Vector3.right);
-                transform.rotation = Quaternion.Slerp(transform.rotation, intendedShipRot, Time.deltaTime*1f);
+                var intendedIdleRot = yRotation * Quaternion.AngleAxis(idleAngle, Vector3.right);
+                transform.rotation = Quaternion.Slerp(transform.rotation, intendedIdleRot, Time.deltaTime*1f);
                 transform.position = targetPosition + Bobbing;
 
                 break;
