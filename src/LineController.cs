@@ -124,7 +124,7 @@ public class LineController : MonoBehaviour
 	if (data != null)
     {
 	lineColor = Util.ColorFromString( (string) data["color"] );
-    lineColorInWater = Color.Lerp( new Color( 0.1f, 0.2f, MIN_LENGTH, 0.5f), lineColor, 0.25f );
+    lineColorInWater = Color.Lerp( new Color( 0.1f, 0.2f, 0.3f, 0.5f), lineColor, 0.25f );
 	}
 	else
 	lineColor = lineColorInWater = Color.clear;
@@ -356,7 +356,7 @@ public class LineController : MonoBehaviour
                 hookPodPos.y -= sink;
 
 	            // find terrain under pose
-                float groundHeight = terrain.transform.position.y + terrain.SampleHeight( hookPodPos ) + NODE_MASS;
+                float groundHeight = terrain.transform.position.y + terrain.SampleHeight( hookPodPos ) + 0.1f;
                 hookPodPos.y = Mathf.Max( hookPodPos.y, groundHeight );
                 
                 float newDistance;
@@ -390,16 +390,16 @@ public class LineController : MonoBehaviour
                 
                 // Ground-hit effect spawns on about 20% of frames while the pose rests on the
                 // terrain and has moved.
-                if( hookPodPos.y <= groundHeight + NODE_MASS && hookPodPos != oldHookPodPos && Random.value < 0.2f ) {
+                if( hookPodPos.y <= groundHeight + 0.1f && hookPodPos != oldHookPodPos && Random.value < 0.2f ) {
                     GameObject.Instantiate( groundHitPrefab, hookPodPos, Quaternion.identity );
                 }
                 
                 // tense line
         
-                hookPodPos = Vector3.Lerp( hook.position, hookPodPos + NODE_MASS * direction + Vector3.up * NODE_MASS, Time.deltaTime * 5 );
+                hookPodPos = Vector3.Lerp( hook.position, hookPodPos + 0.1f * direction + Vector3.up * 0.1f, Time.deltaTime * 5 );
                 // Hook eases toward a point just past the pose and is kept above the terrain under
                 // the pose.
-                hookPodPos.y = Mathf.Max( hookPodPos.y, terrain.transform.position.y + terrain.SampleHeight( pose.position ) + NODE_MASS );
+                hookPodPos.y = Mathf.Max( hookPodPos.y, terrain.transform.position.y + terrain.SampleHeight( pose.position ) + 0.1f );
 
 	            hook.position = hookPodPos;
 	        }
@@ -414,7 +414,7 @@ public class LineController : MonoBehaviour
                 Vector3 groundBelow;
                 // If the sphere cast hits anything except the Water and GUI layers within this
                 // frame's sink distance, the hook stays where it is.
-                if (Physics.SphereCast(hookPodPos, NODE_MASS, Vector3.down, out rcHit, sink, mask))
+                if (Physics.SphereCast(hookPodPos, 0.1f, Vector3.down, out rcHit, sink, mask))
                 {
                 }
                 else
@@ -422,22 +422,22 @@ public class LineController : MonoBehaviour
                     hookPodPos.y -= sink;
                     // find terrain under hook
                     groundBelow = terrain.transform.position;
-                    hookPodPos.y = Mathf.Max(hookPodPos.y, groundBelow.y + terrain.SampleHeight(hookPodPos) + NODE_MASS);
+                    hookPodPos.y = Mathf.Max(hookPodPos.y, groundBelow.y + terrain.SampleHeight(hookPodPos) + 0.1f);
                 }
 	            
 	            // keep hook at least so close to pose or the line extended
-                float movedDistance;
+                float rodToPoseDistance;
                 v = hookPodPos - pose.position;
-                Vector3 x = pose.position - rodNoosePos;
-                movedDistance = x.magnitude;
+                Vector3 rodToPose = pose.position - rodNoosePos;
+                rodToPoseDistance = rodToPose.magnitude;
                 float newDistance = v.magnitude;
-                float distance2PointIncludePoint = movedDistance + newDistance;
+                float rodToPoseToHookDistance = rodToPoseDistance + newDistance;
                 // The hook may drift no farther than PoseDistance from the pose, and rod to pose
                 // to hook may not exceed the line length.
-                if(gameController.ActionButtonHeld() || newDistance >= this.PoseDistance || distance2PointIncludePoint >= this.length)
+                if(gameController.ActionButtonHeld() || newDistance >= this.PoseDistance || rodToPoseToHookDistance >= this.length)
                 {
                     
-                    hookPodPos = pose.position + v.normalized * Mathf.Min(PoseDistance, Mathf.Max(0, currentLength - movedDistance));
+                    hookPodPos = pose.position + v.normalized * Mathf.Min(PoseDistance, Mathf.Max(0, currentLength - rodToPoseDistance));
  
                     gameController.rodController.reelOutSpeed = 0f;
 
@@ -446,7 +446,7 @@ public class LineController : MonoBehaviour
                     // currentLength 5 and height 3 that reach is 4. If the line is shorter than
                     // the height, the root is NaN, the comparison fails, and the pose lands
                     // directly below the rod.
-                    if(newDistance < NODE_MASS)
+                    if(newDistance < 0.1f)
                     {
                         v = (pose.position - rodNooses[0].position);
                         hookPodPos = rodNooses[0].position; 
@@ -461,8 +461,8 @@ public class LineController : MonoBehaviour
                 }
                 else
                 {
-                    float speed = Mathf.Min(0, (-((distance2PointIncludePoint - currentLength)/ Time.deltaTime) + 0.05f));
-                    currentLength = distance2PointIncludePoint;
+                    float speed = Mathf.Min(0, (-((rodToPoseToHookDistance - currentLength)/ Time.deltaTime) + 0.05f));
+                    currentLength = rodToPoseToHookDistance;
                 
                     gameController.rodController.reelOutSpeed = speed;
                 }
@@ -812,7 +812,7 @@ public class LineController : MonoBehaviour
 	            spoolPosition = -length + GameController.GetInstance().GetDistanceToRod( castEndPosition );
 	            state = State.FreeReelIn;
 	            
-	            hook.position = pose.position + Vector3.down * NODE_MASS;
+	            hook.position = pose.position + Vector3.down * 0.1f;
 	            
 	            if( castCompleteCallback != null )
 	                castCompleteCallback.Invoke();
