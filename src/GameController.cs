@@ -1084,10 +1084,10 @@ public class GameController : MonoBehaviour {
 		// The pose and the plumb are each created once and reused. The line gets the plumb when
 		// bottom fishing and the pose otherwise.
 		if (poseObject == null) {
-			poseObject = Instantiate(posePrefab) as Transform;
+			poseObject = Instantiate(posePrefab);
 		}
 		if (plumbObject == null) {
-			plumbObject = Instantiate(plumbPrefab) as Transform;
+			plumbObject = Instantiate(plumbPrefab);
 		}
 
 		if (lineController != null) {
@@ -1303,7 +1303,7 @@ public class GameController : MonoBehaviour {
 	
 	void RepairEffect() {
 		if (prefabRepairEffect != null) {
-			Transform repairEffect = Instantiate(prefabRepairEffect) as Transform;
+			Transform repairEffect = Instantiate(prefabRepairEffect);
 			RepairEffect re = repairEffect.GetComponent<RepairEffect>();
 			if (rodController != null) {
 				re.SetRodController(rodController);
