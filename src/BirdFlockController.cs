@@ -28,7 +28,7 @@ public class BirdFlockController : MonoBehaviour {
 	public void SpawnBirds() {
 		RemoveBirds();
 		for (int i = 0; i < birdCount; i++) {
-			GameObject go = Instantiate(birdPrefab) as GameObject;
+			GameObject go = Instantiate(birdPrefab);
 			go.transform.parent = transform;
 			go.SetActive(true);
 			Bird bird = new Bird();

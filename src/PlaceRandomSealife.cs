@@ -27,7 +27,7 @@ public class PlaceRandomSealife : MonoBehaviour {
 			if (terrain != null && terrain.transform.position.y + terrain.SampleHeight(pos) >= pos.y) {
 				continue;
 			}
-			GameObject animal = Instantiate(prefab, pos, Quaternion.Euler(0f, Random.Range(0f, 360f), 0f)) as GameObject;
+			GameObject animal = Instantiate(prefab, pos, Quaternion.Euler(0f, Random.Range(0f, 360f), 0f));
 			animal.transform.parent = transform;
 			animal.SetActive(true);
 			animals.Add(animal);
