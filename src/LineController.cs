@@ -221,8 +221,7 @@ public class LineController : MonoBehaviour
 	            // tension falls short of criticalMinTensionPoint, so the sag vanishes once tension
 	            // reaches that point. At t = 0.5 with zero tension the drop is 0.375.
 	            float t = Mathf.Min(1f, ( pos + stepSize ) / ( currentLength - stepSize ));
-		        float reelInPull = gc.tension;
-	            node.pos = node.lastPos = Vector3.Lerp( rodNooses[0].position, hook.position, t ) + Vector3.down * ( 0.25f - ( t - 0.5f ) * ( t - 0.5f ) ) * 1.5f  * (Mathf.Max(0, gc.criticalMinTensionPoint-reelInPull))/gc.criticalMinTensionPoint; 
+	            node.pos = node.lastPos = Vector3.Lerp( rodNooses[0].position, hook.position, t ) + Vector3.down * ( 0.25f - ( t - 0.5f ) * ( t - 0.5f ) ) * 1.5f  * (Mathf.Max(0, gc.criticalMinTensionPoint-gc.tension))/gc.criticalMinTensionPoint; 
 	            if( node.pos.y <= 0 && !wroteSurfaceCrossing )
 	            {
 	                surfaceCrossing = node.pos;
