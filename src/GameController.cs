@@ -515,11 +515,11 @@ public class GameController : MonoBehaviour {
 		}
 		
 		Vector3 spotCenter = currentSpotTransform.position;
-		Vector3 playerLookAt = currentSpotController.cameraApproachStart.position;
+		Vector3 cameraStart = currentSpotController.cameraApproachStart.position;
 
 		castingCursor.gameObject.SetActive(false);
 		
-		playerCamera.transform.position = playerLookAt;
+		playerCamera.transform.position = cameraStart;
 		playerCamera.transform.rotation = currentSpotController.cameraApproachStart.rotation;
 		// The camera jumps to the spot's approach start and glides to the spot slowly. Bobbing is
 		// on only for spots on a boat.
