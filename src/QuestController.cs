@@ -338,7 +338,7 @@ public class QuestController : UnityEngine.MonoBehaviour, IModalWindow
             {
                 tNew = UnityEngine.Mathf.Max(0f, tNew - UnityEngine.Time.deltaTime);
 
-                const float maxBounce = MAX_FADE_TEXT;
+                const float maxBounce = 2.5f;
                 var b = 1f / maxBounce;
                 var factor = 0f;
 
@@ -368,7 +368,7 @@ public class QuestController : UnityEngine.MonoBehaviour, IModalWindow
             {
                 tCheck = UnityEngine.Mathf.Max(0f, tCheck - UnityEngine.Time.deltaTime);
 
-                var maxBounce = MAX_FADE_TEXT;
+                var maxBounce = 2.5f;
                 var b = 1f / maxBounce;
                 var factor = 0f;
 
