@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// The HUD and scene components the jobs rest on (issue #4): CastingCursor, ActionButton,
+/// The HUD and scene components the game rests on: CastingCursor, ActionButton,
 /// MessageBoxController and ColorButton, in the game as the example starts it.
 public class ComponentTests
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// Fishing in the location scene: enter a spot, cast, bite and strike, fight, land or lose the fish,
-/// gear in danger and broken, gadgets and the HUD equipment (jobs 4 to 12), played with the HUD action button as the example does.
+/// gear in danger and broken, gadgets and the HUD equipment, played with the HUD action button as the example does.
 public class FishingTests
 {
     const string Action = "UIController(Clone)/ActionButton";

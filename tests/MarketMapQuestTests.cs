@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// The fish market, the map, quests, the daily prize and news (jobs 17 to 21).
+/// The fish market, the map, quests, the daily prize and news.
 public class MarketMapQuestTests
 {
     static FishingClubInterface Api { get { return FishingClubInterface.GetInstance(); } }

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// The shop, the gear box, the out-of-money window and the in-game menu (jobs 13 to 16).
+/// The shop, the gear box, the out-of-money window and the in-game menu.
 public class ShopTests
 {
     static FishingClubInterface Fc { get { return FishingClubInterface.GetInstance(); } }

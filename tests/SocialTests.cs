@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// Chat, rankings, clubs and messages, friends, the rewarded video, profile and album, king of the
-/// spot and player storage (jobs 23 to 30), played in the game as the example starts it.
+/// spot and player storage, played in the game as the example starts it.
 public class SocialTests
 {
     static string Open() { return TestGame.Open(); }

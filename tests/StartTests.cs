@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// The start, the main menu, the settings kept on the server and the server's events (jobs 1, 2, 3, 22).
+/// The start, the main menu, the settings kept on the server and the server's events.
 public class StartTests
 {
     static string Open() { return TestGame.Open(); }
