@@ -136,25 +136,15 @@ public class MarketMapQuestTests
         Assert.Equal("Spot_2", GameController.GetInstance().CurrentSpotTransform.name);
 
         // On the world map the player's lake rings orange and the river is locked; at level 3 it opens.
-        TestGame.Do("click", "btnMap");
-        Program.Wait(3);
-        TestGame.Do("click", "btnBack");
-        Program.Wait(2);
+        void WorldMap() { TestGame.Do("click", "btnMap"); Program.Wait(3); TestGame.Do("click", "btnBack"); Program.Wait(2); }
+        void Enter(string needle, float seconds) { TestGame.Do("click", needle); TestGame.Do("click", needle); Program.Wait(seconds); }
+        WorldMap();
         Assert.Equal(new Color32(233, 131, 56, 255), (Color32)Program.Find("location1/MapNeedle(Clone)/ring").GetComponent<UISprite>().color);
-        TestGame.Do("click", "location1/MapNeedle(Clone)");
-        TestGame.Do("click", "location1/MapNeedle(Clone)");
-        Program.Wait(3);
-        TestGame.Do("click", "spot2/MapNeedle(Clone)");
-        TestGame.Do("click", "spot2/MapNeedle(Clone)");
-        Program.Wait(5);
+        Enter("location1/MapNeedle(Clone)", 3);
+        Enter("spot2/MapNeedle(Clone)", 5);
         for (int i = 0; i < 30 && Api.player.experience.level < 3; i++) { TestGame.Land(); TestGame.CloseWindows(); }
-        TestGame.Do("click", "btnMap");
-        Program.Wait(3);
-        TestGame.Do("click", "btnBack");
-        Program.Wait(2);
-        TestGame.Do("click", "location2/MapNeedle(Clone)");
-        TestGame.Do("click", "location2/MapNeedle(Clone)");
-        Program.Wait(3);
+        WorldMap();
+        Enter("location2/MapNeedle(Clone)", 3);
         Assert.Equal(2, MapTable.GetInstance().GetCurrentMap().locationId);
         Assert.Empty(Scene.Errors);
     }

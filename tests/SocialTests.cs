@@ -356,13 +356,18 @@ public class SocialTests
     {
         MainMenu();
         FishingClubInterface api = FishingClubInterface.GetInstance();
-        Facebook.Unity.FB.LogOut();
-        Facebook.Unity.FB.LocalUserId = "100004"; // Carla's login
-        Program.Wait(0.5f);
-        TestGame.Do("click", "btnFacebookConnect");
-        Program.Wait(0.5f);
-        TestGame.Do("click", "btnConnect");
-        Program.Wait(1);
+        // The main menu's Facebook connect, signed in to Facebook as that user.
+        void Connect(string userId)
+        {
+            Facebook.Unity.FB.LogOut();
+            Facebook.Unity.FB.LocalUserId = userId;
+            Program.Wait(0.5f);
+            TestGame.Do("click", "btnFacebookConnect");
+            Program.Wait(0.5f);
+            TestGame.Do("click", "btnConnect");
+            Program.Wait(1);
+        }
+        Connect("100004"); // Carla's login
         Assert.Equal("chooseGameAccount", Label("CONNECT_PROFILE(Clone)/panelAccount/label"));
         Assert.Equal("Local Angler", Label("CONNECT_PROFILE(Clone)/panelAccount/grid/profile0/lblName"));
         Assert.Equal("Carla", Label("CONNECT_PROFILE(Clone)/panelAccount/grid/profile1/lblName"));
@@ -385,13 +390,7 @@ public class SocialTests
         TestGame.Do("click", "SOCIAL(Clone)/btnClose");
         Program.Wait(1);
         // Anna, picked through her login before her first sign-in, starts the game with the starting kit.
-        Facebook.Unity.FB.LogOut();
-        Facebook.Unity.FB.LocalUserId = "100002";
-        Program.Wait(0.5f);
-        TestGame.Do("click", "btnFacebookConnect");
-        Program.Wait(0.5f);
-        TestGame.Do("click", "btnConnect");
-        Program.Wait(1);
+        Connect("100002");
         TestGame.Do("click", "profile1/btnSelect");
         TestGame.Do("click", "btnYes");
         Program.Wait(1);
